@@ -1,0 +1,26 @@
+using System.Web.UI.WebControls;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+
+
+namespace TallaVel
+{
+    public class PxSuperGridColumnTemplate : ITemplate
+    {
+        public void InstantiateIn(Control container)
+        {
+            CheckBox lc = new CheckBox();
+            container.Controls.Add(lc);
+        }
+    }
+    public class PxSuperGridFooterTemplate : ITemplate
+    {
+        public void InstantiateIn(Control container)
+        {
+            LinkButton lnkPrev = new LinkButton();
+            lnkPrev.Text = "Unselect";
+            lnkPrev.ID = "lnkUnselect";
+            container.Controls.Add(lnkPrev);
+        }
+    }
+}
