@@ -4,8 +4,6 @@ using System.Web.UI;
 using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Allenor;
-using Allenor.Data;
 using System.Data;
 using System.Drawing;
 

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Web.UI.HtmlControls;
-using Resources;
 using System.Collections.Specialized;
 
 namespace TallaVel

@@ -4341,6 +4341,11 @@ namespace TallaVel
             aListParamValidation.Add(aParamValidation);
         }
 
+        public string IsValidField(string aFieldName, string aValue)
+        {
+            return IsValidField(aFieldName, aValue, null, string.Empty);
+        }
+
         public string IsValidField(string aFieldName, string aValue, object aListValidation)
         {
             return IsValidField(aFieldName, aValue, aListValidation, string.Empty);

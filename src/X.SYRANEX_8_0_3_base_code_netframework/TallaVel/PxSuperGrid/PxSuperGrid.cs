@@ -9,8 +9,6 @@ using System.Web.UI;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Web.UI.HtmlControls;
-using PxCore;
-using htmlhelper;
 
 namespace TallaVel
 {
