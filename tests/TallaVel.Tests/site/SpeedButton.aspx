@@ -1,0 +1,12 @@
+<%@ Page Language="C#" %>
+<script runat="server">
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        btn.Click += delegate { lblClicked.Text = "clicked"; };
+    }
+</script>
+<html><head runat="server"><title>PxSpeedButton</title></head>
+<body><form id="form1" runat="server">
+<TallaVel:PxSpeedButton ID="btn" runat="server" Caption="Save" />
+<asp:Label ID="lblClicked" runat="server" />
+</form></body></html>
