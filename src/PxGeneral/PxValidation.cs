@@ -134,7 +134,7 @@ namespace TallaVel
                             else
                             {
                                 string expression;
-                                expression = @"^[-+]?[0-9]*\,?[0-9]+$";
+                                expression = @"^[-+]?[0-9]*" + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "?[0-9]+$";
 
                                 if (System.Text.RegularExpressions.Regex.IsMatch(Value, expression)) return true;
                                 else return false;
@@ -225,7 +225,7 @@ namespace TallaVel
                                                 if (EnumValidationTest == PxValidation.vtValidationTest.vtValidToMaxNumber.ToString())
                                                 {
                                                     if (string.IsNullOrEmpty(Value)) Value = "0";
-                                                    if (Convert.ToInt32(Value) > LengthValueField) return true;
+                                                    if (Convert.ToInt32(Value) <= LengthValueField) return true;
                                                     else return false;
                                                 }
                                                 else
@@ -233,7 +233,7 @@ namespace TallaVel
                                                     if (EnumValidationTest == PxValidation.vtValidationTest.vtValidToMinNumber.ToString())
                                                     {
                                                         if (string.IsNullOrEmpty(Value)) Value = "0";
-                                                        if (Convert.ToInt32(Value) < LengthValueField) return true;
+                                                        if (Convert.ToInt32(Value) >= LengthValueField) return true;
                                                         else return false;
                                                     }
                                                     else
@@ -246,23 +246,23 @@ namespace TallaVel
                                                                 if (string.IsNullOrEmpty(CharacterCodes)) CharacterCodes = "ASCII";
                                                                 if (CharacterCodes.ToLower() == "UTF8".ToLower())
                                                                 {
-                                                                    if (Value.LengthUTF8Oracle() > LengthValueField) return true; else return false;
+                                                                    if (Value.LengthUTF8Oracle() <= LengthValueField) return true; else return false;
                                                                 }
                                                                 else if (CharacterCodes.ToLower() == "UTF16".ToLower())
                                                                 {
-                                                                    if (Value.LengthUTF16Oracle() > LengthValueField) return true; else return false;
+                                                                    if (Value.LengthUTF16Oracle() <= LengthValueField) return true; else return false;
                                                                 }
                                                                 else if (CharacterCodes.ToLower() == "UTF7".ToLower())
                                                                 {
-                                                                    if (Value.LengthUTF7Oracle() > LengthValueField) return true; else return false;
+                                                                    if (Value.LengthUTF7Oracle() <= LengthValueField) return true; else return false;
                                                                 }
                                                                 else if (CharacterCodes.ToLower() == "UTF32".ToLower())
                                                                 {
-                                                                    if (Value.LengthUTF32Oracle() > LengthValueField) return true; else return false;
+                                                                    if (Value.LengthUTF32Oracle() <= LengthValueField) return true; else return false;
                                                                 }
                                                                 else
                                                                 {
-                                                                    if (Value.Length > LengthValueField) return true; else return false;
+                                                                    if (Value.Length <= LengthValueField) return true; else return false;
                                                                 }
                                                             }
                                                         }

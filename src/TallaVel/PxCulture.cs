@@ -76,7 +76,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    sFullPathAssembly = Path.GetDirectoryName(Assembly.GetAssembly(typeof(PxCulture)).CodeBase).Replace(@"file:\", string.Empty);
+                    sFullPathAssembly = Path.GetDirectoryName(new Uri(Assembly.GetAssembly(typeof(PxCulture)).CodeBase).LocalPath);
                     return sFullPathAssembly;
                 }
             }
@@ -97,7 +97,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    asCultureAssembly = Assembly.LoadFile(FullPathAssembly + @"\PxCultureStrings.dll");
+                    asCultureAssembly = Assembly.LoadFile(Path.Combine(FullPathAssembly, "PxCultureStrings.dll"));
                     return asCultureAssembly;
                 }
             }
