@@ -16,14 +16,14 @@ namespace TallaVel
     {
         public static byte[] StrToByteArray(string str)
         {
-            System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+            System.Text.Encoding encoding = System.Text.Encoding.UTF8;
             return encoding.GetBytes(str);
         }
         public static string ByteArrayToStr(byte[] str)
         {
             if (str != null)
             {
-                System.Text.Encoding encoding = System.Text.Encoding.ASCII;
+                System.Text.Encoding encoding = System.Text.Encoding.UTF8;
                 return encoding.GetString(str);
             }
             else

@@ -156,7 +156,7 @@ namespace TallaVel
             #region сформировать имена полей
             PxWebQuery myPxQueryMain = oSender;
             PxWebQuery myPxQuery = myPxQueryMain.GetPxWebQueryFromName(PxWebQueryName);
-            while (ValueIn.IndexOf(".") != -1) ValueIn = ValueIn.Substring(ValueIn.IndexOf(".") + 1);
+            while (FieldNameIn.IndexOf(".") != -1) FieldNameIn = FieldNameIn.Substring(FieldNameIn.IndexOf(".") + 1);
 
             #endregion
 

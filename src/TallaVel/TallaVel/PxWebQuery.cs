@@ -782,6 +782,7 @@ namespace TallaVel
         {
             if (SQLSelect != null)
             {
+                bClose = false;
                 OnBeforeOpen(EventArgs.Empty);
                 if (bReOpen == false)
                     LoadParamKeyCiselniky();
@@ -888,7 +889,7 @@ namespace TallaVel
 
                 if (iCount > 0)
                 {
-                    if (ItemIndex + 1 >= Count)
+                    if (ItemIndex >= Count)
                         ItemIndex = 0;
 
                     trInternalRow = dtTable.Rows[ItemIndex];
@@ -949,27 +950,27 @@ namespace TallaVel
                         dgcField.Unique = true;
                         break;
                     }
-
-                    if (id > 0)
-                    {
-                        dtTable.PrimaryKey = dgcK;
-                        InternalReadOnly = true;
-                    }
-                    else
-                    {
-                        System.Data.DataColumn idKeyColumn = new System.Data.DataColumn();
-                        idKeyColumn.DataType = typeof(System.Int32);
-                        idKeyColumn.ColumnName = "IdRecNum";
-                        dgcK[id] = idKeyColumn;
-                        idKeyColumn.Unique = true;
-                        // the column is made the key column 
-                        dtTable.Columns.Add(idKeyColumn);
-
-                        dtTable.PrimaryKey = dgcK;
-                        InternalReadOnly = true;
-                        PK_Name = "IdRecNum";
-                    }
                 }
+            }
+
+            if (id > 0)
+            {
+                dtTable.PrimaryKey = dgcK;
+                InternalReadOnly = true;
+            }
+            else
+            {
+                System.Data.DataColumn idKeyColumn = new System.Data.DataColumn();
+                idKeyColumn.DataType = typeof(System.Int32);
+                idKeyColumn.ColumnName = "IdRecNum";
+                dgcK[id] = idKeyColumn;
+                idKeyColumn.Unique = true;
+                // the column is made the key column 
+                dtTable.Columns.Add(idKeyColumn);
+
+                dtTable.PrimaryKey = dgcK;
+                InternalReadOnly = true;
+                PK_Name = "IdRecNum";
             }
 
             LoadParamGreatWebQuery((PxWebQuery)(this));
@@ -1062,7 +1063,6 @@ namespace TallaVel
                     }
 
                     dtTable.AcceptChanges();
-                    dtTable = null;
 
                     aListParam.Clear();
                     aListParamDynamicField.Clear();
@@ -1102,7 +1102,7 @@ namespace TallaVel
 
                     CurrentPageName = null;
                     StateQueryPrevious = eStateQuery.sqBrowse;
-                    bReOpen = true;
+                    bReOpen = false;
 
                     this.Dispose();
 
@@ -1450,10 +1450,10 @@ namespace TallaVel
         {
             System.Collections.ArrayList ArFieldsEdit = new System.Collections.ArrayList();
 
-            string sEdit = SQLSelect.ToLower();
+            string sEdit = SQLEdit.ToLower();
             int iFind = sEdit.IndexOf("set ");
             if (iFind != -1)
-                sEdit = sEdit.Substring(iFind + 6);
+                sEdit = sEdit.Substring(iFind + 4);
 
             iFind = sEdit.IndexOf("where");
             if (iFind != -1)
@@ -1464,7 +1464,7 @@ namespace TallaVel
             while (sEdit.IndexOf(",") != -1)
             {
                 iFind = sEdit.IndexOf(",");
-                string sTempValue = sEdit.Substring(0, iFind);
+                string sTempValue = sEdit.Substring(0, iFind).Split('=')[0];
                 sTempValue = sTempValue.Trim();
                 ArFieldsEdit.Add(sTempValue);
                 sEdit = sEdit.Substring(iFind + 1);
@@ -1477,16 +1477,16 @@ namespace TallaVel
         {
             System.Collections.ArrayList ArFieldsInsert = new System.Collections.ArrayList();
 
-            string sInsert = SQLSelect.ToLower();
-            int iFind = sInsert.IndexOf("insert into ");
+            string sInsert = SQLInsert.ToLower();
+            int iFind = sInsert.IndexOf("(");
             if (iFind != -1)
-                sInsert = sInsert.Substring(iFind + 6);
+                sInsert = sInsert.Substring(iFind + 1);
 
             iFind = sInsert.IndexOf("values");
             if (iFind != -1)
                 sInsert = sInsert.Substring(0, iFind);
 
-            sInsert = sInsert.Trim() + ",";
+            sInsert = sInsert.Trim().TrimEnd(')') + ",";
 
             while (sInsert.IndexOf(",") != -1)
             {
@@ -1800,6 +1800,7 @@ namespace TallaVel
         {
             if (Count > 0)
             {
+                OnBeforeCancel(EventArgs.Empty);
                 eStateQuery PreviousStateQuery = StateQuery;
                 StateQuery = eStateQuery.sqCancel;
                 trInternalRow.RejectChanges();
@@ -1824,6 +1825,7 @@ namespace TallaVel
                 }
                 OnStateChange(EventArgs.Empty);
                 StateQuery = eStateQuery.sqBrowse;
+                OnAfterCancel(EventArgs.Empty);
             }
         }
 
@@ -2130,6 +2132,7 @@ namespace TallaVel
 
         public void Refresh()
         {
+            ReOpen();
         }
 
         public System.Data.DataRow Fields
@@ -2710,7 +2713,7 @@ namespace TallaVel
             string sTempValue = SQLInsert;
             System.Collections.ArrayList ArFields;
 
-            if (SQLEdit == null)
+            if (SQLInsert == null)
             {
 
                 aBuilder.Append("insert into ");
@@ -2818,7 +2821,7 @@ namespace TallaVel
             System.Data.DataRowChangeEventArgs e)
         {
             System.Text.StringBuilder aBuilder = new System.Text.StringBuilder();
-            string sTempValue = SQLInsert;
+            string sTempValue = SQLDelete;
 
             if (sTempValue == null)
             {
