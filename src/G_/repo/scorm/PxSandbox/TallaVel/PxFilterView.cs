@@ -202,6 +202,7 @@ namespace TallaVel
         {
             base.OnInit(e);
             // nacitat z Session
+            if (!this.Page.IsPostBack) return;
             if (this.Page.Session[Name + "ListParamFilter"] != null)
             {
                 aListParamFilter = (ListParamFilter)this.Page.Session[Name + "ListParamFilter"];
@@ -214,10 +215,6 @@ namespace TallaVel
             {
                 aParamsBuiltSQLEventOld = (ParamsBuiltSQLEvent)this.Page.Session[Name + "ParamsBuiltSQLEventOld"];
             }
-            if (this.Page.Session[Name + "MonitorSQLSelect"] != null)
-            {
-                MonitorSQLSelect = (MonitorSQLSelectEventHandler)this.Page.Session[Name + "MonitorSQLSelect"];
-            }
         }
         /// <summary>
         /// Zaloha dat do session
@@ -229,7 +226,6 @@ namespace TallaVel
             this.Page.Session[Name + "ListParamFilter"] = aListParamFilter;
             this.Page.Session[Name + "ParamsBuiltSQLEvent"] = aParamsBuiltSQLEvent;
             this.Page.Session[Name + "ParamsBuiltSQLEventOld"] = aParamsBuiltSQLEventOld;
-            this.Page.Session[Name + "MonitorSQLSelect"] = MonitorSQLSelect;
             base.OnUnload(e);
         }
         /// <summary>
@@ -435,7 +431,7 @@ namespace TallaVel
         public void AddParamFilter(string aFieldName, string aCaption, string aFieldNameParent, string aDefaultValue)
         {
             ParamFilter aParamFilter = new ParamFilter();
-            aParamFilter.AddParamFilter(aFieldName, aCaption, aFieldNameParent);
+            aParamFilter.AddParamFilter(aFieldName, aCaption, aFieldNameParent, aDefaultValue);
             aListParamFilter.Add(aParamFilter);
         }
 
@@ -691,7 +687,7 @@ namespace TallaVel
 
                     if (a[i].ToString().ToLower() + "1" == aParentFieldName.ToLower())
                     {
-                        LoadList(aParentFieldName,cmbCombo,aChooseValueText, string.Empty, ref aNewValue, pxq, aListParamFilter.Item[i].MiddleFieldName , aListParamFilter.Item[i].WebQueryNameDetail);
+                        LoadList(aParentFieldName,cmbCombo,aChooseValueText, string.Empty, ref aNewValue, pxq, aMiddleFieldName, aWebQueryNameDetail);
                     }
                     else
                     {
@@ -802,7 +798,7 @@ namespace TallaVel
         private static string EscapeSqlLiteral(string aValue, string aServerName)
         {
             string s = EscapeSqlLiteral(aValue);
-            if (s != null && aServerName != null && aServerName.ToLower() == "mysql") s = s.Replace("\\", "\\\\");
+            if (s != null && aServerName != null && aServerName.ToLower() == "mysqlserver") s = s.Replace("\\", "\\\\");
             return s;
         }
         private ArrayList GetListFromStr(string aAllFieldNames, bool LastCharDelete)
@@ -1099,6 +1095,7 @@ namespace TallaVel
                             if (i + 1 != al.Count) aSelect += ", ";
                         }
                     }
+                    sbb = new StringBuilder("select " + aSelect + " from " + aFrom + (string.IsNullOrEmpty(aWhere) ? "" : " where " + aWhere));
                 }
             }
             // nastavim vystup ako OutSQLSelect    
@@ -1397,14 +1394,14 @@ namespace TallaVel
                                             }
                                             else
                                             {
-                                                if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append("Lower(");
+                                                if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append("Lower(");
                             if (GenerateTableNameToSQL)
                             {
                                             sb.Append(aTableName);
                                             sb.Append(".");
                                             }
                                             sb.Append(aFieldName);
-                                                if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append(")");
+                                                if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append(")");
                                             }
                                         }
                                         else
@@ -1419,14 +1416,14 @@ namespace TallaVel
                                             }
                                             else
                                             {
-                                                if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append("Lower(");
+                                                if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append("Lower(");
                             if (GenerateTableNameToSQL)
                             {
                                             sb.Append(aTableName);
                                             sb.Append(".");
                                             }
                                             sb.Append(aFieldName.Substring(0, aFieldName.Length - 1).ToString() + i.ToString());
-                                                if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append(")");
+                                                if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append(")");
                                             }
                                         }
                                         if (pxq.ServerName.ToLower() == "interbase") sb.Append(" CONTAINING '"); else sb.Append(" like '");
@@ -1477,14 +1474,14 @@ namespace TallaVel
                                     }
                                     else
                                     {
-                                        if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append("Lower(");
+                                        if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append("Lower(");
                             if (GenerateTableNameToSQL)
                             {
                                         sb.Append(aTableName);
                                         sb.Append(".");
                                     }
                                         sb.Append(aList[j].ToString());
-                                        if (pxq.ServerName.ToLower() == "mssql" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysql") sb.Append(")");
+                                        if (pxq.ServerName.ToLower() == "mssqlserver" || pxq.ServerName.ToLower() == "firebird" || pxq.ServerName.ToLower() == "mysqlserver") sb.Append(")");
                                     }
                                     if (pxq.ServerName.ToLower() == "interbase") sb.Append(" CONTAINING '"); else sb.Append(" like '");
                                         if (pxq.ServerName.ToLower() != "interbase")
