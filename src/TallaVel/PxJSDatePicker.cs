@@ -212,7 +212,7 @@ namespace TallaVel
       get
       {
         string taDefault = (string)ViewState["DateFormat"];
-        if (taDefault == null) return PxCulture.GetText("sDateFormat"); else return taDefault;
+        if (taDefault == null) return PxCulture.DateFormat; else return taDefault;
       }
       set
       {
@@ -230,6 +230,7 @@ namespace TallaVel
           PxDataSourceIdName = value.ID;
           value.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
           value.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
+          value.StateChange += new StateChangeEventHandler(xqu_StateChange);
         }
         else
         {
@@ -238,6 +239,7 @@ namespace TallaVel
             PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
             xqu.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
             xqu.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
+            xqu.StateChange += new StateChangeEventHandler(xqu_StateChange);
           }
         }
       }
@@ -277,7 +279,7 @@ namespace TallaVel
           if (string.IsNullOrEmpty(fValueJSDatePicker)) xqu.Fields[FieldName] = DBNull.Value;
           else
             if (xqu.IsFieldParamWebQuery(FieldName)) xqu.Fields[FieldName] = xqu.GetKeyFromParamWebQuery(FieldName, fValueJSDatePicker);
-            else xqu.Fields[FieldName] = fValueJSDatePicker;
+            else xqu.Fields[FieldName] = ParseDate(fValueJSDatePicker);
         }
       }
     }
@@ -374,7 +376,7 @@ namespace TallaVel
               if (!string.IsNullOrEmpty(xqu.Fields[FieldName].ToString()))
               {
                 DateTime d;
-                d= Convert.ToDateTime(xqu.Fields[FieldName].ToString());
+                d= Convert.ToDateTime(xqu.Fields[FieldName]);
                 SelectedDate = d;
               }
               else
@@ -390,7 +392,8 @@ namespace TallaVel
           {
             fValueJSDatePicker = GetValueFromContext(this.UniqueID + "_PxJSDatePicker");
 
-            Caption = xqu.Columns[FieldName].Caption;
+            if (Caption == "Caption: ")
+              Caption = xqu.Columns[FieldName].Caption;
 
             if (xqu.IsFieldParamWebQuery(FieldName)) SelectedDate = Convert.ToDateTime(xqu.GetValueFromParamWebQuery(FieldName, fValueJSDatePicker));
             else
@@ -401,7 +404,7 @@ namespace TallaVel
                 ValidError = string.Empty;
                 ValidError = xqu.IsValidField(FieldName, fValueJSDatePicker, null, DateFormat);
 
-                if (string.IsNullOrEmpty(ValidError)) SelectedDate = Convert.ToDateTime(fValueJSDatePicker);
+                if (string.IsNullOrEmpty(ValidError)) SelectedDate = ParseDate(fValueJSDatePicker);
                 else
                 {
                   SelectedDate = DateTime.MinValue;
@@ -449,7 +452,7 @@ namespace TallaVel
                 if (!string.IsNullOrEmpty(xqu.Fields[FieldName].ToString()))
                 {
                   DateTime d;
-                  d = Convert.ToDateTime(xqu.Fields[FieldName].ToString());
+                  d = Convert.ToDateTime(xqu.Fields[FieldName]);
                   SelectedDate = d;
                 }
                 else
@@ -469,6 +472,13 @@ namespace TallaVel
           ReadOnly = true;
         }
       }
+    }
+
+    // a posted date as the validation reads it: in DateFormat, or in the culture's short format when DateFormat is the culture's
+    private DateTime ParseDate(string sValue)
+    {
+      string[] formats = { DateFormat, PxCulture.GetText("sDateShortFormat"), PxCulture.GetText("sDateShortFormat") + " " + PxCulture.GetText("sTimeShortFormat") };
+      return DateTime.ParseExact(sValue, formats, new System.Globalization.CultureInfo(PxCulture.CurrentCulture.ToString()), System.Globalization.DateTimeStyles.None);
     }
 
     private string GetValueFromContext(string sName)
@@ -530,6 +540,18 @@ namespace TallaVel
       jsPicker.SelectedDate = SelectedDate;
       jsPicker.Width = this.Width;
 
+      // with no PxDataSource the posted date is the control's own
+      if (this.Page.IsPostBack && PxDataSourceIdName == string.Empty)
+      {
+        if (string.IsNullOrEmpty(fValueJSDatePicker)) SelectedDate = DateTime.MinValue;
+        else if (PxValidation.isDateEx2(fValueJSDatePicker, DateFormat)) SelectedDate = ParseDate(fValueJSDatePicker);
+        else
+        {
+          SelectedDate = DateTime.MinValue;
+          jsPicker.isInvalidDate = true;
+          jsPicker.text = fValueJSDatePicker;
+        }
+      }
 
       Controls.Add(jsPicker);
       Controls.Add(fRLabel);
@@ -555,6 +577,8 @@ namespace TallaVel
 
       jsPicker.Enabled = true;
       jsPicker.ReadOnly = ReadOnly;
+      if (!string.IsNullOrEmpty(DateFormat)) jsPicker.DateFormat = DateFormat;
+      jsPicker.SelectedDate = SelectedDate;
 
       if ((AddTableRow) || (AddTdToLabel) || (AddOnlyTdToLabel))
       {
@@ -584,9 +608,6 @@ namespace TallaVel
           lt1.RenderControl(output);
         }
 
-        if (!string.IsNullOrEmpty(DateFormat)) jsPicker.DateFormat = DateFormat;
-
-        jsPicker.SelectedDate = SelectedDate;
         jsPicker.RenderControl(output);
 
 
