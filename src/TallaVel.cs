@@ -147,8 +147,8 @@ namespace TallaVel
 		{									
 			if(MaxNumOfDisplay > 30)
 				MaxNumOfDisplay=30;
-			string sValue = sNull.Substring(0,MaxNumOfDisplay - Value.ToString().Length) + Value.ToString();			
-			int picWidth = CellWidth * MaxNumOfDisplay;			
+			string sValue = Value.ToString().PadLeft(MaxNumOfDisplay, '0');			
+			int picWidth = CellWidth * sValue.Length;			
 			int picHeight = CellHeight;
 			Bitmap pic = new Bitmap(picWidth, picHeight);				
 			Graphics g = Graphics.FromImage(pic);				

@@ -4,6 +4,8 @@ using System.Text;
 using System.Drawing;
 using System.Web;
 
+[assembly: System.Web.UI.WebResource("TallaVel.Skins.SpeedButton.css", "text/css")]
+
 namespace TallaVel
 {
     /// <summary>
@@ -276,11 +278,11 @@ namespace TallaVel
             System.Web.UI.LiteralControl buttons;
             if (this.Enabled)
             {
-                buttons = new System.Web.UI.LiteralControl(String.Format(buttonUp, this.ID, HttpUtility.HtmlEncode(cssClass), HttpUtility.HtmlEncode(this.ImageUrl), fontInString, toolTip, width));
+                buttons = new System.Web.UI.LiteralControl(String.Format(buttonUp, this.ID, HttpUtility.HtmlEncode(cssClass), HttpUtility.HtmlEncode(ResolveUrl(this.ImageUrl)), fontInString, toolTip, width));
             }
             else
             {
-                buttons = new System.Web.UI.LiteralControl(String.Format(buttonDisabled, this.ID, "speedbtn_disabled", HttpUtility.HtmlEncode(this.ImageUrl), fontInString, toolTip, width));
+                buttons = new System.Web.UI.LiteralControl(String.Format(buttonDisabled, this.ID, "speedbtn_disabled", HttpUtility.HtmlEncode(ResolveUrl(this.ImageUrl)), fontInString, toolTip, width));
             }
             buttons.RenderControl(writer);
         }

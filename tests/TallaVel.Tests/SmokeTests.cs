@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace TallaVel.Tests
@@ -18,9 +19,15 @@ namespace TallaVel.Tests
         {
             Browser b = new Browser(site);
             string html = b.Get("SpeedButton.aspx");
-            Assert.Contains("Save", html);
+            Assert.Contains("class='speedbtn_up' onclick=__doPostBack('btn','')", html);
+            Assert.Contains("<img src='/images/save.png' alt='Image' /><tr><td style='cursor: pointer;cursor: hand;'>Save</table>", html);
+            Assert.Contains("class='speedbtn_disabled' disabled='disabled'", html);
+            string css = Regex.Match(html, "href='/WebResource.axd\\?([^']*)'").Groups[1].Value;
+            Assert.Contains(".speedbtn_dn {", new Browser(site).Get("WebResource.axd", css));
             html = b.Post(new Dictionary<string, string>(), "btn");
             Assert.Contains("clicked", html);
+            Assert.Contains("class='speedbtn_dn'", html);
+            Assert.Contains("class='speedbtn_up'", b.Post(new Dictionary<string, string>(), "btn"));
         }
     }
 }

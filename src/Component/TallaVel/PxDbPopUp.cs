@@ -9,6 +9,10 @@ using System.Collections; // Not needed in a web site project
 using System.Data;
 using System.Web;
 
+[assembly: WebResource("TallaVel.Scripts.popup.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.pxdbpopup.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.jquery-1.5.1.min.js", "text/javascript")]
+
 namespace TallaVel
 {
     /// <summary>
@@ -86,6 +90,12 @@ namespace TallaVel
                  {D:[""1"",""Skupina 1.""]},
                  {D:[""2"",""Skupina 2.""]},]
                }";
+
+        // LiteralControl turns the view state off: the properties below keep theirs
+        public PxDbPopUp()
+        {
+            EnableViewState = true;
+        }
 
         /// <summary>
         /// Gets or sets headline text for the dialog.
@@ -622,14 +632,14 @@ namespace TallaVel
 
             StringBuilder RequestBuilder = new StringBuilder();
 
-            RequestBuilder.Append("{Caption:\"" + Caption + "\",");
+            RequestBuilder.Append("{Caption:\"" + HttpUtility.JavaScriptStringEncode(Caption) + "\",");
             RequestBuilder.Append("\r\nWidth:" + Width.ToString() + ",");
             RequestBuilder.Append("\r\nHeight:" + Height.ToString() + ",");
             RequestBuilder.Append("\r\nTop:" + Top.ToString() + ",");
             RequestBuilder.Append("\r\nLeft:" + Left.ToString() + ",");
             RequestBuilder.Append("\r\nPageSize:" + PageSize.ToString() + ",");
-            RequestBuilder.Append("\r\nBackColor:\"" + BackColor + "\",");
-            RequestBuilder.Append("\r\nOutKompoName:\"" + OutKompoName + "\",");
+            RequestBuilder.Append("\r\nBackColor:\"" + HttpUtility.JavaScriptStringEncode(BackColor) + "\",");
+            RequestBuilder.Append("\r\nOutKompoName:\"" + HttpUtility.JavaScriptStringEncode(OutKompoName) + "\",");
 
             PxWebQuery wqData = GetPxWebQueryFromName(PxDataSourceIdName);
 
@@ -661,7 +671,7 @@ namespace TallaVel
                 RequestBuilder.Append("\r\nCaptTable: [");
                 for (int i = 0; i < OrdListColumnName.Count; i++)
                 {
-                    RequestBuilder.Append("\"" + wqData.DataSource().Columns[OrdListColumnName[i].ToString()].Caption + "\"");
+                    RequestBuilder.Append("\"" + HttpUtility.JavaScriptStringEncode(wqData.DataSource().Columns[OrdListColumnName[i].ToString()].Caption) + "\"");
                     if (i != OrdListColumnName.Count - 1) RequestBuilder.Append(",");
                 }
                 RequestBuilder.Append(" ],");
@@ -707,7 +717,7 @@ namespace TallaVel
                             for (int j = 0; j < VisbleField.Count; j++)
                             {
                                 int ColumnOrdinal = wqData.DataSource().Columns.IndexOf(VisbleField[j].ToString());
-                                RequestBuilder.Append("\"" + DataRow[i].ItemArray.GetValue(ColumnOrdinal).ToString() + "\"");
+                                RequestBuilder.Append("\"" + HttpUtility.JavaScriptStringEncode(DataRow[i].ItemArray.GetValue(ColumnOrdinal).ToString()) + "\"");
 
                                 // Vytiahol som PK podla Value
                                 if (VisbleField[j].ToString() == SelectFieldName &&
@@ -733,8 +743,8 @@ namespace TallaVel
 
                     RequestBuilder.Append("],");
                     RequestBuilder.Append("\r\nSelRowCount:" + SelRowCount.ToString() + ",");
-                    RequestBuilder.Append("\r\nCaptSelField:\"" + CaptionSelectField + "\",");
-                    RequestBuilder.Append("\r\nValueSelField:\"" + PkFilterValue + "\",");
+                    RequestBuilder.Append("\r\nCaptSelField:\"" + HttpUtility.JavaScriptStringEncode(CaptionSelectField) + "\",");
+                    RequestBuilder.Append("\r\nValueSelField:\"" + HttpUtility.JavaScriptStringEncode(PkFilterValue) + "\",");
                 }
                 else
                 {
@@ -752,7 +762,7 @@ namespace TallaVel
                         for (int j = 0; j < OrdListColumnName.Count; j++)
                         {
                             int ColumnOrdinal = wqData.DataSource().Columns.IndexOf(OrdListColumnName[j].ToString());
-                            RequestBuilder.Append("\"" + wqData.DataSource().Rows[i].ItemArray.GetValue(ColumnOrdinal).ToString() + "\"");
+                            RequestBuilder.Append("\"" + HttpUtility.JavaScriptStringEncode(wqData.DataSource().Rows[i].ItemArray.GetValue(ColumnOrdinal).ToString()) + "\"");
                             if (j != OrdListColumnName.Count - 1) RequestBuilder.Append(",");
                         }
                         RequestBuilder.Append("]}");
@@ -781,7 +791,7 @@ namespace TallaVel
                         for (int j = 0; j < OrdListColumnName.Count; j++)
                         {
                             int ColumnOrdinal = wqData.DataSource().Columns.IndexOf(OrdListColumnName[j].ToString());
-                            RequestBuilder.Append("\"" + DataRow[i].ItemArray.GetValue(ColumnOrdinal).ToString() + "\"");
+                            RequestBuilder.Append("\"" + HttpUtility.JavaScriptStringEncode(DataRow[i].ItemArray.GetValue(ColumnOrdinal).ToString()) + "\"");
                             if (j != OrdListColumnName.Count - 1) RequestBuilder.Append(",");
                         }
                         RequestBuilder.Append("]}");
@@ -869,7 +879,7 @@ namespace TallaVel
         {
             RegisterJSScriptPopUp("TallaVel.Scripts.popup.js");
             RegisterJSScriptPopUp("TallaVel.Scripts.pxdbpopup.js");
-            RegisterJSScriptPopUp("TallaVel.Scripts.jquery-1.4.2.min.js");
+            RegisterJSScriptPopUp("TallaVel.Scripts.jquery-1.5.1.min.js");
 
             return string.Empty;
         }
@@ -884,7 +894,7 @@ namespace TallaVel
         {
             // Sposob, ako ziskat url z resourcov
             string sImgPath = this.Page.ClientScript.GetWebResourceUrl(GetType(), "PxUploader.uploadobj.cancel.png").ToString();
-            string sPath = this.Page.AppRelativeVirtualPath;
+            string sPath = this.Page.ResolveUrl(this.Page.AppRelativeVirtualPath);
             if (sPath.IndexOf("~/") != -1) sPath = sPath.Substring(2);
 
             StringBuilder sScriptFormSubmit = new StringBuilder();
@@ -897,8 +907,8 @@ namespace TallaVel
             sScriptFormSubmit.Append("<img name=\"img1\" src=\"" + ButtonImageUrl +
                         "\" onclick=\"" + LoadDataFSCS + "\" style=\"vertical-align:middle;\"/>\r\n");
             sScriptFormSubmit.Append("<div id=\"px_modal01_" +
-                        this.ID.ToString() + "\" style=\"border:1px solid black;  padding:0px; font-size:100%; text-align:center;display:none;width=" +
-                         Width.ToString() + "px;height=" + Height.ToString() + "px;\">\r\n");
+                        this.ID.ToString() + "\" style=\"border:1px solid black;  padding:0px; font-size:100%; text-align:center;display:none;width:" +
+                         Width.ToString() + "px;height:" + Height.ToString() + "px;\">\r\n");
             sScriptFormSubmit.Append("</div>\r\n");
 
             return sScriptFormSubmit.ToString();

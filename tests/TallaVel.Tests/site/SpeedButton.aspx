@@ -7,6 +7,7 @@
 </script>
 <html><head runat="server"><title>PxSpeedButton</title></head>
 <body><form id="form1" runat="server">
-<TallaVel:PxSpeedButton ID="btn" runat="server" Caption="Save" />
+<TallaVel:PxSpeedButton ID="btn" runat="server" Caption="Save" ImageUrl="~/images/save.png" Layout="lbTop" AllowUp="false" />
+<TallaVel:PxSpeedButton ID="btnOff" runat="server" Caption="Off" Enabled="false" />
 <asp:Label ID="lblClicked" runat="server" />
 </form></body></html>

@@ -459,6 +459,7 @@ namespace TallaVel
 						if((aArrNonVisibleParents[iCyklMinor]).ToString().ToLower() == Items[iCyklMain].ParentName.ToLower() )
 						{
 							Items[iCyklMain].InternalVisible = false;							
+							aArrNonVisibleParents.Add(Items[iCyklMain].Name);
 						}
 					}			
 				}				
@@ -481,6 +482,7 @@ namespace TallaVel
 						if((aArrNonEnabledParents[iCyklMinor]).ToString().ToLower() == Items[iCyklMain].ParentName.ToLower() )
 						{
 							Items[iCyklMain].InternalEnabled = false;							
+							aArrNonEnabledParents.Add(Items[iCyklMain].Name);
 						}
 					}			
 				 }				
@@ -637,6 +639,7 @@ namespace TallaVel
 		 protected override void OnPreRender(EventArgs e)
 	     {
 			 base.OnPreRender(e);
+			 Page.ClientScript.GetPostBackEventReference(this, string.Empty);
 			 string sSelName = string.Empty;
 			 if(ImagePosition == enumImagePosition.lbLeft || ImagePosition == enumImagePosition.lbRight)
 			 {
@@ -655,10 +658,10 @@ namespace TallaVel
 				
 				if(ImagePosition == enumImagePosition.lbLeft || ImagePosition == enumImagePosition.lbRight)
 				{			
-				  Css.InnerText = GetWebResource("TallaVel.Skins.PxMenu.css");
+				  Css.InnerHtml = GetWebResource("TallaVel.Skins.PxMenu.css");
 				} else
 				{
-				  Css.InnerText = GetWebResource("TallaVel.Skins.PxMenuC.css");
+				  Css.InnerHtml = GetWebResource("TallaVel.Skins.PxMenuC.css");
 				}
 				Page.Header.Controls.Add(Css);				
 			 }
@@ -852,7 +855,7 @@ namespace TallaVel
 			} else
 			{
 				int iFound = Items.IndexOfName(sender);			
-			    if (iFound != -1)
+			    if (iFound != -1 && Items[iFound].InternalEnabled)
 			    {					  
 					  SelectedIndex = iFound;						
 					  if (!string.IsNullOrEmpty(Items[iFound].UrlPath)) Page.Response.Redirect(Items[iFound].UrlPath);
@@ -1221,13 +1224,13 @@ namespace TallaVel
 			   {
 				   sSelName = this.CssClass;
 			   }
-			   // Nacte data menu
-			   //***********************
-               InitRender();
-
 			   // call OnBeforeRender
 			   //*************
 			   OnBeforeRender(EventArgs.Empty); 
+
+			   // Nacte data menu
+			   //***********************
+               InitRender();
 
 			   // Получает список всех имен кнопок меню которые будеут свернуты в дерево.
 			   //*****
