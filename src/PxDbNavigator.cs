@@ -312,7 +312,7 @@ namespace TallaVel
                         btfirst = false;
                         btPrior = false;
                     }                    
-                    if (query.RelItemIndex == query.Count - 1)
+                    if (query.RelItemIndex == query.DataSource().DefaultView.Count - 1)
                     {
                         btNext = false;
                         btLast = false;

@@ -879,7 +879,7 @@ namespace TallaVel
 									Text = string.Empty;
 							}
 							else if (!bEncryptText)
-								Text = xqu.Fields[FieldName].ToString();
+								Text = xqu.IsFieldDate(FieldName) && xqu.Fields[FieldName] != System.DBNull.Value ? ((DateTime)xqu.Fields[FieldName]).ToString(PxCulture.DateFormat) : xqu.Fields[FieldName].ToString();
 							else
 							{
 								Text = Component.TripleDESEncryption.Decrypt(xqu.Fields[FieldName].ToString(), false);
@@ -903,6 +903,7 @@ namespace TallaVel
 						if (FieldName.ToLower() == xqu.PK_Name.ToLower())
 						{
 							ReadOnly = true;
+							if (xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) Text = xqu.Fields[FieldName].ToString(); // the new key, not the last record's
 						}
 						else
 						{
@@ -923,7 +924,7 @@ namespace TallaVel
 										Text = string.Empty;
 								}
 								else if (!bEncryptText)
-									Text = xqu.Fields[FieldName].ToString();
+									Text = xqu.IsFieldDate(FieldName) && xqu.Fields[FieldName] != System.DBNull.Value ? ((DateTime)xqu.Fields[FieldName]).ToString(PxCulture.DateFormat) : xqu.Fields[FieldName].ToString();
 								else
 								{
 									Text = Component.TripleDESEncryption.Decrypt(xqu.Fields[FieldName].ToString(), false);

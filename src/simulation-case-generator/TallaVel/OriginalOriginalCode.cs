@@ -557,8 +557,8 @@ namespace TallaVel {
                     {  if (this.Enabled) ReadOnly = false; else  ReadOnly = true; }
                     else ReadOnly = true;
 
-                    string sCheckedValue = string.Empty;
-                    string sUnCheckedValue = string.Empty;
+                    string sCheckedValue = CheckedValue;
+                    string sUnCheckedValue = UnCheckedValue;
                     xqu.GetCheckedAndUnCheckedValue(FieldName, ref sCheckedValue, ref sUnCheckedValue);
                     CheckedValue = sCheckedValue;
                     UnCheckedValue = sUnCheckedValue;
@@ -589,8 +589,8 @@ namespace TallaVel {
                 {
                     if (this.Enabled)  ReadOnly = false; else ReadOnly = true;
 
-                    string sCheckedValue = string.Empty;
-                    string sUnCheckedValue = string.Empty;
+                    string sCheckedValue = CheckedValue;
+                    string sUnCheckedValue = UnCheckedValue;
                     xqu.GetCheckedAndUnCheckedValue(FieldName, ref sCheckedValue, ref sUnCheckedValue);
                     CheckedValue = sCheckedValue;
                     UnCheckedValue = sUnCheckedValue;
