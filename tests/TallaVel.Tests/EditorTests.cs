@@ -66,6 +66,7 @@ namespace TallaVel.Tests
             {
                 Assert.Equal("Anna", Value(b, "edName"));
                 Assert.Contains("d_first.png", Button(b, "First"));
+                Assert.Contains("disabled=\"disabled\"", Button(b, "First"));
                 Assert.Contains("d_previous.png", Button(b, "Prior"));
                 Assert.Contains("/next.png", Button(b, "Next"));
                 Assert.Contains("d_post.png", Button(b, "Post"));
