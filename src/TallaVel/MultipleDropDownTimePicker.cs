@@ -89,7 +89,7 @@ namespace TallaVel
 				int lowerBound = 1;
 				if (Is24Hour)
 				{
-					lowerBound = BaseControl.IsNull ?
+					lowerBound = BaseControl.MinimumTime == TimeSpan.MinValue ?
 						0 : BaseControl.MinimumTime.Hours;
 				}
 				int upperBound = 13;

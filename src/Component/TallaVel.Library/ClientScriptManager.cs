@@ -112,10 +112,10 @@ namespace TallaVel {
     private string GetWebResourceAsString(string fileName) {
       string result = string.Empty;
       using (StreamReader sr = new StreamReader(owner.GetType().Assembly.
-        GetManifestResourceStream(owner.GetType(), fileName))) {
+        GetManifestResourceStream(fileName))) {
         result = sr.ReadToEnd();
       }
-      return Regex.Replace(result.Replace("\t", "").Replace("\r", "").Replace("\n", ""), @"(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(//.*)", CommentMatch);
+      return Regex.Replace(result.Replace("\t", "").Replace("\r", ""), @"(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(//.*)", CommentMatch).Replace("\n", "");
     }
 
     internal string GetWebResourceUrl(string resourceName) {

@@ -18,12 +18,174 @@ using System.Web.UI.Design;
 using System.Web.UI.Design.WebControls;
 using System.Web.UI.WebControls;
 
+// the scripts TimePicker registers (RegisterScripts), served through WebResource.axd
+[assembly: WebResource("TallaVel.Scripts.coolite.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.timepicker.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.time.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-af-ZA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-AE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-BH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-DZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-EG.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-IQ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-JO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-KW.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-LB.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-LY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-MA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-OM.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-QA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-SA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-SY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-TN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ar-YE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-az-Cyrl-AZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-az-Latn-AZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-be-BY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-bg-BG.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-bs-Latn-BA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ca-ES.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-cs-CZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-cy-GB.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-da-DK.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-de-AT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-de-CH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-de-DE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-de-LI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-de-LU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-dv-MV.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-el-GR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-029.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-AU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-BZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-CA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-GB.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-IE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-JM.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-NZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-PH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-TT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-US.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-ZA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-en-ZW.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-AR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-BO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-CL.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-CO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-CR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-DO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-EC.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-ES.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-GT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-HN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-MX.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-NI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-PA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-PE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-PR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-PY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-SV.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-UY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-es-VE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-et-EE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-eu-ES.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fa-IR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fi-FI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fo-FO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-BE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-CA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-CH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-FR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-LU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-fr-MC.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-gl-ES.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-gu-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-he-IL.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-hi-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-hr-BA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-hr-HR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-hu-HU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-hy-AM.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-id-ID.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-is-IS.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-it-CH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-it-IT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ja-JP.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ka-GE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-kk-KZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-kn-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ko-KR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-kok-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ky-KG.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-lt-LT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-lv-LV.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-mi-NZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-mk-MK.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-mn-MN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-mr-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ms-BN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ms-MY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-mt-MT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-nb-NO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-nl-BE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-nl-NL.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-nn-NO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ns-ZA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-pa-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-pl-PL.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-pt-BR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-pt-PT.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-quz-BO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-quz-EC.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-quz-PE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ro-RO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ru-RU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sa-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-se-FI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-se-NO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-se-SE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sk-SK.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sl-SI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sma-NO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sma-SE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-smj-NO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-smj-SE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-smn-FI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sms-FI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sq-AL.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sr-Cyrl-BA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sr-Cyrl-CS.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sr-Latn-BA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sr-Latn-CS.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sv-FI.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sv-SE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-sw-KE.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-syr-SY.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ta-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-te-IN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-th-TH.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-tn-ZA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-tr-TR.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-tt-RU.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-uk-UA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-ur-PK.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-uz-Cyrl-UZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-uz-Latn-UZ.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-vi-VN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-xh-ZA.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zh-CN.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zh-HK.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zh-MO.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zh-SG.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zh-TW.js", "text/javascript")]
+[assembly: WebResource("TallaVel.Scripts.Datejs.date-zu-ZA.js", "text/javascript")]
+
 namespace TallaVel
 {
 	[ToolboxData("<{0}:TimePicker runat=server></{0}:TimePicker>")]
 	[DefaultEvent("SelectionChanged")]
 	[DefaultProperty("SelectedTime")]
-	[ValidationProperty("SelectedTime")]
+	[ValidationProperty("SelectedTimeFormatted")]
 	[ToolboxBitmap(typeof(TimePicker), "Resources.TimePicker.bmp")]
 	[Designer(typeof(TimePickerDesigner))]
 	[SupportsEventValidation]
@@ -179,7 +341,7 @@ namespace TallaVel
 				case ResourceLocationType.Inline:
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.Datejs.date-" + Thread.CurrentThread.CurrentCulture.Name + ".js");
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.Datejs.time.js");
-					ClientScript.RegisterClientScriptBlock("Scripts.coolite.js");
+					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.coolite.js");
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.timepicker.js");
 					break;
 				case ResourceLocationType.File:
@@ -394,7 +556,7 @@ namespace TallaVel
 				object displayType = ViewState["DisplayType"];
 				return displayType != null ? (TimePickerDisplayType)displayType : TimePickerDisplayType.SingleDropDownList;
 			}
-			set { ViewState["DisplayType"] = value; }
+			set { ViewState["DisplayType"] = value; ChildControlsCreated = false; }
 		}
 
 		[Description("Gets or sets a value indicating whether the TimePicker is enabled.")]
@@ -402,7 +564,12 @@ namespace TallaVel
 		[DefaultValue(true)]
 		public override bool Enabled
 		{
-			get { return IsEnabled; }
+			get
+			{
+				for (WebControl c = Parent as WebControl; c != null; c = c.Parent as WebControl)
+					if (!c.Enabled) return false;
+				return base.Enabled;
+			}
 			set { base.Enabled = value; }
 		}
 
@@ -572,7 +739,7 @@ namespace TallaVel
 				object maximumTime = ViewState["MaximumTime"];
 				return maximumTime != null ? (TimeSpan)maximumTime : TimeSpan.MaxValue;
 			}
-			set { ViewState["MaximumTime"] = value; ChildControlsCreated = false; EnsureChildControls(); }
+			set { ViewState["MaximumTime"] = value; ChildControlsCreated = false; }
 		}
 
 		[Bindable(true)]
@@ -585,7 +752,7 @@ namespace TallaVel
 				object minimumTime = ViewState["MinimumTime"];
 				return minimumTime != null ? (TimeSpan)minimumTime : TimeSpan.MinValue;
 			}
-			set { ViewState["MinimumTime"] = value; ChildControlsCreated = false; EnsureChildControls(); }
+			set { ViewState["MinimumTime"] = value; ChildControlsCreated = false; }
 		}
 
 		[Category("Appearance")]
@@ -755,7 +922,7 @@ namespace TallaVel
 				TimeSpan noLimitSelectedTime = (selectedTime == null) ? TimeSpan.MinValue : (TimeSpan)selectedTime;
 
 				//applies the MinimumTime and MaximumTime limits
-				if (noLimitSelectedTime < MinimumTime)
+				if (noLimitSelectedTime != TimeSpan.MinValue && noLimitSelectedTime < MinimumTime)
 				{
 					return MinimumTime;
 				}
