@@ -21,3 +21,32 @@ INSERT INTO person VALUES
   (1, 'Anna', 'First row', '1980-01-15', 1200.50, NULL, 'Y', 1),
   (2, 'Boris', 'Second row', '1975-06-30', 980.00, NULL, 'N', 2),
   (3, 'Cyril', NULL, NULL, NULL, NULL, 'Y', 3);
+
+-- Lookups (issue 7): code lists (lk_color, lk_region) and lk_item, whose rows the tests write (one row a test)
+CREATE TABLE lk_color (
+  color_id INT NOT NULL PRIMARY KEY,
+  color_name VARCHAR(20) NOT NULL
+);
+INSERT INTO lk_color VALUES (1, 'Red'), (2, 'DarkRed'), (3, 'Green');
+CREATE TABLE lk_region (
+  region_id INT NOT NULL PRIMARY KEY,
+  country_code CHAR(2) NOT NULL,
+  country_name VARCHAR(20) NOT NULL,
+  region_code VARCHAR(4) NOT NULL,
+  region_name VARCHAR(20) NOT NULL
+);
+INSERT INTO lk_region VALUES (1, 'SK', 'Slovakia', 'BA', 'Bratislava'), (2, 'SK', 'Slovakia', 'KE', 'Kosice'),
+  (3, 'CZ', 'Czechia', 'PR', 'Praha'), (4, 'CZ', 'Czechia', 'BR', 'Brno');
+CREATE TABLE lk_item (
+  item_id INT NOT NULL PRIMARY KEY,
+  name VARCHAR(40) NOT NULL,
+  city_id INT,
+  color_id INT,
+  paint VARCHAR(20) NOT NULL,
+  tags VARCHAR(100),
+  size_code CHAR(1),
+  active CHAR(1),
+  doc VARCHAR(40),
+  country_code CHAR(2),
+  region_code VARCHAR(4)
+);

@@ -639,7 +639,7 @@ namespace TallaVel
         if (quQuery.IsFieldParamKey(FieldName))
         {
           string myValue = quQuery.GetKeyFromParamKey(FieldName,
-               (string)quQuery.Fields[FieldName]);
+               quQuery.Fields[FieldName].ToString());
           return myValue;
         }
         else

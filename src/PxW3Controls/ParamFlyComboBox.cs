@@ -355,7 +355,15 @@ namespace TallaVel
                             string sKeyValueDetury = oDataRow[aKeyFieldList[iFieldNumber].ToString()].ToString();
                             if (sKeyValueDetury != string.Empty)
                             {
-                                DataRow[] aDataRow = myPxQuery.DataSource().Select(aKeyDetailFieldList[iFieldNumber].ToString() + "=" + sKeyValueDetury);
+                                DataRow[] aDataRow = null;
+                                if (myPxQuery.DataSource().Columns[aKeyDetailFieldList[iFieldNumber].ToString()].DataType == typeof(string))
+                                {
+                                    aDataRow = myPxQuery.DataSource().Select(aKeyDetailFieldList[iFieldNumber].ToString() + " Like '" + sKeyValueDetury.Replace("'", "''") + "'");
+                                }
+                                else
+                                {
+                                    aDataRow = myPxQuery.DataSource().Select(aKeyDetailFieldList[iFieldNumber].ToString() + "=" + sKeyValueDetury);
+                                }
                                 if (aDataRow.Length > 0)
                                 {
                                     DataRow oDataRowDetury = aDataRow[0];

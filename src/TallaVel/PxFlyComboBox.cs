@@ -23,6 +23,7 @@ namespace TallaVel
 
         private string[] fValuesComboBox;
         private string fWebQueryName_Detail = string.Empty;
+        private bool bFromForm = true;
 
         public PxFlyComboBox()
         {
@@ -82,7 +83,9 @@ namespace TallaVel
                 {
                     fValuesComboBox = new string[aValueFields.Count];
 
-                    if (Page.IsPostBack)
+                    bFromForm = bFromForm && Page.IsPostBack && ((xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) ||
+                        (xqu.StateQuery == PxWebQuery.eStateQuery.sqEdit));
+                    if (bFromForm)
                     {
                         for (int i = 0; i < aValueFields.Count; i++)
                             fValuesComboBox[i] = GetValueFromContext(sPref + aValueFields[i].ToString());
@@ -253,7 +256,7 @@ namespace TallaVel
 
         private void GetIDChangeControl()
         {
-            if (this.Page.IsPostBack)
+            if (bFromForm)
             {
                 string[] __fValuesComboBox = null;
                 if ((string[])this.Page.Session[this.ID + "fValuesComboBox"] != null)
@@ -444,6 +447,7 @@ namespace TallaVel
                     PxDataSourceIdName = value.ID;
                     value.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                     value.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
+                    value.StateChange += new StateChangeEventHandler(xqu_StateChange);
                 }
                 else
                     if (PxDataSourceIdName != string.Empty) 
@@ -451,6 +455,7 @@ namespace TallaVel
                         PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
                         xqu.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                         xqu.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
+                        xqu.StateChange += new StateChangeEventHandler(xqu_StateChange);
                     }
             }
         }
@@ -526,9 +531,20 @@ namespace TallaVel
             }
         }
 
+        // the children are of the other kind in edit and in browse: build them again from the record
+        private void xqu_StateChange(object sender, EventArgs e)
+        {
+            aKeyFields.Clear();
+            aKeyDetailFields.Clear();
+            aValueFields.Clear();
+            bFromForm = false;
+            ChildControlsCreated = false;
+            EnsureChildControls();
+        }
+
         private void LoadDataFromPxWebQuery()
         {
-            if (!Page.IsPostBack)
+            if (!bFromForm)
             {
                 if (PxDataSourceIdName != string.Empty)
                 {

@@ -706,7 +706,7 @@ namespace TallaVel
                 if (PxDataSourceIdName != String.Empty)
                 {
                     PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
-                    if (this.SelectedItem.Value == "")
+                    if (this.Items.Count == 0 || this.SelectedItem.Value == "")
                         sr = xqu.IsValidField(FieldName, String.Empty);
                     else if (xqu.IsFieldParamWebQuery(FieldName))
                     {
@@ -721,7 +721,7 @@ namespace TallaVel
                             sr = xqu.IsValidField(FieldName, String.Empty);
                         else
                         {
-                            String k = xqu.GetKeyFromParamKey(FieldName, this.SelectedItem.Value);
+                            String k = xqu.IsFieldParamKey(FieldName) ? xqu.GetKeyFromParamKey(FieldName, this.SelectedItem.Value) : this.SelectedItem.Value;
 
                             sr = xqu.IsValidField(FieldName, k);
                         }

@@ -752,7 +752,7 @@ namespace TallaVel
                                 message = xqu.IsValidField(FieldName, string.Empty);
                             else
                             {
-                                string key = xqu.GetKeyFromParamKey(FieldName, SelectedItem.Value);
+                                string key = xqu.IsFieldParamKey(FieldName) ? xqu.GetKeyFromParamKey(FieldName, SelectedItem.Value) : SelectedItem.Value;
                                 message = xqu.IsValidField(FieldName, key);
                             }
                         }
@@ -911,6 +911,7 @@ namespace TallaVel
                     else
                     {
                         Array colorValues=null;
+                        Items.Clear();
                         AddColorItem(this, Color.White, ChooseValueText);
 
                         if ((ColorPalette == PxColorComboBoxPalette.OrigNamedColors) || (ColorPalette == PxColorComboBoxPalette.OrigNamedColorsOrWebSafeColors))

@@ -700,7 +700,7 @@ namespace TallaVel
                             else
                             {
                                 string szRadiobuttonTxtSelect = xqusrc.Fields[FieldName].ToString();
-                                this.SelectedIndex = this.Items.IndexOf(this.Items.FindByText(szRadiobuttonTxtSelect));
+                                this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(szRadiobuttonTxtSelect));
                             }
 
                         }

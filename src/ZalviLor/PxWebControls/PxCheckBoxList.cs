@@ -636,7 +636,7 @@ namespace TallaVel
                             txtSum += Items[i].Text + SeparatorSumText;
                     }
                 }
-                return txtSum;
+                return txtSum.EndsWith(SeparatorSumText) ? txtSum.Substring(0, txtSum.Length - SeparatorSumText.Length) : txtSum;
             }
             set
             {
@@ -654,7 +654,7 @@ namespace TallaVel
 
                     for (int i = 0; i < Items.Count; i++)
                     {
-                        if (txtSumText.IndexOf(Items[i] + SeparatorSumText) != -1)
+                        if ((SeparatorSumText + txtSumText).IndexOf(SeparatorSumText + Items[i] + SeparatorSumText) != -1)
                             Items[i].Selected = true;
                     }
                 }

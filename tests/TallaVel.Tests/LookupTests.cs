@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace TallaVel.Tests
+{
+    // site/Lookup.aspx: PxWebQuery qu on one lk_item row with its code lists and the editors that show them
+    [Collection("site")]
+    public class LookupTests
+    {
+        private readonly SiteFixture site;
+
+        public LookupTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private static string Out(string html, string name)
+        {
+            return Regex.Match(html, name + "=(.*?)=" + name, RegexOptions.Singleline).Groups[1].Value;
+        }
+
+        // the test's own row: Chair in Praha (2), colour Red (1), paint Red, tags DarkRed, size M, Slovakia/Kosice
+        private static Browser Open(SiteFixture site, int id, string query = "")
+        {
+            Db.Execute("replace into lk_item values (" + id + ", 'Chair', 2, 1, 'Red', 'DarkRed', 'M', 'Y', 'chair', 'SK', 'KE')");
+            Browser b = new Browser(site);
+            b.Get("Lookup.aspx", "id=" + id + query);
+            return b;
+        }
+
+        private static string Click(Browser b, string button, Dictionary<string, string> form = null, string target = "")
+        {
+            form = form ?? new Dictionary<string, string>();
+            if (button != null) form["btn" + button] = button;
+            return b.Post(form, target);
+        }
+
+        private static object Col(int id, string column)
+        {
+            return Db.Scalar("select " + column + " from lk_item where item_id = " + id);
+        }
+
+        private static string Select(string html, string name)
+        {
+            return Regex.Match(html, "<select name=\"" + Regex.Escape(name) + "\".*?</select>", RegexOptions.Singleline).Value;
+        }
+
+        private static string Options(string html, string name)
+        {
+            return string.Join(",", Regex.Matches(Select(html, name), "<option[^>]*>([^<]*)</option>").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        private static string Chosen(string html, string name)
+        {
+            return Regex.Match(Select(html, name), "<option selected=\"selected\"[^>]*>([^<]*)<").Groups[1].Value;
+        }
+
+        [Fact]
+        public void CodeListsShowTextsWhileTheTableHoldsKeys()
+        {
+            Browser b = Open(site, 11);
+            Assert.Equal("sqBrowse|Praha|2|1|Red|DarkRed|M|SK|KE", Out(b.Html, "row"));
+            Assert.Equal("11|Chair|Praha|Red|Red|DarkRed|Medium|Y|chair|SK|KE|11|country_name:  Slovakia\r\nregion_name:  Kosice\r\n|TEXT:Chair*", Out(b.Html, "vt"));
+            Assert.Equal("Bratislava,Praha,Wien|DarkRed|N|True|&lt;a href=&#39;docs/chair.pdf&#39;&gt;Chair&lt;/a&gt;|11:Chair*", Out(b.Html, "codes"));
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "cmbCity", "Wien" }, { "cmbColor", "Green" } });
+            Assert.Equal("sqBrowse|Wien|3|3", string.Join("|", Out(b.Html, "row").Split('|'), 0, 4));
+            Assert.Equal("3|3", Col(11, "city_id") + "|" + Col(11, "color_id"));
+        }
+
+        [Fact]
+        public void ComboBoxListsChooseValueFirstReadOnlyInBrowseFilterRefresh()
+        {
+            Browser b = Open(site, 12, "&filter=color_name%20like%20%27gr%25%27");
+            Assert.Equal("(choose),Bratislava,Praha,Wien|Praha", Options(b.Html, "cmbCity") + "|" + Chosen(b.Html, "cmbCity"));
+            Assert.Equal("(choose),Green", Options(b.Html, "cmbColor"));
+            Assert.Contains("aspNetDisabled", Select(b.Html, "cmbCity"));
+            Click(b, "Edit");
+            Assert.DoesNotContain("aspNetDisabled", Select(b.Html, "cmbCity"));
+            Db.Execute("replace into lk_color values (4, 'GreenYellow')");
+            try
+            {
+                Click(b, "Refresh");
+                Assert.Equal("(choose),Green,GreenYellow", Options(b.Html, "cmbColor"));
+            }
+            finally
+            {
+                Db.Execute("delete from lk_color where color_id = 4");
+            }
+            Click(b, "Post", new Dictionary<string, string> { { "cmbCity", "(choose)" }, { "cmbName", "Table" } });
+            Assert.Equal("sqBrowse", Out(b.Html, "row").Split('|')[0]);
+            Assert.Equal("|Table|", Col(12, "city_id") + "|" + Col(12, "name") + "|" + Col(12, "doc"));
+        }
+
+        [Fact]
+        public void ColorComboSavesTheChosenColourAndKeepsItsListOnPostBack()
+        {
+            Browser b = Open(site, 13);
+            int count = Regex.Matches(Select(b.Html, "cmbPaint"), "<option").Count;
+            Assert.Contains("<option selected=\"selected\" value=\"Red\" style=\"background-color:Red;color:#FFFFFF;\">", b.Html);
+            Click(b, "Show");
+            Assert.Equal(count, Regex.Matches(Select(b.Html, "cmbPaint"), "<option").Count);
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "cmbPaint", "#0022CC" } });
+            Assert.Equal("#0022CC", Col(13, "paint"));
+            Assert.Equal("#0022CC|#0022CC", Out(b.Html, "colors"));
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "cmbPaint", "DarkRed" } });
+            Assert.Equal("DarkRed|#8B0000", Out(b.Html, "colors"));
+        }
+
+        [Theory]
+        [InlineData("OrigNamedColors", "AliceBlue", "#003366")]
+        [InlineData("WebSafeColors", "#003366", "Tomato")]
+        [InlineData("OrigNamedColorsOrWebSafeColors", "AliceBlue,#003366", "(none)")]
+        [InlineData("ColorsFromDB", "Red,DarkRed,Green", "Tomato")]
+        public void ColorComboPalettesColourEachOption(string palette, string some, string none)
+        {
+            string html = Select(Open(site, 13, "&palette=" + palette).Html, "cmbPaint");
+            foreach (string color in some.Split(','))
+                Assert.Contains("value=\"" + color + "\" style=\"background-color:" + color + ";", html);
+            Assert.DoesNotContain("value=\"" + none + "\"", html);
+        }
+
+        private static string Ticked(string html)
+        {
+            return string.Join(",", Regex.Matches(html, "name=\"chkTags\\$\\d\"[^>]*checked=\"checked\" value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        [Fact]
+        public void CheckBoxListSavesTheTickedTextsJoinedAndTicksThemAgain()
+        {
+            Browser b = Open(site, 14);
+            Assert.Equal("DarkRed", Ticked(b.Html));
+            Assert.Contains("disabled=\"disabled\" checked=\"checked\" value=\"DarkRed\"", b.Html);
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", null }, { "chkTags$1", "Green" }, { "chkTags$2", "Red" } });
+            Assert.Equal("Green,Red", Col(14, "tags"));
+            Assert.Equal("Green,Red", Ticked(new Browser(site).Get("Lookup.aspx", "id=14")));
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", "DarkRed" }, { "chkTags$2", null } });
+            Assert.Equal("DarkRed,Green", Col(14, "tags"));
+            Assert.Contains("DarkRed,Green</textarea>", new Browser(site).Get("Lookup.aspx", "id=14&memo=1"));
+        }
+
+        private static string Checked(string html, string name)
+        {
+            return Regex.Match(html, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\" checked=\"checked\"").Groups[1].Value;
+        }
+
+        [Fact]
+        public void RadioButtonListSavesTheKeyAndItsClearButtonSavesNull()
+        {
+            Browser b = Open(site, 15);
+            Assert.Equal("M", Checked(b.Html, "rblSize"));
+            Click(b, "Edit");
+            Assert.Equal("M|Y", Checked(b.Html, "rblSize") + "|" + Checked(b.Html, "rblActive"));
+            Click(b, "Post", new Dictionary<string, string> { { "rblSize", "L" } });
+            Assert.Equal("L|Y", Col(15, "size_code") + "|" + Col(15, "active"));
+            Assert.Contains("|Large|", Out(b.Html, "vt"));
+            Click(b, "Edit");
+            Click(b, null, new Dictionary<string, string> { { "rblSize$btnNullStaterblSize_EEE01.x", "1" }, { "rblSize$btnNullStaterblSize_EEE01.y", "1" } });
+            Assert.Equal("", Checked(b.Html, "rblSize"));
+            Click(b, "Post");
+            Assert.Equal(System.DBNull.Value, Col(15, "size_code"));
+        }
+
+        private static string Labels(string html)
+        {
+            return string.Join(",", Regex.Matches(html, "id=\"fly_cmbComboBox_[a-z_]*\"[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        [Fact]
+        public void FlyComboBoxCascadesWritesEveryKeyAndShowsTheTexts()
+        {
+            Browser b = Open(site, 16);
+            Assert.Equal("Kosice,Slovakia", Labels(b.Html));
+            Assert.Equal("Kosice,Slovakia", Labels(Click(b, "Show")));
+            Click(b, "Edit");
+            Assert.Equal("Slovakia|(choose),Bratislava,Kosice|Kosice", Chosen(b.Html, "fly$cmbComboBox_country_name") + "|" + Options(b.Html, "fly$cmbComboBox_region_name") + "|" + Chosen(b.Html, "fly$cmbComboBox_region_name"));
+            Click(b, null, new Dictionary<string, string> { { "fly$cmbComboBox_country_name", "Czechia" } }, "fly$cmbComboBox_country_name");
+            Assert.Equal("(choose),Brno,Praha|(choose)", Options(b.Html, "fly$cmbComboBox_region_name") + "|" + Chosen(b.Html, "fly$cmbComboBox_region_name"));
+            Click(b, "Post", new Dictionary<string, string> { { "fly$cmbComboBox_region_name", "Brno" } });
+            Assert.Equal("CZ|BR", Col(16, "country_code") + "|" + Col(16, "region_code"));
+            Assert.Equal("Brno,Czechia", Labels(b.Html));
+            Click(b, "Edit");
+            Click(b, "Cancel", new Dictionary<string, string> { { "fly$cmbComboBox_country_name", "Slovakia" } });
+            Assert.Equal("Brno,Czechia", Labels(b.Html));
+        }
+    }
+}
