@@ -29,3 +29,32 @@ CREATE TABLE flt_town (town_id INT NOT NULL PRIMARY KEY, name VARCHAR(40) NOT NU
 INSERT INTO flt_town VALUES (1, 'Alpha', NULL, 1), (2, 'Beta', NULL, 2), (3, 'Gamma', NULL, 1);
 CREATE TABLE flt_shop (shop_id INT NOT NULL PRIMARY KEY, name VARCHAR(40) NOT NULL, town_id INT);
 INSERT INTO flt_shop VALUES (1, 'Bakery', 1), (2, 'Butcher', 2), (3, 'Florist', 3);
+
+-- Lookups (issue 7): code lists (lk_color, lk_region) and lk_item, whose rows the tests write (one row a test)
+CREATE TABLE lk_color (
+  color_id INT NOT NULL PRIMARY KEY,
+  color_name VARCHAR(20) NOT NULL
+);
+INSERT INTO lk_color VALUES (1, 'Red'), (2, 'DarkRed'), (3, 'Green');
+CREATE TABLE lk_region (
+  region_id INT NOT NULL PRIMARY KEY,
+  country_code CHAR(2) NOT NULL,
+  country_name VARCHAR(20) NOT NULL,
+  region_code VARCHAR(4) NOT NULL,
+  region_name VARCHAR(20) NOT NULL
+);
+INSERT INTO lk_region VALUES (1, 'SK', 'Slovakia', 'BA', 'Bratislava'), (2, 'SK', 'Slovakia', 'KE', 'Kosice'),
+  (3, 'CZ', 'Czechia', 'PR', 'Praha'), (4, 'CZ', 'Czechia', 'BR', 'Brno');
+CREATE TABLE lk_item (
+  item_id INT NOT NULL PRIMARY KEY,
+  name VARCHAR(40) NOT NULL,
+  city_id INT,
+  color_id INT,
+  paint VARCHAR(20) NOT NULL,
+  tags VARCHAR(100),
+  size_code CHAR(1),
+  active CHAR(1),
+  doc VARCHAR(40),
+  country_code CHAR(2),
+  region_code VARCHAR(4)
+);
