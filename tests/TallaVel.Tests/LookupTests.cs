@@ -76,9 +76,9 @@ namespace TallaVel.Tests
             Browser b = Open(site, 12, "&filter=color_name%20like%20%27gr%25%27");
             Assert.Equal("(choose),Bratislava,Praha,Wien|Praha", Options(b.Html, "cmbCity") + "|" + Chosen(b.Html, "cmbCity"));
             Assert.Equal("(choose),Green", Options(b.Html, "cmbColor"));
-            Assert.Contains("aspNetDisabled", Select(b.Html, "cmbCity"));
+            Assert.Contains("disabled=\"disabled\"", Select(b.Html, "cmbCity"));
             Click(b, "Edit");
-            Assert.DoesNotContain("aspNetDisabled", Select(b.Html, "cmbCity"));
+            Assert.DoesNotContain("disabled=\"disabled\"", Select(b.Html, "cmbCity"));
             Db.Execute("replace into lk_color values (4, 'GreenYellow')");
             try
             {
@@ -126,7 +126,7 @@ namespace TallaVel.Tests
 
         private static string Ticked(string html)
         {
-            return string.Join(",", Regex.Matches(html, "name=\"chkTags\\$\\d\"[^>]*checked=\"checked\" value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+            return string.Join(",", Regex.Matches(html, "name=\"chkTags\\$\\d\"[^>]*checked=\"checked\"[^>]*/><label[^>]*>([^<]*)</label>").Cast<Match>().Select(m => m.Groups[1].Value));
         }
 
         [Fact]
@@ -134,13 +134,13 @@ namespace TallaVel.Tests
         {
             Browser b = Open(site, 14);
             Assert.Equal("DarkRed", Ticked(b.Html));
-            Assert.Contains("disabled=\"disabled\" checked=\"checked\" value=\"DarkRed\"", b.Html);
+            Assert.Contains("name=\"chkTags$0\" disabled=\"disabled\" checked=\"checked\"", b.Html);
             Click(b, "Edit");
-            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", null }, { "chkTags$1", "Green" }, { "chkTags$2", "Red" } });
+            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", null }, { "chkTags$1", "on" }, { "chkTags$2", "on" } });
             Assert.Equal("Green,Red", Col(14, "tags"));
             Assert.Equal("Green,Red", Ticked(new Browser(site).Get("Lookup.aspx", "id=14")));
             Click(b, "Edit");
-            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", "DarkRed" }, { "chkTags$2", null } });
+            Click(b, "Post", new Dictionary<string, string> { { "chkTags$0", "on" }, { "chkTags$2", null } });
             Assert.Equal("DarkRed,Green", Col(14, "tags"));
             Assert.Contains("DarkRed,Green</textarea>", new Browser(site).Get("Lookup.aspx", "id=14&memo=1"));
         }

@@ -142,7 +142,7 @@ namespace TallaVel.Tests
             {
                 string name = Attr(m.Value, "name");
                 string type = (Attr(m.Value, "type") ?? "text").ToLowerInvariant();
-                if (name == null || type == "submit" || type == "button" || type == "image") continue;
+                if (name == null || type == "submit" || type == "button" || type == "image" || m.Value.Contains("disabled=\"disabled\"")) continue;
                 if ((type == "checkbox" || type == "radio") && m.Value.IndexOf("checked", StringComparison.OrdinalIgnoreCase) < 0) continue;
                 form[name] = HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : ""));
             }
