@@ -29,3 +29,18 @@ CREATE TABLE flt_town (town_id INT NOT NULL PRIMARY KEY, name VARCHAR(40) NOT NU
 INSERT INTO flt_town VALUES (1, 'Alpha', NULL, 1), (2, 'Beta', NULL, 2), (3, 'Gamma', NULL, 1);
 CREATE TABLE flt_shop (shop_id INT NOT NULL PRIMARY KEY, name VARCHAR(40) NOT NULL, town_id INT);
 INSERT INTO flt_shop VALUES (1, 'Bakery', 1), (2, 'Butcher', 2), (3, 'Florist', 3);
+
+-- PxGreatRepeater: a contact's numbered fields, up to three rows of phone (PxEdit), city (code list, PxComboBox),
+-- met (date, PxJSDatePicker) and town (key of the fly combo place, PxFlyComboBox).
+CREATE TABLE contact (
+  contact_id INT NOT NULL PRIMARY KEY,
+  name VARCHAR(40) NOT NULL,
+  phone1 VARCHAR(12), phone2 VARCHAR(12), phone3 VARCHAR(12),
+  city1 INT, city2 INT, city3 INT,
+  met1 DATE, met2 DATE, met3 DATE,
+  town1 INT, town2 INT, town3 INT
+);
+INSERT INTO contact VALUES
+  (1, 'Eva', '111', NULL, '333', 1, NULL, 3, '2020-01-02', NULL, NULL, 2, NULL, NULL),
+  (2, 'Filip', '200', NULL, NULL, 2, NULL, NULL, '2019-03-04', NULL, NULL, 1, NULL, NULL),
+  (3, 'Greta', '301', '302', NULL, NULL, NULL, NULL, NULL, '2018-01-01', NULL, 1, 2, NULL);

@@ -139,7 +139,6 @@ namespace TallaVel
             if (sCommandName == "Click_nbDelete")
             {
                 if (TableDelete == null) TableDelete = new ArrayList();
-                TableDelete.Add(sCommandArgument);
 
                 for (i = 0; i < TableView.Count; i++)
                 {
@@ -154,6 +153,7 @@ namespace TallaVel
             // Recreation of the controls the PxGreatRepeater
             // The event "Click" in the PxComboBox, PxEditCurrency, PxEditInteger, PxEditDecimal, PxJSDatePicker
             // controls will be handled after that
+            Controls.Clear();
             RecreateChildControls();
         }
 
@@ -181,7 +181,7 @@ namespace TallaVel
                     {
                         for (int k = 0; k < ArrKeyFields.Count; k++)
                         {
-                            Dso.Fields[ArrKeyFields[k].ToString() + j.ToString()] = DBNull.Value;
+                            Dso.Fields[ArrKeyFields[k].ToString()] = DBNull.Value;
                         }
                     }
                 }
@@ -436,7 +436,7 @@ namespace TallaVel
                     {
                         bool bTB = false;
                         bool bTE = false;
-                        NameField = ArrFieldNames[z].ToString() + j.ToString();
+                        NameField = ArrFieldNames[z].ToString() + TableView[j - 1].ToString();
                         string nmCntFN = "$" + ArrFieldNames[z].ToString() + "_" + TableView[j - 1].ToString();
                         if ((Dso.StateQuery == PxWebQuery.eStateQuery.sqInsert) || (Dso.StateQuery == PxWebQuery.eStateQuery.sqEdit))
                         {
@@ -611,6 +611,8 @@ namespace TallaVel
                                     if (Dso.IsFieldDate(NameField))
                                     {
                                         pnl.Controls.Add(jsp);
+                                        // its children read the posted date at once: the post data does not find them by the id with '$'
+                                        jsp.Controls.GetEnumerator();
                                     }
                                     else
                                     {
@@ -735,6 +737,7 @@ namespace TallaVel
                     PxDataSourceIdName = value.ID;
                     value.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                     value.BeforePost += new BeforePostEventHandler(this.PxWebQuery_BeforePost);
+                    value.StateChange += new StateChangeEventHandler(this.Dso_StateChange);
                 }
                 else
                 {
@@ -743,9 +746,19 @@ namespace TallaVel
                         PxWebQuery Dso = GetPxWebQueryFromName(this.PxDataSourceIdName);
                         Dso.BeforeValidPost += new BeforeValidPostEventHandler(this.value_BeforeValidPost);
                         Dso.BeforePost += new BeforePostEventHandler(this.PxWebQuery_BeforePost);
+                        Dso.StateChange += new StateChangeEventHandler(this.Dso_StateChange);
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Rebuilds the rows when the PxWebQuery changes its state: labels in browse, editors in Edit and Insert
+        /// </summary>
+        void Dso_StateChange(object sender, EventArgs e)
+        {
+            Controls.Clear();
+            RecreateChildControls();
         }
 
         /// <summary>
@@ -887,9 +900,9 @@ namespace TallaVel
                         // Goes over all field names
                         for (int j = 0; j < ArrFieldNames.Count; j++)
                         {
-                            if (i < (TableView.Count + 1))
+                            if (TableView.IndexOf(i.ToString()) != -1)
                             {
-                                string sValue = GetValueFromContext("$" + ArrFieldNames[j].ToString() + "_" + TableView[i - 1].ToString());
+                                string sValue = GetValueFromContext("$" + ArrFieldNames[j].ToString() + "_" + i.ToString());
 
                                 if ((sValue == string.Empty) || (sValue == sZvolteHodnotu))
                                 {
@@ -910,7 +923,7 @@ namespace TallaVel
                                     }
                                     else
                                     {
-                                        if (Dso.IsFieldParamFlyComboBox(ArrFieldNames[j].ToString() + i.ToString()))
+                                        if (Dso.IsFieldParamFlyComboBox(ArrFieldNames[j].ToString() + i.ToString()) || Dso.IsFieldDate(ArrFieldNames[j].ToString() + i.ToString()))
                                         {
                                             // empty
                                         }
@@ -950,7 +963,7 @@ namespace TallaVel
                 if (aFieldName[aFieldName.Length - 1].ToString() != (";")) aFieldName += ";";
                 int i = aFieldName.IndexOf(";");
                 NameDefKey = aFieldName.Substring(i + 1, aFieldName.Length - (i + 2)).Trim();
-                aFieldName = aFieldName.Substring(0, i - 1).Trim();
+                aFieldName = aFieldName.Substring(0, i).Trim();
             }
             aFieldName = aFieldName.Substring(0, aFieldName.Length - 1).Trim();
 
@@ -965,7 +978,7 @@ namespace TallaVel
 
                     for (int i = 0; i < ArrFieldNames.Count; i++)
                     {
-                        if (ArrFieldNames[i].ToString().ToLower() == FieldName.ToLower())
+                        if (ArrFieldNames[i].ToString().ToLower() == aFieldName.ToLower())
                         {
                             if (aNumberRepeaterPanel < TableView.Count)
                             {
