@@ -151,7 +151,8 @@ namespace TallaVel.Tests
             foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 Match sel = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"|<option[^>]*value=\"([^\"]*)\"[^>]*selected", RegexOptions.IgnoreCase);
-                if (sel.Success) form[m.Groups[1].Value] = HttpUtility.HtmlDecode(sel.Groups[1].Value + sel.Groups[2].Value);
+                if (!sel.Success) sel = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"()", RegexOptions.IgnoreCase);
+                if (sel.Success && m.Value.IndexOf("disabled=\"disabled\"", 0, m.Value.IndexOf('>')) < 0) form[m.Groups[1].Value] = HttpUtility.HtmlDecode(sel.Groups[1].Value + sel.Groups[2].Value);
             }
             form["__EVENTTARGET"] = eventTarget;
             form["__EVENTARGUMENT"] = eventArgument;
