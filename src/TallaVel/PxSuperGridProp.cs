@@ -109,6 +109,7 @@ namespace TallaVel
                 {
                     if (items[i].ColumnName.ToString().ToLower() == ColumnName.ToLower())
                     {
+                        value.ColumnName = items[i].ColumnName;
                         items[i] = value;
                         break;
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -153,6 +154,8 @@ namespace TallaVel.Tests
                 Match sel = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"|<option[^>]*value=\"([^\"]*)\"[^>]*selected", RegexOptions.IgnoreCase);
                 if (sel.Success) form[m.Groups[1].Value] = HttpUtility.HtmlDecode(sel.Groups[1].Value + sel.Groups[2].Value);
             }
+            // in the page's order, as a browser posts them
+            form = form.OrderBy(v => Html.IndexOf("name=\"" + v.Key + "\"", StringComparison.Ordinal)).ToDictionary(v => v.Key, v => v.Value);
             form["__EVENTTARGET"] = eventTarget;
             form["__EVENTARGUMENT"] = eventArgument;
             foreach (KeyValuePair<string, string> v in values)

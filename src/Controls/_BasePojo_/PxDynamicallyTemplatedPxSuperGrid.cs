@@ -303,7 +303,7 @@ namespace TallaVel {
             IDataItemContainer id = (IDataItemContainer)c.NamingContainer;
 
 
-            if (((PxSuperGrid)oSender).IsPostUpdate == true && ItemType == ListItemType.EditItem) o = ((PxSuperGrid)oSender).GetValueFromContext(FieldName);
+            if (((PxSuperGrid)oSender).IsPostUpdate == true && ItemType == ListItemType.EditItem && !ReadOnly) o = ((PxSuperGrid)oSender).GetValueFromContext(FieldName);
             else o = DataBinder.Eval(id.DataItem, FieldName);
 
             if (ItemType == ListItemType.Item) {
@@ -362,7 +362,7 @@ namespace TallaVel {
                     if (pxsg.PxDataSourceIdName != string.Empty) {
                         PxWebQuery pxdc = pxsg.GetPxWebQueryFromName(pxsg.PxDataSourceIdName);
 
-                        if (pxdc.IsFieldParamWebQuery(FieldName)) {
+                        if (pxdc.IsFieldParamWebQuery(FieldName) && !pxsg.IsPostUpdate) {
                             drop.SelectedIndex = drop.Items.IndexOf(drop.Items.FindByValue(pxdc.GetValueFromParamWebQuery(FieldName, o.ToString())));
 
                         } else {
@@ -375,7 +375,7 @@ namespace TallaVel {
                     if (pxsg.PxDataSourceIdName != string.Empty) {
                         PxWebQuery pxdc = ((PxWebQuery)pxsg.Page.FindControl(pxsg.PxDataSourceIdName));
                         CheckBox check = (CheckBox)sender;
-                        check.Checked = pxdc.GetValueFromParamCheck(FieldName, o.ToString());
+                        check.Checked = pxsg.IsPostUpdate ? o.ToString() == "on" : pxdc.GetValueFromParamCheck(FieldName, o.ToString());
                     }
                 }
             }

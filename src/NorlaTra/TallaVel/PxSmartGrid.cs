@@ -204,6 +204,7 @@ namespace TallaVel {
 		protected override void OnInit(EventArgs e)
 		{
 			base.OnInit(e);
+			if (!Page.IsPostBack) return;
 
 			if (Page.Session[this.ID + "PxSmartGridFields"] != null)
 			{
@@ -582,8 +583,9 @@ namespace TallaVel {
 				PageCount = TmpPageCount;
 				int lowIndex = SelectPageIndex*PageSize;
 				int HighIndex = lowIndex+PageSize;
-				myPxWebQuery.First();
-				while(!myPxWebQuery.Eof())
+				DataView dvRows = myPxWebQuery.DataSource().DefaultView;
+				int iView = 0;
+				while(iView < dvRows.Count)
 				{
 					if((iRowCount >= lowIndex) && (iRowCount < HighIndex ))
 					{
@@ -609,21 +611,21 @@ namespace TallaVel {
 						  string FieldName = Fields[j].FieldName;						  
 						  if(string.IsNullOrEmpty(Fields[j].FieldParam))
 						  {
-							  FValue = HttpUtility.HtmlEncode(myPxWebQuery.Fields[Fields[j].FieldName].ToString());
+							  FValue = HttpUtility.HtmlEncode(dvRows[iView].Row[Fields[j].FieldName].ToString());
 						  }
 						  else
 						  {
-							  FValue =  GetParamData(myPxWebQuery, myPxWebQuery.Fields[Fields[j].FieldName].ToString(), Fields[j].FieldParam, Fields[j].FieldName); 
+							  FValue =  GetParamData(myPxWebQuery, dvRows[iView].Row[Fields[j].FieldName].ToString(), Fields[j].FieldParam, Fields[j].FieldName); 
 						  }
 						  if( DrawCell != null)
 						  {
-							  OnDrawCell(this, myPxWebQuery.Fields,  Fields[j].FieldName, ref FValue);
+							  OnDrawCell(this, dvRows[iView].Row,  Fields[j].FieldName, ref FValue);
 						  }
 						  mycell.Text = FValue;
 						}
 						tb.Rows.Add(myrow);
 					}
-					myPxWebQuery.Next();
+					iView++;
 					iRowCount ++;
 					
 					if(!bAlternatingRow)
@@ -700,6 +702,7 @@ namespace TallaVel {
 			bool bAlternatingRow = false;
 			string FValue = string.Empty;
 			if(quData==null) InitSQLCoreQuery();
+			if(PageIndex == -1) PageIndex = 0;
 			if (quData != null)
 			{
 				//Да тут выбирается индекс который не обязательно равен текущей странице PageIndex у, грида 
@@ -776,6 +779,7 @@ namespace TallaVel {
 			bool bAlternatingRow = false;
 			string FValue = string.Empty;
 			if(quData==null) InitSQLCoreQuery();
+			if(PageIndex == -1) PageIndex = 0;
 			if (quData != null)
 			{
 				//Да тут выбирается индекс который не обязательно равен текущей странице PageIndex у, грида 
@@ -874,8 +878,9 @@ namespace TallaVel {
 				PageCount = TmpPageCount;
 				int lowIndex = SelectPageIndex*PageSize;
 				int HighIndex = lowIndex+PageSize;
-				myPxWebQuery.First();
-				while(!myPxWebQuery.Eof())
+				DataView dvRows = myPxWebQuery.DataSource().DefaultView;
+				int iView = 0;
+				while(iView < dvRows.Count)
 				{
 					if((iRowCount >= lowIndex) && (iRowCount < HighIndex ))
 					{
@@ -924,15 +929,15 @@ namespace TallaVel {
 						    string FValue = string.Empty;
 						    if(string.IsNullOrEmpty(Fields[j].FieldParam))
 						    {
-							    FValue = HttpUtility.HtmlEncode(myPxWebQuery.Fields[Fields[j].FieldName].ToString());
+							    FValue = HttpUtility.HtmlEncode(dvRows[iView].Row[Fields[j].FieldName].ToString());
 						    }
 						    else
 						    {
-							    FValue =  GetParamData(myPxWebQuery, myPxWebQuery.Fields[Fields[j].FieldName].ToString(), Fields[j].FieldParam, Fields[j].FieldName); 
+							    FValue =  GetParamData(myPxWebQuery, dvRows[iView].Row[Fields[j].FieldName].ToString(), Fields[j].FieldParam, Fields[j].FieldName); 
 						    }
 						  if( DrawCell != null)
 						  {
-							  OnDrawCell(this, myPxWebQuery.Fields,  Fields[j].FieldName, ref FValue);
+							  OnDrawCell(this, dvRows[iView].Row,  Fields[j].FieldName, ref FValue);
 						  }
 						  cell.Text = FValue;
 						  tb.Rows.Add(myrow);
@@ -942,7 +947,7 @@ namespace TallaVel {
 							  bAlternatingRow = false;
 						}
 					}
-					myPxWebQuery.Next();
+					iView++;
 					iRowCount ++;
 				}
 			}
@@ -961,6 +966,7 @@ namespace TallaVel {
 		private string CreateLinkForPager(string TextOfLink, int iLinkIndex)
 		{
 			StringBuilder sbLink = new StringBuilder();
+			Page.ClientScript.GetPostBackEventReference(this, string.Empty);
 
 			sbLink.Append("<a href=\"javascript:__doPostBack('");
 			sbLink.Append(cntPagerID());
@@ -1564,8 +1570,9 @@ namespace TallaVel {
                 PageCount = TmpPageCount;
 				int lowIndex = SelectPageIndex*PageSize;
 				int HighIndex = lowIndex+PageSize;
-				myPxWebQuery.First();
-				while(!myPxWebQuery.Eof())
+				DataView dvRows = myPxWebQuery.DataSource().DefaultView;
+				int iView = 0;
+				while(iView < dvRows.Count)
 				{
 					if((iRowCount >= lowIndex) && (iRowCount < HighIndex ))
 					{
@@ -1579,7 +1586,7 @@ namespace TallaVel {
 							//Теперь нужно проверить условие снаружи для того что бы 
 							//зашлепить переход на какое либо значение
 
-							if( !(iRowCount >= lowIndex && iRowCount < HighIndex ) || myPxWebQuery.Eof())
+							if( !(iRowCount >= lowIndex && iRowCount < HighIndex ) || iView >= dvRows.Count)
 							{
 								for(int iCellIndex=0; iCellIndex < this.FieldCount; iCellIndex++)
 								{
@@ -1622,28 +1629,28 @@ namespace TallaVel {
 								  string FValue = string.Empty;
 								  if(string.IsNullOrEmpty(Fields[iCellIndex].FieldParam))
 								  {
-									  FValue = HttpUtility.HtmlEncode(myPxWebQuery.Fields[Fields[iCellIndex].FieldName].ToString());
+									  FValue = HttpUtility.HtmlEncode(dvRows[iView].Row[Fields[iCellIndex].FieldName].ToString());
 								  }
 								  else
 								  {
-									  FValue =  GetParamData(myPxWebQuery, myPxWebQuery.Fields[Fields[iCellIndex].FieldName].ToString(), Fields[iCellIndex].FieldParam, Fields[iCellIndex].FieldName); 
+									  FValue =  GetParamData(myPxWebQuery, dvRows[iView].Row[Fields[iCellIndex].FieldName].ToString(), Fields[iCellIndex].FieldParam, Fields[iCellIndex].FieldName); 
 								  }
 								  if( DrawCell != null)
 								  {
-									  OnDrawCell(this, myPxWebQuery.Fields,  Fields[iCellIndex].FieldName, ref FValue);
+									  OnDrawCell(this, dvRows[iView].Row,  Fields[iCellIndex].FieldName, ref FValue);
 								  }
 								  mycell.Text = FValue; 
 								}
 							}
 							if(j < (this.MultiColumns-1))
 							{
-							 myPxWebQuery.Next();
+							 iView++;
 							 iRowCount ++;
 							}
 						  }
 						  tb.Rows.Add(myrow);
 						}
-						myPxWebQuery.Next();
+						iView++;
 						iRowCount ++;
 						if(!bAlternatingRow)
 							bAlternatingRow = true;

@@ -307,6 +307,7 @@ namespace TallaVel
                     this.CurrentPageIndex = GetRelCurrentPageIndex(iRelItemIndex);
                     this.SelectedIndex = GetRelSelectedIndex(iRelItemIndex);
                     CreateTemplatedPxSuperGrid();
+                    this.OnUpdateView(EventArgs.Empty);
 
                 }
                 else
@@ -493,9 +494,6 @@ namespace TallaVel
             // Reset the post update flag unless this is a postback.
             if (!this.Page.IsPostBack)
                 IsPostUpdate = false;
-            //if multi select add the column select before
-            if (this.AllowMultiSelect)
-                AddSelectColumn();
            
 
             //read the state of px sort strings
@@ -537,7 +535,7 @@ namespace TallaVel
                 DataRowView drv = (DataRowView)e.Item.DataItem;
                 if (drv != null && RowSelectFilter != "")
                 {
-                    if ((bool)drv["RowSelectFilter"] == true)
+                    if (Array.IndexOf(drv.Row.Table.Select(RowSelectFilter), drv.Row) != -1)
                         e.Item.BackColor = SelectBackColor;
                 }
 
@@ -664,7 +662,7 @@ namespace TallaVel
 
                 TableCell hc = e.Item.Cells[0];
                 // Here we just remove all the columns so that the user then can adjust as needed in the datagrid design
-                for (int i = 1; i < Columns.Count; i++)
+                for (int i = e.Item.Cells.Count; i > 1; i--)
                 {
                     e.Item.Cells.RemoveAt(1);
                 }
@@ -935,6 +933,9 @@ namespace TallaVel
         {
             if (this.Columns.Count != 0)
                 return;
+            //if multi select add the column select before
+            if (this.AllowMultiSelect)
+                AddSelectColumn();
 
             string strBtnText = "...";
             if (string.IsNullOrEmpty(PxVisibleButtons) || (PxVisibleButtons.ToLower() == "i"))
@@ -1409,8 +1410,7 @@ namespace TallaVel
 
                         if (e.Item.FindControl(xqu.Columns[i].ColumnName) is Label)
                         {
-
-                            strValue = ((Label)e.Item.FindControl(xqu.Columns[i].ColumnName)).Text;
+                            continue;
                         }
                         if (e.Item.FindControl(xqu.Columns[i].ColumnName) is TextBox)
                         {
@@ -1430,6 +1430,8 @@ namespace TallaVel
 
                         if (string.IsNullOrEmpty(strValue))
                             xqu.Fields[i] = DBNull.Value;
+                        else if (xqu.IsFieldDate(xqu.Columns[i].ColumnName))
+                            xqu.Fields[i] = ParseDate(strValue);
                         else
                             xqu.Fields[i] = strValue;
 
@@ -1526,7 +1528,7 @@ namespace TallaVel
             {
                 for (int i = 0; i < coll.AllKeys.Length; i++)
                 {
-                    if (coll.AllKeys[i].IndexOf("$" + sName) != -1)
+                    if (coll.AllKeys[i].EndsWith("$" + sName))
                     {
                         if (coll.AllKeys[i].IndexOf(this.ID + "$") != -1)
                         {
@@ -1580,6 +1582,10 @@ namespace TallaVel
                     {
                         for (int i = 0; i < xquDest.Columns.Count; i++)
                         {
+                            // only the columns edited in the grid's row are in the form
+                            Control cEdit = this.Items[this.EditItemIndex].FindControl(xquDest.Columns[i].ColumnName);
+                            if (!(cEdit is TextBox || cEdit is DropDownList || cEdit is CheckBox))
+                                continue;
                             strName = GetValueFromContext(xquDest.Columns[i].ColumnName);
 
                             bool bOn = false;
@@ -1594,6 +1600,10 @@ namespace TallaVel
 
                             if (strName == "")
                                 xquDest.Fields[i] = DBNull.Value;
+                            else if (xquDest.IsFieldParamWebQuery(xquDest.Columns[i].ColumnName))
+                                xquDest.Fields[i] = xquDest.GetKeyFromParamWebQuery(xquDest.Columns[i].ColumnName, strName);
+                            else if (xquDest.IsFieldDate(xquDest.Columns[i].ColumnName))
+                                xquDest.Fields[i] = ParseDate(strName);
                             else
                                 xquDest.Fields[i] = strName;
                         }
@@ -1706,6 +1716,12 @@ namespace TallaVel
             {
                 ViewState["DateFormat"] = value;
             }
+        }
+
+        // a date typed in DateFormat (or the culture's short date, as the validation reads it)
+        private DateTime ParseDate(string Value)
+        {
+            return DateTime.ParseExact(Value, new string[] { this.DateFormat, TallaVel.PxCulture.GetText("sDateShortFormat") }, TallaVel.PxCulture.CurrentCulture, System.Globalization.DateTimeStyles.None);
         }
 
         /// <summary>
