@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -154,6 +155,8 @@ namespace TallaVel.Tests
                 if (!sel.Success) sel = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"()", RegexOptions.IgnoreCase);
                 if (sel.Success && m.Value.IndexOf("disabled=\"disabled\"", 0, m.Value.IndexOf('>')) < 0) form[m.Groups[1].Value] = HttpUtility.HtmlDecode(sel.Groups[1].Value + sel.Groups[2].Value);
             }
+            // in the page's order, as a browser posts them
+            form = form.OrderBy(v => Html.IndexOf("name=\"" + v.Key + "\"", StringComparison.Ordinal)).ToDictionary(v => v.Key, v => v.Value);
             form["__EVENTTARGET"] = eventTarget;
             form["__EVENTARGUMENT"] = eventArgument;
             foreach (KeyValuePair<string, string> v in values)
