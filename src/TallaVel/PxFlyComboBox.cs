@@ -23,7 +23,7 @@ namespace TallaVel
 
         private string[] fValuesComboBox;
         private string fWebQueryName_Detail = string.Empty;
-        private bool bFromForm = true;
+        internal bool bFromForm = true;
 
         public PxFlyComboBox()
         {

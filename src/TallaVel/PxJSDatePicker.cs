@@ -23,6 +23,8 @@ namespace TallaVel
     public bool TableEnd = false;
     public bool AddTdToLabel = false;
     public bool AddOnlyTdToLabel = false;
+    // false: the date is the record's, the query having just changed its state (set by PxGreatRepeater)
+    internal bool bFromForm = true;
 
     public PxJSDatePicker()
     {
@@ -331,7 +333,7 @@ namespace TallaVel
       if (PxDataSourceIdName != string.Empty)
       {
         PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
-        if (!((this.Page.IsPostBack) && ((this.Enabled)) && ((xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) || (xqu.StateQuery == PxWebQuery.eStateQuery.sqEdit))) || ((xqu.StateQueryPrevious == default(PxWebQuery.eStateQuery)) && (xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert)))
+        if (!((this.Page.IsPostBack) && bFromForm && ((this.Enabled)) && ((xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) || (xqu.StateQuery == PxWebQuery.eStateQuery.sqEdit))) || ((xqu.StateQueryPrevious == default(PxWebQuery.eStateQuery)) && (xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert)))
         {
           xqu.StateQueryPrevious = PxWebQuery.eStateQuery.sqInsert;
 

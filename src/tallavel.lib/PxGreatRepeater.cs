@@ -34,6 +34,8 @@ namespace TallaVel
         /// determines whether they end group controls a table (</TABLE>)
         /// </summary>
         public bool TableEnd = false;
+        // the editors read the posted form only when the page was already in edit, not when the query has just changed its state
+        private bool bFromForm = true;
 
         /// <summary>
         /// Constructor default
@@ -467,6 +469,7 @@ namespace TallaVel
                                     fcb.ID = nmCntFN;
                                     fcb.PxDataSource = Dso;
                                     fcb.FieldName = NameField;
+                                    fcb.bFromForm = bFromForm;
                                     if (!String.IsNullOrEmpty(CssClass)) fcb.CssClass = CssClass;
                                 }
                                 else
@@ -481,6 +484,7 @@ namespace TallaVel
                                         jsp.TableBegin = bTB;
                                         jsp.TableEnd = bTE;
                                         jsp.DateFormat = DateFormat;
+                                        jsp.bFromForm = bFromForm;
                                         if (!String.IsNullOrEmpty(CssClass)) jsp.CssClass = CssClass;
                                     }
                                     else
@@ -497,7 +501,7 @@ namespace TallaVel
                                 }
                             }
                             
-                            if (Page.IsPostBack)
+                            if (Page.IsPostBack && bFromForm)
                             {
                                 if (Dso.IsFieldParamKey(NameField) || Dso.IsFieldParamWebQuery(NameField))
                                 {
@@ -650,7 +654,7 @@ namespace TallaVel
                                 }
                                 else
                                 {
-                                    lb1.Text = Dso.Fields[NameField].ToString();
+                                    lb1.Text = Dso.IsFieldDate(NameField) && Dso.Fields[NameField] != DBNull.Value ? ((DateTime)Dso.Fields[NameField]).ToString(PxCulture.DateFormat) : Dso.Fields[NameField].ToString();
                                 }
                                 if (String.IsNullOrEmpty(lb1.Text))
                                 {
@@ -757,6 +761,7 @@ namespace TallaVel
         /// </summary>
         void Dso_StateChange(object sender, EventArgs e)
         {
+            bFromForm = false;
             Controls.Clear();
             RecreateChildControls();
         }

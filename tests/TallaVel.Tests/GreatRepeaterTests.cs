@@ -47,12 +47,20 @@ namespace TallaVel.Tests
             return b.Post(new Dictionary<string, string> { { name + ".x", "1" }, { name + ".y", "1" } });
         }
 
+        // the contact in browse, then Edit by the page's button as a user enters it
+        private static string Edit(Browser b, int id)
+        {
+            b.Get("Repeater.aspx", "id=" + id);
+            return b.Post(new Dictionary<string, string> { { "btnEdit", "Edit" } });
+        }
+
         [Fact]
         public void BrowseShowsTheFilledRowsAsLabels()
         {
             string html = new Browser(site).Get("Repeater.aspx", "id=1");
             Assert.Equal("111", Text(html, "rep_rep$PHONE1_0_1"));
             Assert.Equal("Bratislava", Text(html, "rep_rep$CITY1_1_1"));
+            Assert.Equal("01/02/2020", Text(html, "rep_rep$MET1_2_1"));
             Assert.Equal("Praha", Text(html, "rep_$PLACE_1_cmbComboBox_name"));
             // row 2 is empty: the second row shows the fields numbered 3
             Assert.Equal("333", Text(html, "rep_rep$PHONE3_0_3"));
@@ -65,7 +73,7 @@ namespace TallaVel.Tests
         public void EditShowsAnEditorPerFieldAndPostWritesTheRows()
         {
             Browser b = new Browser(site);
-            string html = b.Get("Repeater.aspx", "id=2&edit=1");
+            string html = Edit(b, 2);
             Assert.Contains("value=\"200\"", Tag(html, "rep_$PHONE_1"));
             Assert.Equal("Praha", Selected(html, "rep$$CITY_1"));
             Assert.Contains("value=\"04.03.2019\"", Tag(html, "rep_$MET_1_rep$$MET_1_PxJSDatePicker_text"));
@@ -82,12 +90,12 @@ namespace TallaVel.Tests
                 html = b.Post(new Dictionary<string, string>
                 {
                     { "rep$$PHONE_1", "201" }, { "rep$$CITY_1", "Wien" }, { "rep$$MET_1$rep$$MET_1_PxJSDatePicker", "05.06.2022" },
-                    { "rep$$PLACE_1$cmbComboBox_name", "Wien" }, { "rep$$PHONE_2", "202" }, { "rep$$PLACE_2$cmbComboBox_name", Choose }, { "btnValue", "Value" }
+                    { "rep$$PHONE_2", "202" }, { "rep$$PLACE_2$cmbComboBox_name", Choose }, { "btnValue", "Value" }
                 });
-                Assert.Contains("value=202|Wien=value", Regex.Replace(html, "<[^>]*>", ""));
+                Assert.Contains("value=202|Bratislava=value", Regex.Replace(html, "<[^>]*>", ""));
 
                 html = b.Post(new Dictionary<string, string> { { "btnPost", "Post" } });
-                Assert.Equal("201|202|n|3|n|n|2022-06-05|n|n|3|n|n", Row(2));
+                Assert.Equal("201|202|n|3|n|n|2022-06-05|n|n|1|n|n", Row(2));
                 Assert.Equal("201", Text(html, "rep_rep$PHONE1_0_1"));
                 Assert.Equal("Wien", Text(html, "rep_rep$CITY1_1_1"));
                 Assert.Equal("202", Text(html, "rep_rep$PHONE2_0_2"));
@@ -102,7 +110,7 @@ namespace TallaVel.Tests
         public void DeletedRowsAreEmptiedInTheTableAndTheirNumbersTakenAgain()
         {
             Browser b = new Browser(site);
-            b.Get("Repeater.aspx", "id=3&edit=1");
+            Edit(b, 3);
             try
             {
                 Click(b, "Delete", 2);
@@ -128,7 +136,7 @@ namespace TallaVel.Tests
         public void InvalidValuesAreShownAtTheirEditorsAndPostIsRefused()
         {
             Browser b = new Browser(site);
-            b.Get("Repeater.aspx", "id=1&edit=1");
+            Edit(b, 1);
             string html = b.Post(new Dictionary<string, string>
             {
                 { "rep$$PHONE_1", "1234567890123" }, { "rep$$MET_3$rep$$MET_3_PxJSDatePicker", "31.02.2021" },

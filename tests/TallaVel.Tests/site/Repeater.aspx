@@ -23,9 +23,9 @@
             }
             qu.AddParamGreatWebQuery("contacts", "phone1;city1;met1;place1;", "<phone1> <city1>", 3, "mvValue");
             qu.Open();
-            if (Request.QueryString["edit"] != null) qu.Edit();
         }
         rep.PxDataSource = qu;
+        btnEdit.Click += delegate { qu.Edit(); };
         btnPost.Click += delegate { qu.Post(); };
         btnValue.Click += delegate { lblValue.Text = rep.GetValue("phone1", 1) + "|" + rep.GetValue("place1;name", 0); };
     }
@@ -35,6 +35,7 @@
 <TallaVel:PxWebQuery ID="quCity" runat="server" />
 <TallaVel:PxWebQuery ID="qu" runat="server" />
 <TallaVel:PxGreatRepeater ID="rep" runat="server" FieldName="contacts" DateFormat="dd.MM.yyyy" />
+<asp:Button ID="btnEdit" runat="server" Text="Edit" />
 <asp:Button ID="btnPost" runat="server" Text="Post" />
 <asp:Button ID="btnValue" runat="server" Text="Value" />
 <p>value=<asp:Label ID="lblValue" runat="server" />=value</p>
