@@ -380,9 +380,10 @@ namespace TallaVel
                 pnl.Controls.Add(ltr1);
 
                 // This loop is intended to determine whether the records yet exist
+                if (!bFromForm) TableView = new ArrayList(); // the rows of the record the query has moved to
                 for (short n1 = 1; n1 < MaxCountRepeat + 1; n1++)
                 {
-                    if (!Page.IsPostBack)
+                    if (!Page.IsPostBack || !bFromForm)
                     {
                         for (short n2 = 0; n2 < ArrFieldNames.Count; n2++)
                         {
@@ -654,7 +655,7 @@ namespace TallaVel
                                 }
                                 else
                                 {
-                                    lb1.Text = Dso.IsFieldDate(NameField) && Dso.Fields[NameField] != DBNull.Value ? ((DateTime)Dso.Fields[NameField]).ToString(PxCulture.DateFormat) : Dso.Fields[NameField].ToString();
+                                    lb1.Text = Dso.IsFieldDate(NameField) && Dso.Fields[NameField] != DBNull.Value ? ((DateTime)Dso.Fields[NameField]).ToString(DateFormat) : Dso.Fields[NameField].ToString();
                                 }
                                 if (String.IsNullOrEmpty(lb1.Text))
                                 {
@@ -742,6 +743,7 @@ namespace TallaVel
                     value.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                     value.BeforePost += new BeforePostEventHandler(this.PxWebQuery_BeforePost);
                     value.StateChange += new StateChangeEventHandler(this.Dso_StateChange);
+                    value.AfterScroll += new AfterScrollEventHandler(this.Dso_StateChange);
                 }
                 else
                 {
@@ -751,13 +753,14 @@ namespace TallaVel
                         Dso.BeforeValidPost += new BeforeValidPostEventHandler(this.value_BeforeValidPost);
                         Dso.BeforePost += new BeforePostEventHandler(this.PxWebQuery_BeforePost);
                         Dso.StateChange += new StateChangeEventHandler(this.Dso_StateChange);
+                        Dso.AfterScroll += new AfterScrollEventHandler(this.Dso_StateChange);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Rebuilds the rows when the PxWebQuery changes its state: labels in browse, editors in Edit and Insert
+        /// Rebuilds the rows when the PxWebQuery changes its state or record: labels in browse, editors in Edit and Insert
         /// </summary>
         void Dso_StateChange(object sender, EventArgs e)
         {

@@ -60,13 +60,23 @@ namespace TallaVel.Tests
             string html = new Browser(site).Get("Repeater.aspx", "id=1");
             Assert.Equal("111", Text(html, "rep_rep$PHONE1_0_1"));
             Assert.Equal("Bratislava", Text(html, "rep_rep$CITY1_1_1"));
-            Assert.Equal("01/02/2020", Text(html, "rep_rep$MET1_2_1"));
+            Assert.Equal("02.01.2020", Text(html, "rep_rep$MET1_2_1"));
             Assert.Equal("Praha", Text(html, "rep_$PLACE_1_cmbComboBox_name"));
             // row 2 is empty: the second row shows the fields numbered 3
             Assert.Equal("333", Text(html, "rep_rep$PHONE3_0_3"));
             Assert.Equal("Wien", Text(html, "rep_rep$CITY3_1_3"));
             Assert.DoesNotContain("PHONE2", html);
             Assert.DoesNotMatch("<input type=\"(text|image)\"|<select", html);
+        }
+
+        [Fact]
+        public void MovingToAnotherRecordShowsItsRows()
+        {
+            Browser b = new Browser(site);
+            b.Get("Repeater.aspx", "id=1");
+            string html = b.Post(new Dictionary<string, string> { { "btnNext", "Next" } });
+            Assert.Equal("200", Text(html, "rep_rep$PHONE1_0_1"));
+            Assert.DoesNotContain("PHONE3", html);
         }
 
         [Fact]

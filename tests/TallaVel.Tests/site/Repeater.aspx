@@ -14,7 +14,7 @@
             quCity.SQLSelect = "select city_id, name from city";
             quCity.PK_Name = "city_id";
             quCity.Open();
-            qu.SQLSelect = "select * from contact where contact_id = " + int.Parse(Request.QueryString["id"]);
+            qu.SQLSelect = "select * from contact where contact_id >= " + int.Parse(Request.QueryString["id"]) + " order by contact_id";
             qu.PK_Name = "contact_id";
             for (int i = 1; i <= 3; i++)
             {
@@ -27,6 +27,7 @@
         rep.PxDataSource = qu;
         btnEdit.Click += delegate { qu.Edit(); };
         btnPost.Click += delegate { qu.Post(); };
+        btnNext.Click += delegate { qu.Next(); };
         btnValue.Click += delegate { lblValue.Text = rep.GetValue("phone1", 1) + "|" + rep.GetValue("place1;name", 0); };
     }
 </script>
@@ -37,6 +38,7 @@
 <TallaVel:PxGreatRepeater ID="rep" runat="server" FieldName="contacts" DateFormat="dd.MM.yyyy" />
 <asp:Button ID="btnEdit" runat="server" Text="Edit" />
 <asp:Button ID="btnPost" runat="server" Text="Post" />
+<asp:Button ID="btnNext" runat="server" Text="Next" />
 <asp:Button ID="btnValue" runat="server" Text="Value" />
 <p>value=<asp:Label ID="lblValue" runat="server" />=value</p>
 </form></body></html>
