@@ -3,9 +3,9 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         btnHello.Click += delegate { lblHello.Text = "Clicked at " + DateTime.Now.ToLongTimeString(); };
-        if (!IsPostBack)
+        if (!qu.Active)
         {
-            // PxWebQuery keeps its settings and rows in Session: set them on the first request only
+            // PxWebQuery keeps its settings and rows in Session: set them and open it once a session
             qu.ServerName = "MySQLServer";
             qu.ConnectString = Environment.GetEnvironmentVariable("TALLAVEL_DB");
             qu.SQLSelect = "select person_id, name, note, born, active from person order by person_id";
