@@ -103,6 +103,7 @@ namespace TallaVel.Tests
             Click(b, "Show");
             Assert.Equal(count, Regex.Matches(Select(b.Html, "cmbPaint"), "<option").Count);
             Click(b, "Edit");
+            Assert.Contains("value=\"AliceBlue\" style=\"background-color:AliceBlue;color:#000000;\"", Select(b.Html, "cmbPaint"));
             Click(b, "Post", new Dictionary<string, string> { { "cmbPaint", "#0022CC" } });
             Assert.Equal("#0022CC", Col(13, "paint"));
             Assert.Equal("#0022CC|#0022CC", Out(b.Html, "colors"));

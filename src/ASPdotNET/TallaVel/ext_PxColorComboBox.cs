@@ -119,6 +119,13 @@ namespace TallaVel
 
         protected override void Render(HtmlTextWriter writer)
         {
+            foreach (ListItem li in Items) // the options' colours are not kept in the view state
+                if (li.Attributes.CssStyle["background-color"] == null)
+                {
+                    Color lc = (li.Value == ChooseValueText) ? Color.White : System.Drawing.ColorTranslator.FromHtml(li.Value);
+                    li.Attributes.CssStyle.Add("background-color", (li.Value == ChooseValueText) ? lc.Name : li.Value);
+                    li.Attributes.CssStyle.Add("color", ContrastColorAsHexString(lc));
+                }
             if ((ColorPalette != PxColorComboBoxPalette.ColorsFromDB) && (Items.Count > 0))
             {
                 string z = Attributes["onChange"];
