@@ -116,6 +116,24 @@ namespace TallaVel.Tests
         }
 
         [Fact]
+        public void HardRefreshThenEditPostsTheRecord()
+        {
+            Browser b = OnOwnRow("hard=1");
+            try
+            {
+                Nav(b, "Refresh");
+                Nav(b, "Last");
+                Nav(b, "Edit");
+                Nav(b, "Post", new Dictionary<string, string> { { "edName", "Zed H" } });
+                Assert.Equal("Zed H", Db.Scalar("select name from person where person_id = 900"));
+            }
+            finally
+            {
+                Db.Execute("delete from person where person_id = 900");
+            }
+        }
+
+        [Fact]
         public void NavigatorDisablesNextAndLastAtTheEndOfAFilteredView()
         {
             Browser b = new Browser(site);
@@ -124,6 +142,18 @@ namespace TallaVel.Tests
             Assert.Equal("Boris", Value(b, "edName"));
             Assert.Contains("d_next.png", Button(b, "Next"));
             Assert.Contains("d_last.png", Button(b, "Last"));
+        }
+
+        [Fact]
+        public void HardRefreshOfASortedFilteredViewShowsAllRows()
+        {
+            Browser b = new Browser(site);
+            b.Get("Editors.aspx", "hard=1&filter=person_id%20%3C%3D%202");
+            Nav(b, "Next");
+            Nav(b, "Refresh");
+            Assert.Equal("Boris", Value(b, "edName"));
+            Nav(b, "Last");
+            Assert.Equal("Cyril", Value(b, "edName"));
         }
 
         [Fact]

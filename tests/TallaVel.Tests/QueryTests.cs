@@ -140,6 +140,22 @@ namespace TallaVel.Tests
         }
 
         [Fact]
+        public void FindTakesANameWithAQuote()
+        {
+            Db.Execute("insert into person (person_id, name) values (901, 'O''Hara')");
+            try
+            {
+                Browser b = new Browser(site);
+                b.Get("Query.aspx");
+                Assert.Equal("3|4|sqBrowse|901|O'Hara", Click(b, "Find", "O'Hara"));
+            }
+            finally
+            {
+                Db.Execute("delete from person where person_id = 901");
+            }
+        }
+
+        [Fact]
         public void ReadOnlyQueryAlertsInsteadOfEditing()
         {
             Browser b = new Browser(site);

@@ -53,5 +53,11 @@ namespace TallaVel.Tests
             Assert.Equal(new[] { "", "The value is greater than the maximum allowed." }, Check("f=city_id&rule=vtValidToMaxNumber&n=5&v=5|6"));
             Assert.Equal(new[] { "", "The value is less than the minimum allowed." }, Check("f=city_id&rule=vtValidToMinNumber&n=2&v=2|1"));
         }
+
+        [Fact]
+        public void DateRuleTakesTheDateFormat()
+        {
+            Assert.Equal(new[] { "", "Enter a valid date." }, Check("f=name&rule=vtValidToDate&v=03/15/2021|15/03/2021"));
+        }
     }
 }

@@ -208,6 +208,9 @@ namespace TallaVel
                     if (Page.Session[Name + "dtTable"] != null)
                     {
                         dtTable = (DataTable)Page.Session[Name + "dtTable"];
+                        dtTable.RowChanging += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanging);
+                        dtTable.RowChanged += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanged);
+                        dtTable.RowDeleting += new System.Data.DataRowChangeEventHandler(this.dtTable_RowDeleting);
                         Count = dtTable.Rows.Count;
                         RunEvent = true;
                     }
@@ -217,6 +220,9 @@ namespace TallaVel
                     if (Page.Cache[Name + "dtTable"] != null)
                     {
                         dtTable = (DataTable)Page.Cache[Name + "dtTable"];
+                        dtTable.RowChanging += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanging);
+                        dtTable.RowChanged += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanged);
+                        dtTable.RowDeleting += new System.Data.DataRowChangeEventHandler(this.dtTable_RowDeleting);
                         Count = dtTable.Rows.Count;
                         RunEvent = true;
                     }
@@ -320,6 +326,11 @@ namespace TallaVel
                 Close(true);
                 bReOpen = false;
             }
+
+            // the table kept in Session/Cache writes through the query of the request that takes it (OnInit)
+            dtTable.RowChanging -= this.dtTable_RowChanging;
+            dtTable.RowChanged -= this.dtTable_RowChanged;
+            dtTable.RowDeleting -= this.dtTable_RowDeleting;
         }
 
         private void SetCache(string KeyName, object KeyValue)
@@ -1057,6 +1068,8 @@ namespace TallaVel
 
                     dtTable.AcceptChanges();
                     dtTable.PrimaryKey = null;
+                    dtTable.DefaultView.Sort = string.Empty;
+                    dtTable.DefaultView.RowFilter = string.Empty;
                     for (iColIndex = dtTable.Columns.Count - 1; iColIndex > -1; iColIndex--)
                     {
                         dtTable.Columns.Remove(dtTable.Columns[iColIndex]);
@@ -2200,7 +2213,7 @@ namespace TallaVel
 
             if (DataSource().Columns[sFieldName].DataType == typeof(string))
             {
-                drFoundRow = dtTable.Select(sFieldName + " Like '" + value + "'");
+                drFoundRow = dtTable.Select(sFieldName + " Like '" + value.Replace("'", "''") + "'");
             }
             else
             {
@@ -4429,7 +4442,8 @@ namespace TallaVel
                     {
                         sMsg = aValidation.IsValid(aValue,
                         aListParamValidation.Item[i].EnumValidationTest.ToString(),
-                        aListParamValidation.Item[i].RegularExpression.ToString(), iMaxLengthField);
+                        aListParamValidation.Item[i].RegularExpression.ToString(), iMaxLengthField,
+                        FormatDate, CharacterCode);
                     }
 
                     if (!string.IsNullOrEmpty(sMsg))
