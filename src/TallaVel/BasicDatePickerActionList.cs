@@ -33,6 +33,11 @@ namespace TallaVel
 		public override DesignerActionItemCollection GetSortedActionItems()
 		{
 			DesignerActionItemCollection retVal = new DesignerActionItemCollection();
+			retVal.Add(new DesignerActionPropertyItem("AutoPostBack", "Auto Post Back"));
+			retVal.Add(new DesignerActionPropertyItem("DateFormat", "Date Format"));
+			retVal.Add(new DesignerActionPropertyItem("DisplayType", "Display Type"));
+			retVal.Add(new DesignerActionPropertyItem("ID", "ID"));
+			retVal.Add(new DesignerActionPropertyItem("ReadOnly", "Read Only"));
 
 			return retVal;
 		}

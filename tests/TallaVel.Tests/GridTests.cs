@@ -229,6 +229,12 @@ namespace TallaVel.Tests
         }
 
         [Fact]
+        public void SmartGridShowsDatesInTheCultureFormat()
+        {
+            Assert.StartsWith("made / 03/01/2020 /", Grid(new Browser(site).Get("SmartGrid.aspx"), "sgMade"));
+        }
+
+        [Fact]
         public void SmartGridReadsItsOwnSqlFromTheFirstRequest()
         {
             Browser b = new Browser(site);

@@ -168,6 +168,26 @@ namespace TallaVel.Tests
             Assert.Equal(System.DBNull.Value, Col(15, "size_code"));
         }
 
+        [Fact]
+        public void ListsShowTheRecordTheQueryMovesTo()
+        {
+            Db.Execute("replace into lk_item values (18, 'Table', 1, 3, 'Green', 'Green', 'L', 'N', 'table', 'CZ', 'PR')");
+            Browser b = Open(site, 17, "&to=18");
+            Assert.Equal("DarkRed|M", Ticked(b.Html) + "|" + Checked(b.Html, "rblSize"));
+            Click(b, "Next");
+            Assert.Equal("Green|L", Ticked(b.Html) + "|" + Checked(b.Html, "rblSize"));
+        }
+
+        [Fact]
+        public void RadioButtonListWithItsOwnItemsShowsAPlainFieldInBrowse()
+        {
+            Db.Execute("replace into lk_item values (20, 'Table', 1, 3, 'Green', 'Green', 'L', 'N', 'table', 'CZ', 'PR')");
+            Browser b = Open(site, 19, "&to=20");
+            Assert.Equal("Y", Checked(b.Html, "rblActive"));
+            Click(b, "Next");
+            Assert.Equal("N", Checked(b.Html, "rblActive"));
+        }
+
         private static string Labels(string html)
         {
             return string.Join(",", Regex.Matches(html, "id=\"fly_cmbComboBox_[a-z_]*\"[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));

@@ -522,6 +522,7 @@ namespace TallaVel
                     PxDataSourceIdName = value.ID;
                     value.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
                     value.StateChange += new StateChangeEventHandler(xqu_StateChange);
+                    value.AfterScroll += new AfterScrollEventHandler(xqu_AfterScroll);
                 }
                 else
                     if (PxDataSourceIdName != string.Empty)
@@ -529,6 +530,7 @@ namespace TallaVel
                         PxWebQuery xqusrc = GetPxWebQueryFromName(PxDataSourceIdName);
                         xqusrc.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
                         xqusrc.StateChange += new StateChangeEventHandler(xqu_StateChange);
+                        xqusrc.AfterScroll += new AfterScrollEventHandler(xqu_AfterScroll);
                     }
             }
         }
@@ -663,10 +665,20 @@ namespace TallaVel
 
 
                     }
+                    else if (xqusrc.Count > 0)
+                    {
+                        string szRadiobuttonTxtSelect = xqusrc.Fields[FieldName].ToString();
+                        this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(szRadiobuttonTxtSelect));
+                    }
 
                 }
 
             }
+        }
+
+        private void xqu_AfterScroll(object sender, EventArgs e)
+        {
+            LoadDataFromPxWebQuery();
         }
 
         private void xqu_StateChange(object sender, EventArgs e)

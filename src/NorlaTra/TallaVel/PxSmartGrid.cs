@@ -33,7 +33,7 @@ namespace TallaVel {
 
 		string FPxDataSourceIdName = string.Empty;
 		string FVisibleFields = string.Empty;
-		string FDateFormat = string.Empty;
+		string FDateFormat = null;
 		int FPageSize = 10;
 		int FPageIndex = -1;
 		int FPageCount = -1;

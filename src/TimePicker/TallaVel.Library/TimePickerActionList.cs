@@ -35,6 +35,9 @@ namespace TallaVel {
 
     public override DesignerActionItemCollection GetSortedActionItems() {
       DesignerActionItemCollection items = new DesignerActionItemCollection();
+      items.Add(new DesignerActionPropertyItem("DisplayType", "Display Type"));
+      items.Add(new DesignerActionPropertyItem("ID", "ID"));
+      items.Add(new DesignerActionPropertyItem("TimeFormat", "Time Format"));
       return items;
     }
 

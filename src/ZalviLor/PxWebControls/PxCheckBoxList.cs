@@ -673,6 +673,7 @@ namespace TallaVel
                     value.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                     value.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
                     value.StateChange += new StateChangeEventHandler(xqu_StateChange);                    
+                    value.AfterScroll += new AfterScrollEventHandler(xqu_AfterScroll);
                 }
                 else
                 {                    
@@ -682,6 +683,7 @@ namespace TallaVel
                         xqu.BeforeValidPost += new BeforeValidPostEventHandler(value_BeforeValidPost);
                         xqu.BeforePost += new BeforePostEventHandler(PxWebQuery_BeforePost);
                         xqu.StateChange += new StateChangeEventHandler(xqu_StateChange);
+                        xqu.AfterScroll += new AfterScrollEventHandler(xqu_AfterScroll);
                     }
                 }
             }
@@ -834,6 +836,11 @@ namespace TallaVel
                 }
             }
         }
+        private void xqu_AfterScroll(object sender, EventArgs e)
+        {
+            LoadDataFromPxWebQuery();
+        }
+
         private void xqu_StateChange(object sender, EventArgs e)
         {
             PxWebQuery xqu;

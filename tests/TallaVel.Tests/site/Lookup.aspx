@@ -1,7 +1,7 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="System.Data" %>
 <script runat="server">
-    // PxWebQuery qu on one row of lk_item (?id=) with its code lists; the editors show them, the buttons drive qu.
+    // PxWebQuery qu on one row of lk_item (?id=, or the rows up to ?to=) with its code lists; the editors show them, the buttons drive qu.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -15,7 +15,7 @@
             quColor.Open();
             quRegion.SQLSelect = "select region_id, country_code, country_name, region_code, region_name from lk_region order by region_id";
             quRegion.Open();
-            qu.SQLSelect = "select item_id, name, city_id, color_id, paint, tags, size_code, active, doc, country_code, region_code from lk_item where item_id = " + Convert.ToInt32(Request.QueryString["id"]);
+            qu.SQLSelect = "select item_id, name, city_id, color_id, paint, tags, size_code, active, doc, country_code, region_code from lk_item where item_id between " + Convert.ToInt32(Request.QueryString["id"]) + " and " + Convert.ToInt32(Request.QueryString["to"] ?? Request.QueryString["id"]) + " order by item_id";
             qu.AddParamKey("city_id", "city_id", "name", "select city_id, name from city order by city_id");
             qu.AddParamWebQuery("color_id", "color_id", "color_name", "quColor");
             qu.AddParamCheck("active", "Y", "N", false);
@@ -44,6 +44,7 @@
         string a = ((Button)sender).Text;
         if (a == "Edit") qu.Edit();
         if (a == "Post") qu.Post();
+        if (a == "Next") qu.Next();
         if (a == "Cancel") qu.Cancel();
         if (a == "Refresh") { quColor.ReOpen(); cmbColor.Refresh(); }
     }
@@ -74,7 +75,7 @@
 <TallaVel:PxFlyComboBox ID="fly" runat="server" FieldName="place" ChooseValueText="(choose)" />
 <asp:Button ID="btnEdit" runat="server" Text="Edit" OnClick="Act" />
 <asp:Button ID="btnPost" runat="server" Text="Post" OnClick="Act" /><asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClick="Act" />
-<asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="Act" /><asp:Button ID="btnShow" runat="server" Text="Show" />
+<asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="Act" /><asp:Button ID="btnNext" runat="server" Text="Next" OnClick="Act" /><asp:Button ID="btnShow" runat="server" Text="Show" />
 <p>row=<asp:Literal ID="row" runat="server" />=row</p>
 <p>vt=<asp:Literal ID="vtrow" runat="server" />=vt</p>
 <p>codes=<asp:Literal ID="codes" runat="server" />=codes</p>

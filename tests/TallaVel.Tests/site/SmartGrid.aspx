@@ -43,6 +43,7 @@
 <TallaVel:PxSmartGrid ID="sgQuery" runat="server" PxDataSourceIdName="qu" PageSize="4" VisibleFields="id;name;price" OnCreateFields="MakeFields" OnDrawCell="Cell" OnCalculatePageIndex="Calc" />
 <TallaVel:PxSmartGrid ID="sgCards" runat="server" PxDataSourceIdName="qu" PageSize="2" VisibleFields="id;name" OrientationHeader="Vertical" Caption="Card {0}" />
 <TallaVel:PxSmartGrid ID="sgCols" runat="server" PxDataSourceIdName="qu" PageSize="4" VisibleFields="id;name" MultiColumns="2" />
+<TallaVel:PxSmartGrid ID="sgMade" runat="server" PxDataSourceIdName="qu" PageSize="1" VisibleFields="made" />
 <TallaVel:PxSmartGrid ID="sgSql" runat="server" PageSize="4" />
 <TallaVel:PxSmartGrid ID="sgSqlCards" runat="server" PageSize="1" OrientationHeader="Vertical" />
 <asp:Button ID="btnEdit" runat="server" Text="Edit" OnClick="Act" /><asp:Button ID="btnSort" runat="server" Text="Sort" OnClick="Act" />
