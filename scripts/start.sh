@@ -30,6 +30,7 @@ http {
   include /etc/nginx/mime.types;
   server {
     listen 127.0.0.1:8080;
+    charset utf-8;
     root $root/example;
     index Default.aspx;
     location / {
