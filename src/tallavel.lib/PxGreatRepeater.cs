@@ -764,6 +764,8 @@ namespace TallaVel
         /// </summary>
         void Dso_StateChange(object sender, EventArgs e)
         {
+            if (!((PxWebQuery)sender).Active)
+                return;
             bFromForm = false;
             Controls.Clear();
             RecreateChildControls();

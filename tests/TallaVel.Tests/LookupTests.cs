@@ -188,6 +188,22 @@ namespace TallaVel.Tests
             Assert.Equal("N", Checked(b.Html, "rblActive"));
         }
 
+        // site/Reload.aspx: Close(true), the same settings and Open() in one postback
+        [Fact]
+        public void ControlsShowTheReopenedQueryInTheSameResponse()
+        {
+            Db.Execute("replace into lk_item values (21, 'Chair', 2, 1, 'Red', 'DarkRed', 'M', 'Y', 'chair', 'SK', 'KE')");
+            Db.Execute("replace into lk_item values (22, 'Table', 1, 3, 'Green', 'Green', 'L', 'N', 'table', 'CZ', 'PR')");
+            Browser b = new Browser(site);
+            b.Get("Reload.aspx", "id=21&to=22");
+            b.Post(new Dictionary<string, string> { { "btnNext", "Next" } });
+            b.Post(new Dictionary<string, string> { { "btnReload", "Reload" } });
+            Assert.Equal(200, b.Last.Status);
+            Assert.Equal("Green|L|N", Ticked(b.Html) + "|" + Checked(b.Html, "rblSize") + "|" + Checked(b.Html, "rblActive"));
+            Assert.Equal(2, Regex.Matches(b.Html, ">(Chair|Table)<").Count);
+            Assert.Contains(">200</span>", b.Html);
+        }
+
         private static string Labels(string html)
         {
             return string.Join(",", Regex.Matches(html, "id=\"fly_cmbComboBox_[a-z_]*\"[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));

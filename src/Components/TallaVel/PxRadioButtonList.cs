@@ -678,7 +678,8 @@ namespace TallaVel
 
         private void xqu_AfterScroll(object sender, EventArgs e)
         {
-            LoadDataFromPxWebQuery();
+            if (((PxWebQuery)sender).Active)
+                LoadDataFromPxWebQuery();
         }
 
         private void xqu_StateChange(object sender, EventArgs e)

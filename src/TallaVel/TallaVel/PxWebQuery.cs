@@ -911,6 +911,7 @@ namespace TallaVel
                 LastQueryRefresh = DateTime.Now;
                 StateQuery = eStateQuery.sqBrowse;
                 OnAfterOpen(EventArgs.Empty);
+                OnAfterScroll(EventArgs.Empty);
             }
         }
 
