@@ -45,6 +45,7 @@ CREATE TABLE lk_region (
 );
 INSERT INTO lk_region VALUES (1, 'SK', 'Slovakia', 'BA', 'Bratislava'), (2, 'SK', 'Slovakia', 'KE', 'Kosice'),
   (3, 'CZ', 'Czechia', 'PR', 'Praha'), (4, 'CZ', 'Czechia', 'BR', 'Brno');
+CREATE SEQUENCE seq_item_id START WITH 100;
 CREATE TABLE lk_item (
   item_id INT NOT NULL PRIMARY KEY,
   name VARCHAR(40) NOT NULL,
@@ -61,6 +62,7 @@ CREATE TABLE lk_item (
 
 -- PxGreatRepeater: a contact's numbered fields, up to three rows of phone (PxEdit), city (code list, PxComboBox),
 -- met (date, PxJSDatePicker) and town (key of the fly combo place, PxFlyComboBox).
+CREATE SEQUENCE seq_contact_id START WITH 100;
 CREATE TABLE contact (
   contact_id INT NOT NULL PRIMARY KEY,
   name VARCHAR(40) NOT NULL,

@@ -550,6 +550,8 @@ namespace TallaVel
                 {
                     PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
                     PxWebQuery xquDetail = GetPxWebQueryFromName(fWebQueryName_Detail);
+                    if (xqu.Count == 0)
+                        return; // no current record: no value to show
 
                     string filter = string.Empty;
                     bool ExistsNull = true;

@@ -383,7 +383,7 @@ namespace TallaVel
                 if (!bFromForm) TableView = new ArrayList(); // the rows of the record the query has moved to
                 for (short n1 = 1; n1 < MaxCountRepeat + 1; n1++)
                 {
-                    if (!Page.IsPostBack || !bFromForm)
+                    if ((!Page.IsPostBack || !bFromForm) && Dso.Count > 0)
                     {
                         for (short n2 = 0; n2 < ArrFieldNames.Count; n2++)
                         {
@@ -649,7 +649,11 @@ namespace TallaVel
                                 if (!String.IsNullOrEmpty(CssClass)) lb1.CssClass = CssClass;
                                 pnl.Controls.Add(lb1);
 
-                                if (Dso.IsFieldParamWebQuery(NameField))
+                                if (Dso.Count == 0)
+                                {
+                                    lb1.Text = string.Empty;
+                                }
+                                else if (Dso.IsFieldParamWebQuery(NameField))
                                 {
                                     lb1.Text = Dso.GetValueFromParamWebQuery(NameField, Dso.Fields[NameField].ToString());
                                 }

@@ -204,6 +204,27 @@ namespace TallaVel.Tests
             Assert.Contains(">200</span>", b.Html);
         }
 
+        // site/Empty.aspx: the lookups and the repeater on queries with no rows are drawn empty, and enter the first record
+        [Fact]
+        public void LookupsAndRepeaterOnAQueryWithNoRowsEnterTheFirstRecord()
+        {
+            Db.Execute("delete from lk_item where name = 'First'");
+            Db.Execute("delete from contact where name = 'First'");
+            Browser b = new Browser(site);
+            b.Get("Empty.aspx");
+            Assert.Equal(200, b.Last.Status);
+            Assert.Equal("(choose)|(choose)", Chosen(b.Html, "cmbColor") + "|" + Chosen(b.Html, "cmbPaint"));
+            Click(b, "Insert");
+            Click(b, null, new Dictionary<string, string> { { "fly$cmbComboBox_country_name", "Czechia" } }, "fly$cmbComboBox_country_name");
+            Click(b, "Post", new Dictionary<string, string>
+            {
+                { "edName", "First" }, { "cmbColor", "Green" }, { "cmbPaint", "#003366" }, { "fly$cmbComboBox_region_name", "Brno" },
+                { "edContact", "First" }, { "rep$$PHONE_1", "123" }, { "rep$$CITY_1", "Wien" }, { "rep$$PLACE_1$cmbComboBox_name", "Praha" }
+            });
+            Assert.Equal("3|#003366|CZ|BR", Db.Scalar("select concat_ws('|', color_id, paint, country_code, region_code) from lk_item where name = 'First'"));
+            Assert.Equal("123|3|2", Db.Scalar("select concat_ws('|', phone1, city1, town1) from contact where name = 'First'"));
+        }
+
         private static string Labels(string html)
         {
             return string.Join(",", Regex.Matches(html, "id=\"fly_cmbComboBox_[a-z_]*\"[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));

@@ -901,7 +901,10 @@ namespace TallaVel
                         {
                             this.Items.Add(list[i]);
                         }
-                        this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString())));
+                        if (xqu.Count > 0)
+                        {
+                            this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString())));
+                        }
                     }
 
 

@@ -910,8 +910,11 @@ namespace TallaVel
                             AddColorItem(this, Color.White, ChooseValueText);
                             for (int i = 0; (i < arList.Length); i++)
                                 AddColorItem(this, arList[i]);
-                            this.SelectedValue = xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString());
-                            this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString())));
+                            if (xqu.Count > 0)
+                            {
+                                this.SelectedValue = xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString());
+                                this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.GetValueFromParamWebQuery(FieldName, xqu.Fields[FieldName].ToString())));
+                            }
                         }
 
                     }
@@ -943,8 +946,11 @@ namespace TallaVel
                         AddColorItem(this, "#F0F8FF"); 
                         AddColorItem(this, "#0022CC"); 
                     
-                        this.SelectedValue = xqu.Fields[FieldName].ToString();
-                        this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.Fields[FieldName].ToString()));
+                        if (xqu.Count > 0)
+                        {
+                            this.SelectedValue = xqu.Fields[FieldName].ToString();
+                            this.SelectedIndex = this.Items.IndexOf(this.Items.FindByValue(xqu.Fields[FieldName].ToString()));
+                        }
                     }
                 }
             }
