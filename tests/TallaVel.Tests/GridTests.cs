@@ -195,6 +195,31 @@ namespace TallaVel.Tests
             }
         }
 
+        [Fact]
+        public void SuperGridSavesARowWhoseQueryHasALinkColumn()
+        {
+            Browser b = new Browser(site);
+            b.Get("SuperGrid.aspx", "link=1");
+            string html = Click(b, "3", "Edit");
+            Assert.Contains("<a href='docs/3.pdf'>Clamp</a></span>", html);
+            Assert.DoesNotContain("$doclink\"", html);
+            try
+            {
+                html = Click(b, null, "Update", "name", "Clamp 2");
+                Assert.Equal("3|Clamp 2|03.05.2019|7.00|Wien|Y|Clamp 2", Row(html, "3"));
+                Assert.Equal("Clamp 2|2019-05-03|7.00|3|Y", Gadget(3));
+
+                Click(b, null, "Edit");
+                html = Click(b, null, "Post", "name", "Clamp 3");
+                Assert.Equal("2|sqBrowse|Clamp 3", State(html));
+                Assert.Equal("Clamp 3|2019-05-03|7.00|3|Y", Gadget(3));
+            }
+            finally
+            {
+                Db.Execute("update gadget set name = 'Clamp' where id = 3");
+            }
+        }
+
         // the PxSmartGrid's table: rows " / " between them, cells "|" between them, tags left out
         private static string Grid(string html, string id)
         {

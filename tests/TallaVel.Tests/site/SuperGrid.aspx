@@ -18,6 +18,7 @@
                 qu.SQLSelect = "select id, name, made, price, id_city, active from gadget order by id";
                 qu.AddParamWebQuery("id_city", "city_id", "name", quCity);
                 qu.AddParamCheck("active", "Y", "N", false);
+                if (Request.QueryString["link"] != null) qu.AddParamLink("doclink", "name", "id", "docs/", ".pdf");
                 qu.Open();
             }
             grid.PxVisibleButtons = Request.QueryString["buttons"] ?? "SEDI";

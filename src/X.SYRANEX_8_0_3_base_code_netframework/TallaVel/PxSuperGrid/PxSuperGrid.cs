@@ -1024,6 +1024,8 @@ namespace TallaVel
                           strTitle, Header[dtb.Columns[iPos].ColumnName].ToolTip, Header[dtb.Columns[iPos].ColumnName].ReadOnly, Header[dtb.Columns[iPos].ColumnName].NoSort, this);
                         col.EditItemTemplate = new PxDynamicallyTemplatedPxSuperGrid(
                           ListItemType.EditItem, dtb.Columns[iPos].ColumnName, dtb.Columns[iPos].DataType.Name, "", Header[dtb.Columns[iPos].ColumnName].ReadOnly, this);
+                        if (dtb.Columns[iPos].ReadOnly) // an Expression column of the query (fly combo, link ...) is shown, not written
+                            col.EditItemTemplate = col.ItemTemplate;
 
                         if (iColWidth != 0)
                             col.HeaderStyle.Width = iColWidth;
@@ -1054,6 +1056,8 @@ namespace TallaVel
                         strTitle, Header[dtb.Columns[i].ColumnName].ToolTip, Header[dtb.Columns[i].ColumnName].ReadOnly, Header[dtb.Columns[i].ColumnName].NoSort, this);
                     col.EditItemTemplate = new PxDynamicallyTemplatedPxSuperGrid(
                           ListItemType.EditItem, dtb.Columns[i].ColumnName, dtb.Columns[i].DataType.Name, "", Header[dtb.Columns[i].ColumnName].ReadOnly, this);
+                    if (dtb.Columns[i].ReadOnly) // an Expression column of the query (fly combo, link ...) is shown, not written
+                        col.EditItemTemplate = col.ItemTemplate;
 
                     
                     col.HeaderStyle.Width = 120;
