@@ -553,8 +553,7 @@ namespace TallaVel
         nIndex = aLine.IndexOf(";");
         aItem  = aLine.Substring(0, nIndex);
         aItem  = aItem.Trim();
-        if (aItemList.IndexOf(aItem) == -1)
-           aItemList.Add(aItem);
+        aItemList.Add(aItem);  // as listed: the key and the value lists pair by position
         aLine  = aLine.Substring(nIndex+1);
       }
       return aItemList;
@@ -639,7 +638,7 @@ namespace TallaVel
         if (quQuery.IsFieldParamKey(FieldName))
         {
           string myValue = quQuery.GetKeyFromParamKey(FieldName,
-               quQuery.Fields[FieldName].ToString());
+               trInternalRow[FieldName].ToString());
           return myValue;
         }
         else
@@ -647,7 +646,7 @@ namespace TallaVel
           if (quQuery.IsFieldParamWebQuery(FieldName))
           {
             string myValue = quQuery.GetValueFromParamWebQuery(FieldName,
-                 quQuery.Fields[FieldName].ToString());
+                 trInternalRow[FieldName].ToString());
             return myValue;
           }
           else

@@ -188,7 +188,7 @@ namespace TallaVel
                                         else
                                         {
                                             string expression;
-                                            expression = @"^\d{20}\s$";
+                                            expression = @"^\+?\d[\d\s/-]{0,19}$";
 
                                             if (System.Text.RegularExpressions.Regex.IsMatch(Value, expression)) return true;
                                             else return false;
@@ -225,7 +225,8 @@ namespace TallaVel
                                                 if (EnumValidationTest == PxValidation.vtValidationTest.vtValidToMaxNumber.ToString())
                                                 {
                                                     if (string.IsNullOrEmpty(Value)) Value = "0";
-                                                    if (Convert.ToInt32(Value) <= LengthValueField) return true;
+                                                    decimal dValue;
+                                                    if (decimal.TryParse(Value, NumberStyles.Integer, CultureInfo.CurrentCulture, out dValue) && dValue <= LengthValueField) return true;
                                                     else return false;
                                                 }
                                                 else
@@ -233,7 +234,8 @@ namespace TallaVel
                                                     if (EnumValidationTest == PxValidation.vtValidationTest.vtValidToMinNumber.ToString())
                                                     {
                                                         if (string.IsNullOrEmpty(Value)) Value = "0";
-                                                        if (Convert.ToInt32(Value) >= LengthValueField) return true;
+                                                        decimal dValue;
+                                                        if (decimal.TryParse(Value, NumberStyles.Integer, CultureInfo.CurrentCulture, out dValue) && dValue >= LengthValueField) return true;
                                                         else return false;
                                                     }
                                                     else

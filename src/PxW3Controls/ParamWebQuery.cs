@@ -110,6 +110,7 @@ namespace TallaVel
             PxWebQuery myPxQueryMain = oSender;
             PxWebQuery myPxQuery = myPxQueryMain.GetPxWebQueryFromName(PxWebQueryName);
             while (sFieldName.IndexOf(".") != -1) sFieldName = sFieldName.Substring(sFieldName.IndexOf(".") + 1);
+            while (sKeyName.IndexOf(".") != -1) sKeyName = sKeyName.Substring(sKeyName.IndexOf(".") + 1);
             #endregion
 
             if (sValueKey != string.Empty)
@@ -131,7 +132,7 @@ namespace TallaVel
                     }
                     else
                     {
-                        aDataRow = myPxQuery.DataSource().Select(sKeyName + "=" + sValueKey);
+                        aDataRow = myPxQuery.DataSource().Select(sKeyName + " = '" + (sValueKey ?? string.Empty).Replace("'", "''") + "'");
                     }
                     if (aDataRow.Length > 0)
                     {
@@ -169,7 +170,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    aDataRow = myPxQuery.DataSource().Select(FieldNameIn + " = " + ValueIn);
+                    aDataRow = myPxQuery.DataSource().Select(FieldNameIn + " = '" + ValueIn.Replace("'", "''") + "'");
                 }
                 if (aDataRow.Length != 0)
                 {
@@ -207,7 +208,7 @@ namespace TallaVel
             }
             else
             {
-                aDataRow = myPxQuery.DataSource().Select(sFieldName + " = " + sValueKey);
+                aDataRow = myPxQuery.DataSource().Select(sFieldName + " = '" + (sValueKey ?? string.Empty).Replace("'", "''") + "'");
             }
             if (aDataRow.Length != 0)
             {
@@ -259,6 +260,7 @@ namespace TallaVel
             int iDataRow = -1;
             PxWebQuery myPxQueryMain = oSender;
             PxWebQuery myPxQuery = myPxQueryMain.GetPxWebQueryFromName(PxWebQueryName);
+            while (sFieldName.IndexOf(".") != -1) sFieldName = sFieldName.Substring(sFieldName.IndexOf(".") + 1);
             #endregion
             iDataRow = myPxQuery.DataSource().Columns[sFieldName].Ordinal;
             DataRow[] aDataRow = myPxQuery.DataSource().Select(sFilterExpresion, sFieldName);

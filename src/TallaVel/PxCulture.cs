@@ -11,9 +11,15 @@ namespace TallaVel
     public static class PxCulture
     {
         private static string sFullPathAssembly = string.Empty;  // FullPathAssembly
-        static CultureInfo ciCulture;  // Culture
+        // Culture and CultureType belong to the request, as users of other cultures run theirs at the same time (outside a request, to the process)
+        static CultureInfo ciCulture { get { return (CultureInfo)Store["PxCulture.Culture"]; } set { Store["PxCulture.Culture"] = value; } }  // Culture
         private static Assembly asCultureAssembly = null;  // CultureAssembly
-        private static Type ctCultureType = null;    // CultureType
+        private static Type ctCultureType { get { return (Type)Store["PxCulture.CultureType"]; } set { Store["PxCulture.CultureType"] = value; } }    // CultureType
+        private static readonly System.Collections.Hashtable aProcessStore = new System.Collections.Hashtable();
+        static System.Collections.IDictionary Store
+        {
+            get { return System.Web.HttpContext.Current != null ? System.Web.HttpContext.Current.Items : aProcessStore; }
+        }
 
 
         #region Property
@@ -40,6 +46,7 @@ namespace TallaVel
             set
             {
                 ciCulture = value;
+                ctCultureType = null;
                 System.Web.UI.Page p = System.Web.HttpContext.Current.Handler as System.Web.UI.Page;
                 p.UICulture = value.ToString();
                 p.Culture = value.ToString();

@@ -188,6 +188,25 @@ namespace TallaVel.Tests
             Assert.Equal("N", Checked(b.Html, "rblActive"));
         }
 
+        [Fact]
+        public void CodeListNamedWithItsTableListsFilteredShowsAndSaves()
+        {
+            Browser b = Open(site, 23, "&table=lk_color.&filter=color_name%20like%20%27gr%25%27");
+            Assert.Equal("(choose),Green", Options(b.Html, "cmbColor"));
+            Assert.StartsWith("23|Chair|Praha|Red|", Out(b.Html, "vt"));
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "cmbColor", "Green" } });
+            Assert.Equal(3, Col(23, "color_id"));
+        }
+
+        [Fact]
+        public void RadioButtonListTakesRepeatedTexts()
+        {
+            Browser b = Open(site, 24, "&sizes=Small;Small;Large");
+            Assert.Equal("S,M,L", string.Join(",", Regex.Matches(b.Html, "name=\"rblSize\"[^>]*value=\"(.)\"").Cast<Match>().Select(m => m.Groups[1].Value)));
+            Assert.Contains("|Small|", Out(b.Html, "vt"));
+        }
+
         // site/Reload.aspx: Close(true), the same settings and Open() in one postback
         [Fact]
         public void ControlsShowTheReopenedQueryInTheSameResponse()

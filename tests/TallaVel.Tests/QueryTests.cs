@@ -156,6 +156,15 @@ namespace TallaVel.Tests
         }
 
         [Fact]
+        public void FindADecimalUnderACultureWithADecimalComma()
+        {
+            Browser b = new Browser(site);
+            b.Get("Query.aspx");
+            Click(b, "Last");
+            Assert.Equal("0|3|sqBrowse|1|Anna", Click(b, "FindNum", "1200,5"));
+        }
+
+        [Fact]
         public void ReadOnlyQueryAlertsInsteadOfEditing()
         {
             Browser b = new Browser(site);

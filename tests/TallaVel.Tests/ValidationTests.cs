@@ -55,6 +55,21 @@ namespace TallaVel.Tests
         }
 
         [Fact]
+        public void CultureSetInOneRequestStaysInIt()
+        {
+            Assert.Contains("de-DE|", new Browser(site).Get("Culture.aspx", "keep=1"));
+            Assert.Contains("en-US</form>", new Browser(site).Get("Culture.aspx", "show=1"));
+        }
+
+        [Fact]
+        public void TelephoneAndNumberRulesOnOrdinaryInput()
+        {
+            Assert.Equal(new[] { "", "", "Enter a valid telephone number." }, Check("f=name&rule=vtValidToTelefon&v=%2B421%20905%20123%20456|02/1234%205678|phone"));
+            Assert.Equal(new[] { "The value is greater than the maximum allowed.", "The value is greater than the maximum allowed." }, Check("f=name&rule=vtValidToMaxNumber&n=5&v=abc|99999999999"));
+            Assert.Equal(new[] { "The value is less than the minimum allowed.", "" }, Check("f=name&rule=vtValidToMinNumber&n=2&v=abc|99999999999"));
+        }
+
+        [Fact]
         public void DateRuleTakesTheDateFormat()
         {
             Assert.Equal(new[] { "", "Enter a valid date." }, Check("f=name&rule=vtValidToDate&v=03/15/2021|15/03/2021"));

@@ -219,7 +219,8 @@ namespace TallaVel
                 {
                     if (Page.Cache[Name + "dtTable"] != null)
                     {
-                        dtTable = (DataTable)Page.Cache[Name + "dtTable"];
+                        // a copy of its own: requests of other users take the same table from Cache at the same time
+                        dtTable = ((DataTable)Page.Cache[Name + "dtTable"]).Copy();
                         dtTable.RowChanging += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanging);
                         dtTable.RowChanged += new System.Data.DataRowChangeEventHandler(this.dtTable_RowChanged);
                         dtTable.RowDeleting += new System.Data.DataRowChangeEventHandler(this.dtTable_RowDeleting);
@@ -807,107 +808,113 @@ namespace TallaVel
 
                 quSelTable.Open();
 
-                if (bReOpen == false)
+                try
                 {
-                    dtTable.Locale = PxCulture.CurrentCulture;
-
-                    if (string.IsNullOrEmpty(SchemaName))
+                    if (bReOpen == false)
                     {
-                        LoadStructTableFromDbEx(TableName);
-                    }
-                    else
-                    {
-                        LoadStructTableFromDbEx(SchemaName + "." + TableName);
-                    }
-                    LoadStructTableFromDataReaderEx(quSelTable);
+                        dtTable.Locale = PxCulture.CurrentCulture;
 
-                    CreateColumnsDtTableEx();
-
-                    if (aListStructTblFromDataReader != null)
-                    {
-                        LoadParamGreatWebQuery((PxWebQuery)(this));
-                        LoadParamLink((PxWebQuery)(this));
-                        LoadParamFlyComboBox((PxWebQuery)(this));
-                        LoadParamDynamicField((PxWebQuery)(this));
-                        OnAfterCreateField(EventArgs.Empty);
-                    }
-                }
-
-                ValidCodeLists();
-
-                int id = 1;
-                bool bJePrvniZaznam = false;
-
-                while (quSelTable.Read())
-                {
-                    bJePrvniZaznam = true;
-
-                    if (dtTable.Columns.Count == 0 && aListStructTblFromDataReader == null)
-                        CreateColumnsDtTableFromCoreQuery(quSelTable);
-
-                    DataRow orow = dtTable.NewRow();
-
-                    for (int l = 0; l < quSelTable.FieldCount; l++)
-                    {
-                        if (IsFieldParamKey(quSelTable.FieldName(l)))
+                        if (string.IsNullOrEmpty(SchemaName))
                         {
-                            string sFieldType = GetFieldType(quSelTable.FieldName(l));
-                            if (GetFieldType(quSelTable.FieldName(l)) == "decimal")
-                            {
-                                string sTempValue = GetValueFromParamKey(quSelTable.FieldName(l), quSelTable.Fields(l).ToString());
-                                if (string.IsNullOrEmpty(sTempValue) == false)
-                                    orow[l] = Convert.ToDecimal(sTempValue);
-                            }
-                            else
-                            {
-                                orow[l] = GetValueFromParamKey(quSelTable.FieldName(l), quSelTable.Fields(l).ToString());
-                            }
-                        }
-                        else if (IsFieldBlob(quSelTable.FieldName(l)))
-                        {
-                            orow[l] = quSelTable.LoadBlobFromField(l);
+                            LoadStructTableFromDbEx(TableName);
                         }
                         else
-                            orow[l] = quSelTable.Fields(l);
-                    }
-                    if (InternalReadOnly == true)
-                    {
-                        if (PK_Name == "IdRecNum")
                         {
-                            orow["IdRecNum"] = id;
-                            id++;
+                            LoadStructTableFromDbEx(SchemaName + "." + TableName);
+                        }
+                        LoadStructTableFromDataReaderEx(quSelTable);
+
+                        CreateColumnsDtTableEx();
+
+                        if (aListStructTblFromDataReader != null)
+                        {
+                            LoadParamGreatWebQuery((PxWebQuery)(this));
+                            LoadParamLink((PxWebQuery)(this));
+                            LoadParamFlyComboBox((PxWebQuery)(this));
+                            LoadParamDynamicField((PxWebQuery)(this));
+                            OnAfterCreateField(EventArgs.Empty);
                         }
                     }
-                    dtTable.Rows.Add(orow);
+
+                    ValidCodeLists();
+
+                    int id = 1;
+                    bool bJePrvniZaznam = false;
+
+                    while (quSelTable.Read())
+                    {
+                        bJePrvniZaznam = true;
+
+                        if (dtTable.Columns.Count == 0 && aListStructTblFromDataReader == null)
+                            CreateColumnsDtTableFromCoreQuery(quSelTable);
+
+                        DataRow orow = dtTable.NewRow();
+
+                        for (int l = 0; l < quSelTable.FieldCount; l++)
+                        {
+                            if (IsFieldParamKey(quSelTable.FieldName(l)))
+                            {
+                                string sFieldType = GetFieldType(quSelTable.FieldName(l));
+                                if (GetFieldType(quSelTable.FieldName(l)) == "decimal")
+                                {
+                                    string sTempValue = GetValueFromParamKey(quSelTable.FieldName(l), quSelTable.Fields(l).ToString());
+                                    if (string.IsNullOrEmpty(sTempValue) == false)
+                                        orow[l] = Convert.ToDecimal(sTempValue);
+                                }
+                                else
+                                {
+                                    orow[l] = GetValueFromParamKey(quSelTable.FieldName(l), quSelTable.Fields(l).ToString());
+                                }
+                            }
+                            else if (IsFieldBlob(quSelTable.FieldName(l)))
+                            {
+                                orow[l] = quSelTable.LoadBlobFromField(l);
+                            }
+                            else
+                                orow[l] = quSelTable.Fields(l);
+                        }
+                        if (InternalReadOnly == true)
+                        {
+                            if (PK_Name == "IdRecNum")
+                            {
+                                orow["IdRecNum"] = id;
+                                id++;
+                            }
+                        }
+                        dtTable.Rows.Add(orow);
+                    }
+
+                    if ((bJePrvniZaznam == false) && (dtTable.Columns.Count == 0) && (aListStructTblFromDataReader == null))
+                        CreateColumnsDtTableFromCoreQuery(quSelTable);
+
+                    dtTable.AcceptChanges();
+
+                    int iCount = dtTable.Rows.Count;
+                    Count = iCount;
+
+                    if (Count == 0)
+                    {
+                        bEof = true;
+                        bBof = true;
+                    }
+
+                    if (ReadOnly)
+                        InternalReadOnly = true;
+
+                    if (iCount > 0)
+                    {
+                        if (ItemIndex >= Count)
+                            ItemIndex = 0;
+
+                        trInternalRow = dtTable.Rows[ItemIndex];
+                    }
+                    RunEvent = true;
                 }
-
-                if ((bJePrvniZaznam == false) && (dtTable.Columns.Count == 0) && (aListStructTblFromDataReader == null))
-                    CreateColumnsDtTableFromCoreQuery(quSelTable);
-
-                dtTable.AcceptChanges();
-
-                int iCount = dtTable.Rows.Count;
-                Count = iCount;
-
-                if (Count == 0)
+                finally
                 {
-                    bEof = true;
-                    bBof = true;
+                    quSelTable.Close();
                 }
 
-                if (ReadOnly)
-                    InternalReadOnly = true;
-
-                if (iCount > 0)
-                {
-                    if (ItemIndex >= Count)
-                        ItemIndex = 0;
-
-                    trInternalRow = dtTable.Rows[ItemIndex];
-                }
-                RunEvent = true;
-
-                quSelTable.Close();
                 LastQueryRefresh = DateTime.Now;
                 StateQuery = eStateQuery.sqBrowse;
                 OnAfterOpen(EventArgs.Empty);
@@ -1042,6 +1049,7 @@ namespace TallaVel
             catch (DataException)
             {
                 bReOpen = false;
+                throw;
             }
         }
 
@@ -1303,7 +1311,7 @@ namespace TallaVel
             iFind = sTempFrom.IndexOf(")", 1);
             if (iFind != -1)
             {
-                SchemaName = sTempFrom = sTempFrom.Substring(0, iFind);
+                sTempFrom = sTempFrom.Substring(0, iFind);
                 sTempFrom = sTempFrom.Trim();
             }
 
@@ -2218,7 +2226,7 @@ namespace TallaVel
             }
             else
             {
-                drFoundRow = dtTable.Select(sFieldName + " = " + value);
+                drFoundRow = dtTable.Select(sFieldName + " = '" + value.Replace("'", "''") + "'");
             }
 
             dTemp = null;
@@ -2292,7 +2300,7 @@ namespace TallaVel
         /// <returns></returns>
         private int pFind(double value, string sFieldName)
         {
-            DataRow[] drFoundRow = dtTable.Select(sFieldName + " = " + value.ToString());
+            DataRow[] drFoundRow = dtTable.Select(sFieldName + " = " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             DataRow dTemp = null;
 
             if (drFoundRow.Length == 0)
@@ -2508,9 +2516,9 @@ namespace TallaVel
             DataRow[] rows = null;
 
             if (DataSource().Columns[FieldNameIn].DataType == typeof(string))
-                rows = DataSource().Select(FieldNameIn + " like '" + ValueIn + "'");
+                rows = DataSource().Select(FieldNameIn + " like '" + ValueIn.Replace("'", "''") + "'");
             else
-                rows = DataSource().Select(FieldNameIn + " = " + ValueIn);
+                rows = DataSource().Select(FieldNameIn + " = '" + ValueIn.Replace("'", "''") + "'");
 
             if (rows.Length > 0)
             {
@@ -2539,7 +2547,7 @@ namespace TallaVel
         {
             DataRow[] rows = null;
 
-            rows = DataSource().Select(FieldNameIn + " = " + ValueIn.ToString());
+            rows = DataSource().Select(FieldNameIn + " = " + ValueIn.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (rows.Length > 0)
             {
                 int ipos = DataSource().Columns[FieldNameOut].Ordinal;

@@ -12,15 +12,16 @@
                 q.ConnectString = Environment.GetEnvironmentVariable("TALLAVEL_DB");
             }
             quColor.SQLSelect = "select color_id, color_name from lk_color order by color_id";
+            string t = Request.QueryString["table"] ?? "";  // "lk_color.": the code list's names qualified with its table
+            qu.AddParamWebQuery("color_id", t + "color_id", t + "color_name", "quColor");
             quColor.Open();
             quRegion.SQLSelect = "select region_id, country_code, country_name, region_code, region_name from lk_region order by region_id";
             quRegion.Open();
             qu.SQLSelect = "select item_id, name, city_id, color_id, paint, tags, size_code, active, doc, country_code, region_code from lk_item where item_id between " + Convert.ToInt32(Request.QueryString["id"]) + " and " + Convert.ToInt32(Request.QueryString["to"] ?? Request.QueryString["id"]) + " order by item_id";
             qu.AddParamKey("city_id", "city_id", "name", "select city_id, name from city order by city_id");
-            qu.AddParamWebQuery("color_id", "color_id", "color_name", "quColor");
             qu.AddParamCheck("active", "Y", "N", false);
             qu.AddParamCheckList("tags", "color_id", "color_name", "quColor");
-            qu.AddParamRadioList("size_code", "S;M;L", "Small;Medium;Large", "Value", "Key");
+            qu.AddParamRadioList("size_code", "S;M;L", Request.QueryString["sizes"] ?? "Small;Medium;Large", "Value", "Key");
             qu.AddParamLink("doclink", "name", "doc", "docs/", ".pdf");
             qu.AddParamDynamicField("label", Label);
             qu.AddParamFlyComboBox("place", "country_code;region_code", "country_code;region_code", "country_name;region_name", "country_name;region_name", "quRegion", "mvValue");

@@ -50,6 +50,7 @@
         if (a == "Hard") { qu.Close(true); qu.Open(); }
         if (a == "Find") qu.Find(txtValue.Text, "name");
         if (a == "FindPK") qu.FindByIdPK(txtValue.Text);
+        if (a == "FindNum") { Culture = "de-DE"; qu.Find(Convert.ToDouble(txtValue.Text), "salary"); }
         if (a == "Post")
         {
             qu.Fields["name"] = txtValue.Text;
@@ -75,6 +76,7 @@
 <asp:Button ID="btnDelete" runat="server" Text="Delete" OnClick="Act" /><asp:Button ID="btnReOpen" runat="server" Text="ReOpen" OnClick="Act" />
 <asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="Act" /><asp:Button ID="btnHard" runat="server" Text="Hard" OnClick="Act" />
 <asp:Button ID="btnFind" runat="server" Text="Find" OnClick="Act" /><asp:Button ID="btnFindPK" runat="server" Text="FindPK" OnClick="Act" />
+<asp:Button ID="btnFindNum" runat="server" Text="FindNum" OnClick="Act" />
 <p>row=<asp:Literal ID="row" runat="server" />=row</p>
 <p>events=<asp:Literal ID="events" runat="server" />=events</p>
 </form></body></html>
