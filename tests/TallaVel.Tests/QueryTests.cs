@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace TallaVel.Tests
@@ -162,6 +164,30 @@ namespace TallaVel.Tests
             b.Get("Query.aspx");
             Click(b, "Last");
             Assert.Equal("0|3|sqBrowse|1|Anna", Click(b, "FindNum", "1200,5"));
+        }
+
+        // Cached: the table kept in Cache, which the requests of all users take
+        [Fact]
+        public void CachedQueryPostsOnceWhileAnotherUserIsInARequest()
+        {
+            Browser a = new Browser(site), b = new Browser(site);
+            try
+            {
+                a.Get("Query.aspx", "cached=1");
+                Click(a, "Insert");
+                Click(a, "Post", "Cached A", "");
+                b.Get("Query.aspx", "cached=1");
+                Click(b, "Insert");
+                Task wait = Task.Run(() => Click(a, "Wait"));
+                Thread.Sleep(500);
+                Assert.EndsWith("|Cached B", Click(b, "Post", "Cached B", ""));
+                wait.Wait();
+                Assert.Equal(1L, Db.Scalar("select count(*) from person where name = 'Cached B'"));
+            }
+            finally
+            {
+                Db.Execute("delete from person where name like 'Cached %'");
+            }
         }
 
         [Fact]

@@ -20,6 +20,7 @@
                 qu.SQLDelete = "delete from person where person_id = @person_id";
             }
             if (Request.QueryString["readonly"] != null) qu.ReadOnly = true;
+            if (Request.QueryString["cached"] != null) qu.Cached = true;
             if (Request.QueryString["minid"] != null) qu.AddParam("minid", "int", 0, "person_id", Convert.ToInt32(Request.QueryString["minid"]));
             if (Request.QueryString["interval"] != null) { qu.IntervalQueryRefresh = Convert.ToInt32(Request.QueryString["interval"]); qu.AutomaticRefresh = true; }
             qu.Open();
@@ -50,6 +51,7 @@
         if (a == "Hard") { qu.Close(true); qu.Open(); }
         if (a == "Find") qu.Find(txtValue.Text, "name");
         if (a == "FindPK") qu.FindByIdPK(txtValue.Text);
+        if (a == "Wait") System.Threading.Thread.Sleep(3000);
         if (a == "FindNum") { Culture = "de-DE"; qu.Find(Convert.ToDouble(txtValue.Text), "salary"); }
         if (a == "Post")
         {
@@ -76,7 +78,7 @@
 <asp:Button ID="btnDelete" runat="server" Text="Delete" OnClick="Act" /><asp:Button ID="btnReOpen" runat="server" Text="ReOpen" OnClick="Act" />
 <asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="Act" /><asp:Button ID="btnHard" runat="server" Text="Hard" OnClick="Act" />
 <asp:Button ID="btnFind" runat="server" Text="Find" OnClick="Act" /><asp:Button ID="btnFindPK" runat="server" Text="FindPK" OnClick="Act" />
-<asp:Button ID="btnFindNum" runat="server" Text="FindNum" OnClick="Act" />
+<asp:Button ID="btnFindNum" runat="server" Text="FindNum" OnClick="Act" /><asp:Button ID="btnWait" runat="server" Text="Wait" OnClick="Act" />
 <p>row=<asp:Literal ID="row" runat="server" />=row</p>
 <p>events=<asp:Literal ID="events" runat="server" />=events</p>
 </form></body></html>
