@@ -162,6 +162,11 @@ namespace TallaVel
 			System.IO.MemoryStream ms = new System.IO.MemoryStream();								
 			pic.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
 			byte[] buffer = ms.ToArray();
+			// Dispose of objects
+			ms.Dispose();
+			b.Dispose();
+			g.Dispose();
+			pic.Dispose();
 			return buffer;				
 		}				
 		private Graphics DrawNum(System.Drawing.Graphics g, int xPos, string Num, string sRectColor, string sFontColor)		
@@ -181,6 +186,8 @@ namespace TallaVel
 			// Dispose of objects
 			drawFont.Dispose();
 			drawBrush.Dispose();
+			drawFormat.Dispose();
+			p.Dispose();
 
 			return g;
 		}
@@ -238,9 +245,9 @@ namespace TallaVel
                 if (stringCols[i].Length == 0)
                     continue;
 
-                string[] stringPair = stringCols[i].Split('=');
+                string[] stringPair = stringCols[i].Split(new char[] { '=' }, 2);
 
-                dictData.Add(stringPair[0], stringPair[1]);
+                dictData.Add(stringPair[0], stringPair.Length > 1 ? stringPair[1] : string.Empty);
             }
         }        
     }

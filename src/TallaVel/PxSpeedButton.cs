@@ -258,7 +258,8 @@ namespace TallaVel
             if (!string.IsNullOrEmpty(Font.Name) || !string.IsNullOrEmpty(Font.Size.ToString()) || !ForeColor.IsEmpty || !this.Enabled)
             {
                 if (!string.IsNullOrEmpty(Font.Name)) fontInString += "face='" + HttpUtility.HtmlEncode(Font.Name) + "' ";
-                if (!string.IsNullOrEmpty(Font.Size.ToString())) fontInString += "size=" + FontSizeConverterToPixels(Font.Size) + " ";
+                if (!string.IsNullOrEmpty(Font.Size.ToString()) && Font.Size.Type != System.Web.UI.WebControls.FontSize.AsUnit) fontInString += "size=" + FontSizeConverterToPixels(Font.Size) + " ";
+                if (Font.Size.Type == System.Web.UI.WebControls.FontSize.AsUnit) fontInString += "style='font-size:" + FontSizeConverterToPixels(Font.Size) + "px' ";
                 if (!ForeColor.IsEmpty) fontInString += "color='" + ForeColor.Name + "' ";
                 fontInString = "<font " + fontInString + ">" + caption + "</font>";
             }

@@ -44,7 +44,7 @@ namespace TallaVel
 			{
 				while (minimumTime < maximumTime)
 				{
-					Input.Items.Add(minimumTime.ToString(BaseControl.ExpandedTimeFormat));
+					Input.Items.Add(minimumTime.ToString(BaseControl.ExpandedTimeFormat, BaseControl.FormatInfo));
 					minimumTime = minimumTime.AddHours(hourIncrement).AddMinutes(minuteIncrement).AddSeconds(secondIncrement);
 				}
 			}
@@ -72,7 +72,7 @@ namespace TallaVel
                 if (!BaseControl.IsNull)
                 {
 					String text = new DateTime(BaseControl.SelectedTime.Ticks)
-						.ToString(BaseControl.ExpandedTimeFormat);
+						.ToString(BaseControl.ExpandedTimeFormat, BaseControl.FormatInfo);
 					Helpers.SetDropDownListsSelectedValue(Input, text);
                 }
                 else

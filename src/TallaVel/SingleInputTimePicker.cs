@@ -47,7 +47,7 @@ namespace TallaVel
 
 		protected int ParseInt(String numberText, String nullText, ref bool validPostedTime)
 		{
-			if (numberText != null && !(numberText.Length == 0 && numberText == nullText))
+			if (numberText != null && !(numberText.Length == 0 || numberText == nullText))
 			{
 				try
 				{

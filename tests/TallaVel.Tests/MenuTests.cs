@@ -96,5 +96,18 @@ namespace TallaVel.Tests
                 + "|  products  |  Products  |            |  0  |  3  |  2      |  \n"
                 + "|  phones    |  Phones    |  products  |  1  |  4  |  1      |  \n", html);
         }
+
+        [Fact]
+        public void AnOkPostedAgainAfterTheEditorClosedChangesNothing()
+        {
+            Browser b = new Browser(site);
+            b.Get("Menu.aspx", "mode=mvDevelop");
+            b.Post(none, "menu", "xdevelop_dsEdit_home");
+            Dictionary<string, string> ok = new Dictionary<string, string> { { "PxMenu$Devel$Text", "Start" }, { "menu$DevelForm$btnOk", "Ok" } };
+            b.Post(ok);
+            string html = b.Post(ok);
+            Assert.Equal(200, b.Last.Status);
+            Assert.Contains("__doPostBack('menu','home')\">Start", html);
+        }
     }
 }

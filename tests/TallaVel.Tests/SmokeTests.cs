@@ -29,5 +29,13 @@ namespace TallaVel.Tests
             Assert.Contains("class='speedbtn_dn'", html);
             Assert.Contains("class='speedbtn_up'", b.Post(new Dictionary<string, string>(), "btn"));
         }
+
+        [Fact]
+        public void SpeedButtonFontSizeInUnitsIsWrittenInPixels()
+        {
+            string html = new Browser(site).Get("SpeedButton.aspx");
+            Assert.Contains("<font style='font-size:12px' >Nine points</font>", html);
+            Assert.Contains("<font size=5 >Large</font>", html);
+        }
     }
 }

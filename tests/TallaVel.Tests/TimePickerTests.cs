@@ -132,6 +132,19 @@ namespace TallaVel.Tests
             Assert.Contains("Coolite.TimePicker.prototype.applyTo = function (inputs) {", scripts);
         }
 
+        [Theory]
+        [InlineData("Embedded", "", "en-US")]
+        [InlineData("Inline", "", "en-US")]
+        [InlineData("Embedded", "de", "de-DE")]
+        public void AnInvariantOrNeutralCultureTakesADatejsCultureThatIsThere(string mode, string culture, string datejs)
+        {
+            Browser b = new Browser(site);
+            string scripts = b.Get("TimePickerScripts.aspx", "mode=" + mode + "&culture=" + culture);
+            foreach (Match m in Regex.Matches(scripts, "src=\"/WebResource.axd\\?([^\"]*)\""))
+                scripts += b.Get("WebResource.axd", HttpUtility.HtmlDecode(m.Groups[1].Value));
+            Assert.Contains("Date.CultureInfo={name:\"" + datejs + "\"", scripts);
+        }
+
         [Fact]
         public void TheScriptsComeFromResourcePathInFileMode()
         {

@@ -93,12 +93,14 @@ namespace TallaVel
             EncoderParameters encoderParameters = new EncoderParameters(1);
             encoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
             bmp.Save(filename, BitmapExtensions.GetEncoder(ImageFormat.Jpeg), encoderParameters);
+            encoderParameters.Dispose();
         }
         public static void SaveJPG100(this Bitmap bmp, Stream stream)
         {
             EncoderParameters encoderParameters = new EncoderParameters(1);
             encoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
             bmp.Save(stream, BitmapExtensions.GetEncoder(ImageFormat.Jpeg), encoderParameters);
+            encoderParameters.Dispose();
         }
 
         public static ImageCodecInfo GetEncoder(ImageFormat format)

@@ -32,8 +32,11 @@ namespace TallaVel {
     private void AddRegisteredClientStyleBlocks() {
       object scriptManager = MicrosoftAJAXScriptManager;
       foreach (System.Collections.DictionaryEntry currentEntry in RegisteredClientStyleBlocks) {
-        owner.Page.ClientScript.RegisterClientScriptBlock(owner.GetType(), currentEntry.Key.ToString(), currentEntry.Value.ToString(), false);
-        owner.Controls.AddAt(0, new LiteralControl(Environment.NewLine + currentEntry.Value.ToString()));
+        if (scriptManager != null) {
+          owner.Page.ClientScript.RegisterClientScriptBlock(owner.GetType(), currentEntry.Key.ToString(), currentEntry.Value.ToString(), false);
+        } else {
+          owner.Controls.AddAt(0, new LiteralControl(Environment.NewLine + currentEntry.Value.ToString()));
+        }
       }
     }
 
@@ -41,8 +44,11 @@ namespace TallaVel {
       bool isASPNETAJAX = BrowserCaps.IsASPNETAJAXPartialRender;
       object scriptManager = MicrosoftAJAXScriptManager;
       foreach (System.Collections.DictionaryEntry currentEntry in RegisteredClientStyleIncludes) {
-        owner.Page.ClientScript.RegisterClientScriptBlock(owner.GetType(), currentEntry.Key.ToString(), currentEntry.Value.ToString(), false);
-        owner.Controls.AddAt(0, new LiteralControl(Environment.NewLine + currentEntry.Value.ToString()));
+        if (isASPNETAJAX || scriptManager != null) {
+          owner.Page.ClientScript.RegisterClientScriptBlock(owner.GetType(), currentEntry.Key.ToString(), currentEntry.Value.ToString(), false);
+        } else {
+          owner.Controls.AddAt(0, new LiteralControl(Environment.NewLine + currentEntry.Value.ToString()));
+        }
       }
     }
 
@@ -105,7 +111,8 @@ namespace TallaVel {
     }
 
     private string CommentMatch(Match m) {
-      if (m.Index != 0) { return ""; }
+      if (m.Groups[1].Success) { return m.ToString(); }
+      if (m.Index != 0 || m.ToString().StartsWith("//")) { return ""; }
       return m.ToString() + "\n";
     }
 
@@ -115,7 +122,7 @@ namespace TallaVel {
         GetManifestResourceStream(fileName))) {
         result = sr.ReadToEnd();
       }
-      return Regex.Replace(result.Replace("\t", "").Replace("\r", ""), @"(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(//.*)", CommentMatch).Replace("\n", "");
+      return Regex.Replace(result.Replace("\t", "").Replace("\r", ""), @"(""(\\.|[^""\\\n])*""|'(\\.|[^'\\\n])*')|(/\*([^*]|[\r\n]|(\*+([^*/]|[\r\n])))*\*+/)|(//.*)", CommentMatch).Replace("\n", "");
     }
 
     internal string GetWebResourceUrl(string resourceName) {
@@ -175,13 +182,13 @@ namespace TallaVel {
     internal void RegisterClientStyleBlock(string key, string styles, bool addScriptTags) {
       if (!IsItemRegistered(key)) {
         ListDictionary test = ScriptBag;
-        string valueToAdd = addScriptTags ? string.Format(StyleTemplate, owner.Page.Server.HtmlEncode(styles)) : styles;
+        string valueToAdd = addScriptTags ? string.Format(StyleTemplate, styles) : styles;
         test.Add(key, valueToAdd);
         ScriptBag = test;
-        if (registeredClientScriptBlocks == null) {
-          registeredClientScriptBlocks = new ListDictionary();
+        if (registeredClientStyleBlocks == null) {
+          registeredClientStyleBlocks = new ListDictionary();
         }
-        registeredClientScriptBlocks.Add(key, valueToAdd);
+        registeredClientStyleBlocks.Add(key, valueToAdd);
       }
     }
 
@@ -192,7 +199,7 @@ namespace TallaVel {
     internal void RegisterClientStyleInclude(string key, string url) {
       if (!IsItemRegistered(key)) {
         ListDictionary test = ScriptBag;
-        string valueToAdd = string.Format(IncludeStyleTemplate, owner.Page.Server.HtmlEncode(owner.ResolveUrl(url)));
+        string valueToAdd = string.Format(IncludeStyleTemplate, owner.ResolveUrl(url));
         test.Add(key, valueToAdd);
         ScriptBag = test;
         if (registeredClientStyleIncludes == null) {

@@ -20,8 +20,8 @@ namespace TallaVel {
       string am = DateTimeFormatInfo.CurrentInfo.AMDesignator;
       string pm = DateTimeFormatInfo.CurrentInfo.PMDesignator;
       bool orLonger = token.Length > 1;
-      string appendAM = orLonger ? am : am.Substring(0, 1);
-      string appendPM = orLonger ? pm : pm.Substring(0, 1);
+      string appendAM = orLonger || am.Length == 0 ? am : am.Substring(0, 1);
+      string appendPM = orLonger || pm.Length == 0 ? pm : pm.Substring(0, 1);
       control.Items.Add(appendAM);
       control.Items.Add(appendPM);
     }

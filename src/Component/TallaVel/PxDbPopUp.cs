@@ -779,6 +779,8 @@ namespace TallaVel
                     string KeyValue = FilterValue;
                     if (wqData.DataSource().Columns[SelectFieldName].DataType == typeof(string))
                         DataRow = wqData.DataSource().Select(SelectFieldName + " like '" + (KeyValue ?? string.Empty).Replace("'", "''") + "'", SelectFieldName);
+                    else if (string.IsNullOrEmpty(KeyValue))
+                        DataRow = new DataRow[0];
                     else
                         DataRow = wqData.DataSource().Select(SelectFieldName + " = " + KeyValue, SelectFieldName);
 

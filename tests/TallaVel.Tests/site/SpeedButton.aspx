@@ -9,5 +9,7 @@
 <body><form id="form1" runat="server">
 <TallaVel:PxSpeedButton ID="btn" runat="server" Caption="Save" ImageUrl="~/images/save.png" Layout="lbTop" AllowUp="false" />
 <TallaVel:PxSpeedButton ID="btnOff" runat="server" Caption="Off" Enabled="false" />
+<TallaVel:PxSpeedButton ID="btnPt" runat="server" Caption="Nine points" Font-Size="9pt" />
+<TallaVel:PxSpeedButton ID="btnLarge" runat="server" Caption="Large" Font-Size="Large" />
 <asp:Label ID="lblClicked" runat="server" />
 </form></body></html>

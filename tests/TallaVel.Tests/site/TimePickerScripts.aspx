@@ -3,6 +3,7 @@
     protected void Page_Load(object sender, EventArgs e)
     {
         tp.RenderJavaScript = (ResourceLocationType)Enum.Parse(typeof(ResourceLocationType), Request["mode"] ?? "Embedded");
+        if (Request["culture"] != null) System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo(Request["culture"]);
     }
 </script>
 <html><head runat="server"><title>TimePicker scripts</title>

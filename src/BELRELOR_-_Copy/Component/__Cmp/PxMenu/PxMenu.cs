@@ -612,7 +612,7 @@ namespace TallaVel
 				if(Page.Request.Form["__EVENTTARGET"] == this.ID.ToString())
 						btnSetActive_Click(Page.Request.Form["__EVENTARGUMENT"], e);
 
-				if (Page.Request.Form[sPxMenuDevelbtnOk] == "Ok")
+				if (Page.Request.Form[sPxMenuDevelbtnOk] == "Ok" && DevelopState != enumDevelopState.dsBrowse)
 						btnSetActive_Click(sPrefixForXDevelop + enumDevelopState.dsDevelopFormOk.ToString() + "_" + Items[SelectedIndex].Name, e);
 
 			    if (Page.Request.Form[sPxMenuDevelbtnStorno] == "Storno")
@@ -874,9 +874,9 @@ namespace TallaVel
 			int iFound = -1;
 			int iMenuLevelSelectParent = -1;
 			Pos = Items.IndexOfName(ItemName);
-			iMenuLevelSelectParent = Items[Pos].Level;
 			if( Pos != -1 && Pos <= Count - 1 )
 			{				
+			 iMenuLevelSelectParent = Items[Pos].Level;
 			 iFound = Pos;
 			 do {
 				 Pos += 1;

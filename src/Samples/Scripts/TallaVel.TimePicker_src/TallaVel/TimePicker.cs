@@ -229,7 +229,8 @@ namespace TallaVel
 		{
 			if (DesignMode)
 			{
-				Attributes.Add("style", "white-space: nowrap; vertical-align: middle;" + Attributes["style"]);
+				Style["white-space"] = "nowrap";
+				Style["vertical-align"] = "middle";
 			}
 
 			writer.AddStyleAttribute("display", "inline");
@@ -336,22 +337,25 @@ namespace TallaVel
 		/// </summary>
 		private void RegisterScripts()
 		{
+			// the Datejs culture file of the current culture; a neutral or invariant culture, or one Datejs has no file of, takes en-US
+			string cultureName = CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name).Name;
+			if (typeof(TimePicker).Assembly.GetManifestResourceInfo("TallaVel.Scripts.Datejs.date-" + cultureName + ".js") == null) cultureName = "en-US";
 			switch (RenderJavaScript)
 			{
 				case ResourceLocationType.Inline:
-					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.Datejs.date-" + Thread.CurrentThread.CurrentCulture.Name + ".js");
+					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.Datejs.date-" + cultureName + ".js");
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.Datejs.time.js");
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.coolite.js");
 					ClientScript.RegisterClientScriptBlock("TallaVel.Scripts.timepicker.js");
 					break;
 				case ResourceLocationType.File:
-					ClientScript.RegisterClientScriptInclude("Datejs_Library", ResolveUrl(ResourcePath + "Datejs/date-" + Thread.CurrentThread.CurrentCulture.Name + ".js"));
+					ClientScript.RegisterClientScriptInclude("Datejs_Library", ResolveUrl(ResourcePath + "Datejs/date-" + cultureName + ".js"));
 					ClientScript.RegisterClientScriptInclude("Datejs_Time_Library", ResolveUrl(ResourcePath + TimeLibraryFileName));
 					ClientScript.RegisterClientScriptInclude("Coolite_Library", ResolveUrl(ResourcePath + "coolite.js"));
 					ClientScript.RegisterClientScriptInclude("TimePicker_Library", ResolveUrl(ResourcePath + JavaScriptFileName));
 					break;
 				case ResourceLocationType.Embedded:
-					ClientScript.RegisterClientScriptInclude("TallaVel.Scripts.Datejs.date-" + Thread.CurrentThread.CurrentCulture.Name + ".js");
+					ClientScript.RegisterClientScriptInclude("TallaVel.Scripts.Datejs.date-" + cultureName + ".js");
 					ClientScript.RegisterClientScriptInclude("TallaVel.Scripts.Datejs.time.js");
 					ClientScript.RegisterClientScriptInclude("TallaVel.Scripts.coolite.js");
 					ClientScript.RegisterClientScriptInclude("TallaVel.Scripts.timepicker.js");
