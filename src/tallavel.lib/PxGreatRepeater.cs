@@ -792,7 +792,7 @@ namespace TallaVel
                     {
                         if (i < (TableView.Count + 1))
                         {
-                            string Fn = ArrFieldNames[j].ToString() + i.ToString();
+                            string Fn = ArrFieldNames[j].ToString() + TableView[i - 1].ToString();
                             string CmpN = "$" + ArrFieldNames[j].ToString() + "_" + TableView[i - 1].ToString();
                             string sValue = GetValueFromContext(CmpN);
 
@@ -802,22 +802,22 @@ namespace TallaVel
                             }
                             else
                             {
-                                if (Dso.IsFieldParamWebQuery(ArrFieldNames[j].ToString() + i.ToString()))
+                                if (Dso.IsFieldParamWebQuery(Fn))
                                 {
-                                    string ssValue = Dso.GetKeyFromParamWebQuery(ArrFieldNames[j].ToString() + i.ToString(), sValue);
+                                    string ssValue = Dso.GetKeyFromParamWebQuery(Fn, sValue);
                                     ValidToField(Dso, Fn, CmpN, ssValue);
                                 }
                                 else
                                 {
-                                    if (Dso.IsFieldParamFlyComboBox(ArrFieldNames[j].ToString() + i.ToString()))
+                                    if (Dso.IsFieldParamFlyComboBox(Fn))
                                     {
                                         // empty
                                     }
                                     else
                                     {
-                                        if (Dso.IsFieldParamKey(ArrFieldNames[j].ToString() + i.ToString()))
+                                        if (Dso.IsFieldParamKey(Fn))
                                         {
-                                            string ssValue = Dso.GetKeyFromParamKey(ArrFieldNames[j].ToString() + i.ToString(), sValue);
+                                            string ssValue = Dso.GetKeyFromParamKey(Fn, sValue);
                                             ValidToField(Dso, Fn, CmpN, ssValue);
                                         }
                                         else

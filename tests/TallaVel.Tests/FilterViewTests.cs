@@ -60,5 +60,21 @@ namespace TallaVel.Tests
                 + " where flt_town.region1 like '1' and flt_shop.town_id=flt_town.town_id;", Filter(b, "town_id_region1", "North"));
             Assert.Equal("Butcher,", Filter(b, "town_id_region1", "South").Split('|')[0]);
         }
+
+        [Fact]
+        public void TextBoxOverThreeFieldsLooksForOneWordInEach()
+        {
+            Browser b = new Browser(site);
+            b.Get("Filter.aspx");
+            Assert.Equal("Anna/Bratislava,|" + Orig + " where (Lower(name) like '%an%' or Lower(note) like '%an%' or Lower(city_id) like '%an%');", Filter(b, "name_note_city_id_", "an"));
+        }
+
+        [Fact]
+        public void FlyComboWithoutParentFiltersByItsFirstLevel()
+        {
+            Browser b = new Browser(site);
+            Assert.Contains("<option value=\"Beta\">Beta</option>", b.Get("FilterCascade.aspx", "fly=1"));
+            Assert.Equal("Butcher,|select shop_id, name, town_id from flt_shop where flt_shop.town_id = 2;", Filter(b, "place_town_id", "Beta"));
+        }
     }
 }

@@ -157,5 +157,24 @@ namespace TallaVel.Tests
             Assert.Contains("value=\"1234567890123\"", Tag(html, "rep_$PHONE_1"));
             Assert.Equal("111|n|333|1|n|3|2020-01-02|n|n|2|n|n", Row(1));
         }
+
+        [Fact]
+        public void ARowAfterADeletedOneIsValidatedAsItsOwnFields()
+        {
+            Browser b = new Browser(site);
+            b.Get("Repeater.aspx", "id=3&valid=phone2");
+            b.Post(new Dictionary<string, string> { { "btnEdit", "Edit" } });
+            Click(b, "Delete", 1);
+            try
+            {
+                string html = b.Post(new Dictionary<string, string> { { "rep$$PHONE_2", "" }, { "rep$$PLACE_2$cmbComboBox_name", Choose }, { "btnPost", "Post" } });
+                Assert.Contains("This field is required.", Text(html, "lblRrep$$PHONE_2"));
+                Assert.Equal("301|302|n|n|n|n|n|2018-01-01|n|1|2|n", Row(3));
+            }
+            finally
+            {
+                Db.Execute("replace into contact values (3, 'Greta', '301', '302', NULL, NULL, NULL, NULL, NULL, '2018-01-01', NULL, 1, 2, NULL)");
+            }
+        }
     }
 }

@@ -220,6 +220,35 @@ namespace TallaVel.Tests
             }
         }
 
+        [Fact]
+        public void SuperGridRaisesACommandOnceAndSavesAListKeyAndADateAsValidated()
+        {
+            Browser b = new Browser(site);
+            b.Get("SuperGrid.aspx", "ro=id&valid=1");
+            Assert.Contains("commands=Edit;=commands", Click(b, "2", "Edit"));
+            try
+            {
+                string html = Click(b, "2", "Update", "id_city", "Wien", "made", "31. 12. 2020");
+                Assert.Contains("commands=Update;=commands", html);
+                Assert.Equal("Bolt & <Nut>|2020-12-31|0.20|3|Y", Gadget(2));
+            }
+            finally
+            {
+                Db.Execute("update gadget set made = '2021-04-02', id_city = 2 where id = 2");
+            }
+        }
+
+        [Fact]
+        public void SuperGridsInAMasterPageEditACheckFieldAndPageAPlainTable()
+        {
+            Browser b = new Browser(site);
+            string html = b.Get("GridMaster.aspx");
+            Assert.Contains("<td>5</td>", html);
+            Assert.DoesNotContain("<td>6</td>", html);
+            Assert.Contains("[ 3 ]", html);
+            Assert.Matches("type=\"checkbox\" name=\"ctl00\\$main\\$grid\\$ctl02\\$active\" checked=\"checked\"", Click(b, null, "Edit"));
+        }
+
         // the PxSmartGrid's table: rows " / " between them, cells "|" between them, tags left out
         private static string Grid(string html, string id)
         {
@@ -290,6 +319,26 @@ namespace TallaVel.Tests
             {
                 Db.Execute("update gadget set name = 'Anvil' where id = 1");
             }
+        }
+
+        [Fact]
+        public void SmartGridKeepsItsStateApartFromAGridOfTheSameIdOnAnotherPage()
+        {
+            Browser b = new Browser(site);
+            b.Get("SmartGrid.aspx");
+            site.Host.Process("GridMaster.aspx", "", null, b.Last.Cookies[0].Split(';')[0]);
+            Assert.Equal("id|name / 5|Easel / 6|File / 7|Gauge / 8|Hammer / [ 1 ] Page 2 [ 3 ]", Grid(Page(b, "sgSql", 2), "sgSql"));
+        }
+
+        [Fact]
+        public void SmartGridWithNoRowsClosesItsConnection()
+        {
+            Browser b = new Browser(site);
+            b.Get("GridMaster.aspx");
+            object before = Db.Scalar("select count(*) from information_schema.processlist");
+            for (int i = 0; i < 5; i++)
+                b.Get("GridMaster.aspx");
+            Assert.Equal(before, Db.Scalar("select count(*) from information_schema.processlist"));
         }
     }
 }

@@ -373,7 +373,7 @@ namespace TallaVel {
                 if (sender is CheckBox) {
                     PxSuperGrid pxsg = (PxSuperGrid)oSender;
                     if (pxsg.PxDataSourceIdName != string.Empty) {
-                        PxWebQuery pxdc = ((PxWebQuery)pxsg.Page.FindControl(pxsg.PxDataSourceIdName));
+                        PxWebQuery pxdc = pxsg.GetPxWebQueryFromName(pxsg.PxDataSourceIdName);
                         CheckBox check = (CheckBox)sender;
                         check.Checked = pxsg.IsPostUpdate ? o.ToString() == "on" : pxdc.GetValueFromParamCheck(FieldName, o.ToString());
                     }

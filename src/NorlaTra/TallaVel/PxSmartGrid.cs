@@ -205,99 +205,103 @@ namespace TallaVel {
 		{
 			base.OnInit(e);
 			if (!Page.IsPostBack) return;
+			// the grid's state is kept per page: another page's grid may have the same ID
+			string sKey = Page.AppRelativeVirtualPath + this.ID;
 
-			if (Page.Session[this.ID + "PxSmartGridFields"] != null)
+			if (Page.Session[sKey + "PxSmartGridFields"] != null)
 			{
-				aFields = (PxSmartGridFields)Page.Session[this.ID + "PxSmartGridFields"];
+				aFields = (PxSmartGridFields)Page.Session[sKey + "PxSmartGridFields"];
 			}
-			if (Page.Session[this.ID + "PxDataSourceIdName"] != null)
+			if (Page.Session[sKey + "PxDataSourceIdName"] != null)
 			{
-				FPxDataSourceIdName = (string)Page.Session[this.ID + "PxDataSourceIdName"];
+				FPxDataSourceIdName = (string)Page.Session[sKey + "PxDataSourceIdName"];
 			}
-			if (Page.Session[this.ID + "VisibleFields"] != null)
+			if (Page.Session[sKey + "VisibleFields"] != null)
 			{
-				FVisibleFields = (string)Page.Session[this.ID + "VisibleFields"];
+				FVisibleFields = (string)Page.Session[sKey + "VisibleFields"];
 			}
-			if (Page.Session[this.ID + "DateFormat"] != null)
+			if (Page.Session[sKey + "DateFormat"] != null)
 			{
-				FDateFormat = (string)Page.Session[this.ID + "DateFormat"];
+				FDateFormat = (string)Page.Session[sKey + "DateFormat"];
 			}
-			if (Page.Session[this.ID + "PageSize"] != null)
+			if (Page.Session[sKey + "PageSize"] != null)
 			{
-				FPageSize = Convert.ToInt32(Page.Session[this.ID + "PageSize"]);
+				FPageSize = Convert.ToInt32(Page.Session[sKey + "PageSize"]);
 			}
-			if (Page.Session[this.ID + "PageIndex"] != null)
+			if (Page.Session[sKey + "PageIndex"] != null)
 			{
-				FPageIndex = Convert.ToInt32(Page.Session[this.ID + "PageIndex"]);
+				FPageIndex = Convert.ToInt32(Page.Session[sKey + "PageIndex"]);
 			}			
-			if (Page.Session[this.ID + "PageCount"] != null)
+			if (Page.Session[sKey + "PageCount"] != null)
 			{
-				FPageCount = Convert.ToInt32(Page.Session[this.ID + "PageCount"]);
+				FPageCount = Convert.ToInt32(Page.Session[sKey + "PageCount"]);
 			}
-			if (Page.Session[this.ID + "HeaderStyle"] != null)
+			if (Page.Session[sKey + "HeaderStyle"] != null)
 			{
-				HeaderStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[this.ID + "HeaderStyle"];
+				HeaderStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[sKey + "HeaderStyle"];
 			}
-			if (Page.Session[this.ID + "ItemStyle"] != null)
+			if (Page.Session[sKey + "ItemStyle"] != null)
 			{
-				ItemStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[this.ID + "ItemStyle"];
+				ItemStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[sKey + "ItemStyle"];
 			}
-			if (Page.Session[this.ID + "AlternatingItemStyle"] != null)
+			if (Page.Session[sKey + "AlternatingItemStyle"] != null)
 			{
-				AlternatingItemStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[this.ID + "AlternatingItemStyle"];
+				AlternatingItemStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[sKey + "AlternatingItemStyle"];
 			}
-			if (Page.Session[this.ID + "PagerStyle"] != null)
+			if (Page.Session[sKey + "PagerStyle"] != null)
 			{
-				PagerStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[this.ID + "PagerStyle"];
+				PagerStyle = (System.Web.UI.WebControls.TableItemStyle)Page.Session[sKey + "PagerStyle"];
 			}
-			if (Page.Session[this.ID + "TblStyle"] != null)
+			if (Page.Session[sKey + "TblStyle"] != null)
 			{
-				TblStyle = (System.Web.UI.WebControls.TableStyle)Page.Session[this.ID + "TblStyle"];
+				TblStyle = (System.Web.UI.WebControls.TableStyle)Page.Session[sKey + "TblStyle"];
 			}
-			if (Page.Session[this.ID + "OrientationHeader"] != null)
+			if (Page.Session[sKey + "OrientationHeader"] != null)
 			{
-				OrientationHeader = (enumOrientationHeader)Enum.Parse(typeof(enumOrientationHeader), Page.Session[this.ID + "OrientationHeader"].ToString());
+				OrientationHeader = (enumOrientationHeader)Enum.Parse(typeof(enumOrientationHeader), Page.Session[sKey + "OrientationHeader"].ToString());
 			}
-			if (Page.Session[this.ID + "RightColWidth"] != null)
+			if (Page.Session[sKey + "RightColWidth"] != null)
 			{
-				RightColWidth = Unit.Parse(Page.Session[this.ID + "RightColWidth"].ToString(), CultureInfo.CurrentCulture);
+				RightColWidth = Unit.Parse(Page.Session[sKey + "RightColWidth"].ToString(), CultureInfo.CurrentCulture);
 			}
-			if (Page.Session[this.ID + "LeftColWidth"] != null)
+			if (Page.Session[sKey + "LeftColWidth"] != null)
 			{
-				LeftColWidth = Unit.Parse(Page.Session[this.ID + "LeftColWidth"].ToString(), CultureInfo.CurrentCulture);
+				LeftColWidth = Unit.Parse(Page.Session[sKey + "LeftColWidth"].ToString(), CultureInfo.CurrentCulture);
 			}
-			if (Page.Session[this.ID + "EmptyTableNotVisible"] != null)
+			if (Page.Session[sKey + "EmptyTableNotVisible"] != null)
 			{
-				EmptyTableNotVisible =Convert.ToBoolean(Page.Session[this.ID + "EmptyTableNotVisible"]);
+				EmptyTableNotVisible =Convert.ToBoolean(Page.Session[sKey + "EmptyTableNotVisible"]);
 			}
-			if (Page.Session[this.ID + "MultiColumns"] != null)
+			if (Page.Session[sKey + "MultiColumns"] != null)
 			{
-				MultiColumns = Convert.ToInt32(Page.Session[this.ID + "MultiColumns"]);
+				MultiColumns = Convert.ToInt32(Page.Session[sKey + "MultiColumns"]);
 			}
 		}
 
 		protected override void OnUnload(EventArgs e)
 		{
 			base.OnUnload (e);
+			if(quData!=null) quData.Close();
+			string sKey = Page.AppRelativeVirtualPath + this.ID;
 
-			Page.Session[this.ID + "PxSmartGridFields"] = aFields;
-			Page.Session[this.ID + "PxDataSourceIdName"] = FPxDataSourceIdName;
-			Page.Session[this.ID + "VisibleFields"] = FVisibleFields;
-			Page.Session[this.ID + "DateFormat"] = FDateFormat;
-			Page.Session[this.ID + "PageSize"] = FPageSize.ToString();
-			Page.Session[this.ID + "PageIndex"] = FPageIndex.ToString();
-			Page.Session[this.ID + "PageCount"] = FPageCount.ToString();
+			Page.Session[sKey + "PxSmartGridFields"] = aFields;
+			Page.Session[sKey + "PxDataSourceIdName"] = FPxDataSourceIdName;
+			Page.Session[sKey + "VisibleFields"] = FVisibleFields;
+			Page.Session[sKey + "DateFormat"] = FDateFormat;
+			Page.Session[sKey + "PageSize"] = FPageSize.ToString();
+			Page.Session[sKey + "PageIndex"] = FPageIndex.ToString();
+			Page.Session[sKey + "PageCount"] = FPageCount.ToString();
 
-			Page.Session[this.ID + "HeaderStyle"] = HeaderStyle;
-			Page.Session[this.ID + "ItemStyle"] = ItemStyle;
-			Page.Session[this.ID + "AlternatingItemStyle"] = AlternatingItemStyle;
-			Page.Session[this.ID + "PagerStyle"] = PagerStyle;
-			Page.Session[this.ID + "TblStyle"] = TblStyle;
-			Page.Session[this.ID + "OrientationHeader"] = OrientationHeader.ToString();
-			Page.Session[this.ID + "RightColWidth"] = RightColWidth.ToString();
-			Page.Session[this.ID + "LeftColWidth"] = LeftColWidth.ToString();
-			Page.Session[this.ID + "EmptyTableNotVisible"] = EmptyTableNotVisible.ToString();
-			Page.Session[this.ID + "MultiColumns"] = MultiColumns.ToString();
+			Page.Session[sKey + "HeaderStyle"] = HeaderStyle;
+			Page.Session[sKey + "ItemStyle"] = ItemStyle;
+			Page.Session[sKey + "AlternatingItemStyle"] = AlternatingItemStyle;
+			Page.Session[sKey + "PagerStyle"] = PagerStyle;
+			Page.Session[sKey + "TblStyle"] = TblStyle;
+			Page.Session[sKey + "OrientationHeader"] = OrientationHeader.ToString();
+			Page.Session[sKey + "RightColWidth"] = RightColWidth.ToString();
+			Page.Session[sKey + "LeftColWidth"] = LeftColWidth.ToString();
+			Page.Session[sKey + "EmptyTableNotVisible"] = EmptyTableNotVisible.ToString();
+			Page.Session[sKey + "MultiColumns"] = MultiColumns.ToString();
 		}
 		protected override void OnLoad(EventArgs e)
 		{

@@ -2,7 +2,7 @@
 <%@ Import Namespace="TallaVel" %>
 <%@ Import Namespace="System.Data" %>
 <script runat="server">
-    // PxFilterView over PxWebQuery on person: a text box on name, a list on city_id (its code list); rows= shows the rows, sql= what MonitorSQLSelect reported.
+    // PxFilterView over PxWebQuery on person: a text box on name, a list on city_id (its code list), a text box on three fields; rows= shows the rows, sql= what MonitorSQLSelect reported.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -15,6 +15,7 @@
             qu.Open();
             flt.AddParamFilter("name", "Name");
             flt.AddParamFilter("city_id", "City", "", "(any)");
+            flt.AddParamFilter("name;note;city_id", "Any");
             flt.AddParamFilterWhere(Request.QueryString["where"]);
         }
         flt.MonitorSQLSelect += delegate(object s, string sql) { HttpContext.Current.Items["sql"] += sql + ";"; };

@@ -2,7 +2,7 @@
 <%@ Import Namespace="TallaVel" %>
 <%@ Import Namespace="System.Data" %>
 <script runat="server">
-    // PxFilterView with a parent field: shops (qu) by the region of their town (quTown, code list of town_id), region1 being a numbered field of the town.
+    // PxFilterView with a parent field: shops (qu) by the region of their town (quTown, code list of town_id), region1 being a numbered field of the town; ?fly=1 adds a fly combo of the town.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -18,8 +18,10 @@
             quTown.Open();
             qu.SQLSelect = flt.OrigSQLSelect = "select shop_id, name, town_id from flt_shop";
             qu.AddParamWebQuery("town_id", "town_id", "name", "quTown");
+            if (Request.QueryString["fly"] != null) qu.AddParamFlyComboBox("place", "town_id", "town_id", "name", "name", "quTown", "mvValue");
             qu.Open();
             flt.AddParamFilter("town_id", "Region", "region1");
+            if (Request.QueryString["fly"] != null) flt.AddParamFilter("place", "Town");
         }
         flt.MonitorSQLSelect += delegate(object s, string sql) { HttpContext.Current.Items["sql"] += sql + ";"; };
     }

@@ -21,6 +21,7 @@
                 qu.AddParamWebQuery("city" + i, "city_id", "name", "quCity");
                 qu.AddParamFlyComboBox("place" + i, "town" + i, "city_id", "name", "name", "quCity", "mvValue");
             }
+            if (Request.QueryString["valid"] != null) qu.AddParamValidation(Request.QueryString["valid"], "vtIsNotNull");
             qu.AddParamGreatWebQuery("contacts", "phone1;city1;met1;place1;", "<phone1> <city1>", 3, "mvValue");
             qu.Open();
         }

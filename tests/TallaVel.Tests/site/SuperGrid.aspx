@@ -18,6 +18,7 @@
                 qu.SQLSelect = "select id, name, made, price, id_city, active from gadget order by id";
                 qu.AddParamWebQuery("id_city", "city_id", "name", quCity);
                 qu.AddParamCheck("active", "Y", "N", false);
+                if (Request.QueryString["valid"] != null) qu.AddParamValidation("id_city", "vtIsNotNull");
                 if (Request.QueryString["link"] != null) qu.AddParamLink("doclink", "name", "id", "docs/", ".pdf");
                 qu.Open();
             }
@@ -36,6 +37,7 @@
         }
         grid.AllowMultiSelect = grid.AllowMultiSelectFooter = Session["multi"] != null;
         grid.ExSelectedIndexChanged += delegate { events.Text += "Selected;"; };
+        grid.ItemCommand += delegate(object s, DataGridCommandEventArgs a) { commands.Text += a.CommandName + ";"; };
         grid.PxDataSource = qu;
     }
 
@@ -58,4 +60,5 @@
 <asp:Button ID="btnSelected" runat="server" Text="Selected" OnClick="Act" />
 <p>row=<asp:Literal ID="row" runat="server" />=row</p>
 <p>events=<asp:Literal ID="events" runat="server" />=events</p>
+<p>commands=<asp:Literal ID="commands" runat="server" EnableViewState="false" />=commands</p>
 </form></body></html>

@@ -569,7 +569,7 @@ namespace TallaVel
                     }
                 }
                
-                if (VisibleRecordCount)
+                if (VisibleRecordCount && PxDataSourceIdName != string.Empty)
                 {
                     PxWebQuery xqu = this.GetPxWebQueryFromName(PxDataSourceIdName);
                     if (xqu.Count > 0)
@@ -834,7 +834,7 @@ namespace TallaVel
 
         protected override bool OnBubbleEvent(object source, EventArgs e)
         {
-            // Handle event based on the type.
+            // Handle event based on the type (the base raises ItemCommand and the Edit, Update, Cancel, Delete, Select, Sort and Page events).
             base.OnBubbleEvent(source, e);
             bool handled = false;
 
@@ -843,7 +843,6 @@ namespace TallaVel
                 DataGridCommandEventArgs dce = (DataGridCommandEventArgs)e;
 
                 // Set event handled = true - as long as the base method isn't called it will continue to return true - means will continue working
-                this.OnItemCommand(dce);
                 handled = true;
 
                 string cmdName = dce.CommandName;
@@ -1378,7 +1377,7 @@ namespace TallaVel
                         else if (xqu.IsFieldParamKey(xqu.Columns[i].ColumnName))
                             strError = xqu.IsValidField(xqu.Columns[i].ColumnName, xqu.GetKeyFromParamKey(xqu.Columns[i].ColumnName, strValue), null);
                         else if (xqu.IsFieldParamWebQuery(xqu.Columns[i].ColumnName))
-                            strError = xqu.IsValidField(xqu.Columns[i].ColumnName, xqu.GetKeyFromParamWebQuery(xqu.Columns[i].ColumnName, strValue), null);
+                            strError = xqu.IsValidField(xqu.Columns[i].ColumnName, strValue, null); // the list's value is already the key
                         else if (xqu.IsFieldDate(xqu.Columns[i].ColumnName))
                         {
 
@@ -1725,6 +1724,8 @@ namespace TallaVel
         // a date typed in DateFormat (or the culture's short date, as the validation reads it)
         private DateTime ParseDate(string Value)
         {
+            if (TallaVel.PxCulture.DateFormat.IndexOf(". ") == -1)
+                Value = Value.Replace(". ", ".");
             return DateTime.ParseExact(Value, new string[] { this.DateFormat, TallaVel.PxCulture.GetText("sDateShortFormat") }, TallaVel.PxCulture.CurrentCulture, System.Globalization.DateTimeStyles.None);
         }
 

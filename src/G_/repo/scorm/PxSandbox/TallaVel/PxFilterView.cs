@@ -132,7 +132,7 @@ namespace TallaVel
             {
                 for (int i = 0; i < nvc.AllKeys.Length; i++)
                 {
-                    if (nvc.AllKeys[i].IndexOf("$" + sName) != -1)
+                    if (nvc.AllKeys[i].EndsWith("$" + sName))
                     {
                         if (nvc.AllKeys[i].IndexOf(this.ID + "$") != -1)
                         {
@@ -500,6 +500,8 @@ namespace TallaVel
                                 aListParamFilter.Item[i].TypeKompo = "C";
                                 aListParamFilter.Item[i].TypeAddParam = "F";
                                 aListParamFilter.Item[i].TableName = PxWQuery.TableName;
+                                // without a parent the filter lists the fly combo's first level
+                                if (string.IsNullOrEmpty(aListParamFilter.Item[i].ParentFieldName)) aListParamFilter.Item[i].ParentFieldName = PxWQuery.GetKeyFieldsParamFlyComboBox(aFieldNameCopy)[0].ToString();
                             }
                             else
                             {
@@ -671,7 +673,7 @@ namespace TallaVel
                         cmbCombo.Items.Add(sa[i].ToString());
                     }
                 }
-                if (sa.IndexOf(aNewValue) == -1) aNewValue = aChooseValueText;
+                if (sa == null || sa.IndexOf(aNewValue) == -1) aNewValue = aChooseValueText;
                 cmbCombo.SelectedIndex = cmbCombo.Items.IndexOf(cmbCombo.Items.FindByValue(aNewValue));
             }
             if (pxq.IsFieldParamGreatWebQuery(aFieldName))
@@ -741,7 +743,7 @@ namespace TallaVel
                                     cmbCombo.Items.Add(sa[j].ToString());
                                 }
                             }
-                            if (sa.IndexOf(aNewValue) == -1) aNewValue = aChooseValueText;
+                            if (sa == null || sa.IndexOf(aNewValue) == -1) aNewValue = aChooseValueText;
                             cmbCombo.SelectedIndex = cmbCombo.Items.IndexOf(cmbCombo.Items.FindByValue(aNewValue));
                         }
                     }
@@ -1263,6 +1265,7 @@ namespace TallaVel
                             {
                             // tu sa ide brat hodnota SQLSelect bud original alebo vybudovany
                             DataRow[] dr = pxq_FlyCmb.DataSource().Select(aFilterPartWhere);
+                            if (dr.Length == 0) return string.Empty;
                             DataRow drN = dr[0];
                             aGetValueKey = drN[aFlyCmbFieldLastValueList[iIndexFlyCmb].ToString().ToLower()].ToString();
                             }
@@ -1342,6 +1345,7 @@ namespace TallaVel
                             {
                             // tu sa ide brat hodnota SQLSelect bud original alebo vybudovany
                             DataRow[] dr = pxq_FlyCmb.DataSource().Select(aFilterPartWhere);
+                            if (dr.Length == 0) return string.Empty;
                             DataRow drN = dr[0];
                             aGetValueKey = drN[xP.Substring(0,xP.Length-1).ToLower()].ToString();
                             }
@@ -1463,7 +1467,7 @@ namespace TallaVel
                                       for (int j = 0; j < aList.Count; j++)
                                   {
                                       iSpace=iFromSpace+j;
-                                      if(iSpace>aListSpace.Count-1) iSpace=iSpace-aListSpace.Count;
+                                      while(iSpace>aListSpace.Count-1) iSpace=iSpace-aListSpace.Count;
                                     if (pxq.ServerName.ToLower() == "oracle")
                                     {
                             if (GenerateTableNameToSQL)
