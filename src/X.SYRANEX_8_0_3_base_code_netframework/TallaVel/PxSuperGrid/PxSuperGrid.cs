@@ -1617,7 +1617,7 @@ namespace TallaVel
 
                 if ((xqu.StateQuery == PxWebQuery.eStateQuery.sqCancel) && !bDataGrid_Cancel)
                 {
-                    PxWebQuery xquDest = (PxWebQuery)this.Page.FindControl(PxDataSourceIdName);
+                    PxWebQuery xquDest = GetPxWebQueryFromName(PxDataSourceIdName);
 
                     this.EditItemIndex = -1;
 
