@@ -1183,7 +1183,7 @@ namespace TallaVel
                                 result = CreatePartSQLWhere(aPFieldNameCis.ToString().ToLower(), aCFieldNameCis.ToString().ToLower(), aNewValue, 1, pxq_cis, bAddLike, aFindModeVarchar, aTableName);
                             }
                             if (!string.IsNullOrEmpty(result)) result += GetRelationsMiddleTables(pxq, pxq_cis, aFieldName);
-                            if(aAllTableNames.IndexOf(aTableName)==-1) aAllTableNames.Add(aTableName);
+                            if(!string.IsNullOrEmpty(result) && aAllTableNames.IndexOf(aTableName)==-1) aAllTableNames.Add(aTableName);
                             return result;
                         }
                         else
