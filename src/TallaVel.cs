@@ -29,6 +29,12 @@ namespace TallaVel
             else
                 return null;
         }
+        // the button of an editor (pxbtn<UniqueID>_EEE) was clicked: its Click and Command come with the page's postback events
+        internal static void RegisterButtonClick(Control control, bool visibleButton)
+        {
+            if (visibleButton && control.Page.IsPostBack && control.Page.Request.Form["pxbtn" + control.UniqueID + "_EEE"] != null)
+                control.Page.RegisterRequiresRaiseEvent((IPostBackEventHandler)control);
+        }
 
     }
 	public class PxCounter

@@ -98,13 +98,9 @@ namespace TallaVel
             Font.Size=FontUnit.XSmall;
             this.Style["Border"]="solid 0px black";
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + UniqueID + "_EEE";
-                RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + UniqueID + "_EEE";
+            fButton.Text = ButtonText;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -282,6 +278,12 @@ namespace TallaVel
             }
         }
         #endregion
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
+        }
 
         protected virtual void RaisePostBackEvent(string eventArgument)
         {

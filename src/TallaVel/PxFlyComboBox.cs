@@ -517,10 +517,13 @@ namespace TallaVel
                     if (bChooseValue)
                     {
                         DataRow[] drc = xquDetail.DataSource().Select(filter);
-                        DataRow dr = drc[0];
+                        if (drc.Length > 0)
+                        {
+                            DataRow dr = drc[0];
 
-                        for (int i = 0; i < aValueFields.Count; i++)
-                            xqu.Fields[aKeyFields[i].ToString()] = dr[aKeyDetailFields[i].ToString()].ToString();
+                            for (int i = 0; i < aValueFields.Count; i++)
+                                xqu.Fields[aKeyFields[i].ToString()] = dr[aKeyDetailFields[i].ToString()].ToString();
+                        }
                     }
                     else
                     {
@@ -599,7 +602,7 @@ namespace TallaVel
 
         private static string EscapeFilterValue(object value)
         {
-            return Convert.ToString(value).Replace("'", "''");
+            return System.Text.RegularExpressions.Regex.Replace(Convert.ToString(value).Replace("'", "''"), @"[\[\]*%]", "[$0]"); // a quote doubled, LIKE's wildcards and brackets in brackets
         }
 
         public string RCaption
@@ -705,7 +708,7 @@ namespace TallaVel
                 {
                     if (nvc.AllKeys[i].IndexOf("$" + sName) != -1)
                     {
-                        if (nvc.AllKeys[i].IndexOf(this.ID + "$") != -1)
+                        if (nvc.AllKeys[i] == this.UniqueID + "$" + sName)
                         {
                             str = nvc.AllKeys[i].ToString();
                             str = nvc[str];

@@ -96,13 +96,9 @@ namespace TallaVel
             this.Font.Size = FontUnit.XSmall;
             this.Style["Border"] = "solid 0px black";
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-                this.RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+            fButton.Text = ButtonText;
 
         }
 
@@ -233,6 +229,12 @@ namespace TallaVel
             {
                 this.Events.RemoveHandler(EventCommand, value);
             }
+        }
+
+        override protected void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
         }
 
         protected virtual void RaisePostBackEvent(string eventArgument)

@@ -188,13 +188,9 @@ namespace TallaVel
              
             }
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-                RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+            fButton.Text = ButtonText;
         }
       
 
@@ -235,10 +231,10 @@ namespace TallaVel
 
                 string vSCaptionWidth = string.Empty;
                 if (CaptionWidth != 0)
-                    vSCaptionWidth = string.Format("style='width:{0}px;style='vertical-align:middle''", CaptionWidth);
+                    vSCaptionWidth = string.Format("style='width:{0}px; vertical-align:middle'", CaptionWidth);
 
                 if ((string.IsNullOrEmpty(vSCaptionWidth)) && (TableBegin))
-                    vSCaptionWidth = string.Format("style='width:{0}px;style='vertical-align:middle''", 180);
+                    vSCaptionWidth = string.Format("style='width:{0}px; vertical-align:middle'", 180);
 
                 LiteralControl vFirst;
                 if (TableBegin)
@@ -414,6 +410,12 @@ namespace TallaVel
             {
                 Events.RemoveHandler(EventCommand, value);
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
         }
 
         protected virtual void RaisePostBackEvent(string eventArgument)

@@ -267,5 +267,26 @@ namespace TallaVel.Tests
             b.Post(new Dictionary<string, string> { { "pxbtnimg_EEE", "Zoom" } });
             Assert.Equal("image;", Events(b));
         }
+
+        [Fact]
+        public void ButtonClicksThatMoveTheQueryAreSeenByEveryEditor()
+        {
+            Browser b = new Browser(site);
+            b.Get("Editors.aspx");
+            b.Post(new Dictionary<string, string> { { "pxbtnchActive_EEE", "Tick" } });
+            Assert.Equal("2|Boris", Value(b, "edId") + "|" + Value(b, "edName"));
+            b.Post(new Dictionary<string, string> { { "pxbtnimg_EEE", "Zoom" } });
+            Assert.Equal("3|Cyril", Value(b, "edId") + "|" + Value(b, "edName"));
+        }
+
+        [Fact]
+        public void ButtonsTurnedOnAfterTheEditorsBuiltTheirChildrenAreDrawn()
+        {
+            Browser b = new Browser(site);
+            b.Get("Editors.aspx", "late=1");
+            Assert.Equal(200, b.Last.Status);
+            foreach (string id in new[] { "edBorn", "mePhoto", "chActive", "rb", "img" })
+                Assert.Contains("name=\"pxbtn" + id + "_EEE\" value=\"Late\"", b.Html);
+        }
     }
 }

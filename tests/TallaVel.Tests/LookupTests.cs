@@ -125,6 +125,37 @@ namespace TallaVel.Tests
             Assert.DoesNotContain("value=\"" + none + "\"", html);
         }
 
+        [Fact]
+        public void ComboBoxKeepsItsFilterWhenTheQueryInserts()
+        {
+            Browser b = Open(site, 23, "&filter=color_name%20like%20%27gr%25%27");
+            Click(b, "Insert");
+            Assert.Equal("(choose),Green", Options(b.Html, "cmbColor"));
+        }
+
+        [Fact]
+        public void ListButtonsTurnedOnAfterTheListsBuiltTheirChildrenAreDrawn()
+        {
+            Browser b = Open(site, 24, "&late=1");
+            Assert.Equal(200, b.Last.Status);
+            foreach (string id in new[] { "cmbPaint", "chkTags", "rblActive" })
+                Assert.Contains("name=\"pxbtn" + id + "_EEE\" value=\"Late\"", b.Html);
+        }
+
+        // site/Empty.aspx: the colours from the database without a code list of paint leave the combo with no items; paint is required
+        [Fact]
+        public void ColorComboWithNoItemsValidatesItsField()
+        {
+            Db.Execute("delete from lk_item where name = 'First'");
+            Db.Execute("delete from contact where name = 'First'");
+            Browser b = new Browser(site);
+            b.Get("Empty.aspx", "db=1");
+            Click(b, "Insert");
+            Click(b, "Post", new Dictionary<string, string> { { "edName", "First" }, { "edContact", "First" } });
+            Assert.Equal(200, b.Last.Status);
+            Assert.Null(Db.Scalar("select name from lk_item where name = 'First'"));
+        }
+
         private static string Ticked(string html)
         {
             return string.Join(",", Regex.Matches(html, "name=\"chkTags\\$\\d\"[^>]*checked=\"checked\"[^>]*/><label[^>]*>([^<]*)</label>").Cast<Match>().Select(m => m.Groups[1].Value));
@@ -223,6 +254,16 @@ namespace TallaVel.Tests
             });
             Assert.Equal("3|#003366|CZ|BR", Db.Scalar("select concat_ws('|', color_id, paint, country_code, region_code) from lk_item where name = 'First'"));
             Assert.Equal("123|3|2", Db.Scalar("select concat_ws('|', phone1, city1, town1) from contact where name = 'First'"));
+        }
+
+        [Fact]
+        public void FlyComboBoxPostsACombinationWithNoDetailRow()
+        {
+            Browser b = Open(site, 25);
+            Click(b, "Edit");
+            Click(b, "Post", new Dictionary<string, string> { { "fly$cmbComboBox_country_name", "Czechia" }, { "fly$cmbComboBox_region_name", "Kosice" } });
+            Assert.Equal(200, b.Last.Status);
+            Assert.Equal("SK|KE", Col(25, "country_code") + "|" + Col(25, "region_code"));
         }
 
         private static string Labels(string html)

@@ -1016,7 +1016,10 @@ namespace TallaVel
 
                         if (xqu.IsFieldParamWebQuery(FieldName))
                         {
-                            list = xqu.GetListFromParamWebQuery(FieldName);
+                            if (String.IsNullOrEmpty(this.Filter))
+                                list = xqu.GetListFromParamWebQuery(FieldName);
+                            else
+                                list = xqu.GetListFromParamWebQuery(FieldName, this.Filter);
                             this.Items.Clear();
                             this.Items.Add(ChooseValueText);
                             for (int i = 0; i < list.Length; i++)

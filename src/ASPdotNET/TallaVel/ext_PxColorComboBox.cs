@@ -108,13 +108,9 @@ namespace TallaVel
                 Font.Size = FontUnit.XSmall;
                 Style["Border"] = "solid 1px #7f9db9";
             }
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + UniqueID + "_EEE";
-                RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + UniqueID + "_EEE";
+            fButton.Text = ButtonText;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -491,6 +487,12 @@ namespace TallaVel
                 Events.RemoveHandler(EventCommand, value);
             }
         }
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
+        }
+
         protected virtual void RaisePostBackEvent(string eventArgument)
         {
             if (CausesValidation)
@@ -741,7 +743,7 @@ namespace TallaVel
                     string message;
                     PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
 
-                    if (SelectedItem.Value == "")
+                    if (Items.Count == 0 || SelectedItem.Value == "")
                         message = xqu.IsValidField(FieldName, string.Empty);
                     else
                         if (xqu.IsFieldParamWebQuery(FieldName))
@@ -888,7 +890,6 @@ namespace TallaVel
                                 AddColorItem(this, arList[i]);
                             if (xqu.Count==0)
                             {
-                                this.SelectedValue = string.Empty;
                                 this.SelectedIndex = -1;
                             }
                             else

@@ -109,14 +109,9 @@ namespace TallaVel
             }
 
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-
-                RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+            fButton.Text = ButtonText;
 
             if (ThreeState)
             {
@@ -566,6 +561,7 @@ namespace TallaVel
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
 
             NameValueCollection additionalState = null;
             if (this.Page.IsPostBack)

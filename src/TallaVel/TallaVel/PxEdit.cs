@@ -183,16 +183,9 @@ namespace TallaVel
 				this.Style["Border"] = "solid 1px #7f9db9";
 			}
 
-			if (VisibleButton)
-			{
-				fButton = new Button();
-				fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-
-				RaisePostBackEvent(string.Empty);
-
-                fButton.Text = ButtonText;
-
-			}
+			fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+			fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+			fButton.Text = ButtonText;
 		  
         }
         public override bool ReadOnly
@@ -492,6 +485,12 @@ namespace TallaVel
 			{
 				Events.RemoveHandler(PxEdit.EventCommand, value);
 			}
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			PxUtil.RegisterButtonClick(this, VisibleButton);
 		}
 
 		protected virtual void RaisePostBackEvent(string eventArgument)

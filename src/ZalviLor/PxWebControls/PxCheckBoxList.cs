@@ -127,13 +127,9 @@ namespace TallaVel
 
             Style["Border"] = "solid 0px black";
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + UniqueID + "_EEE";
-                RaisePostBackEvent(string.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + UniqueID + "_EEE";
+            fButton.Text = ButtonText;
             
             MemoText.Width = Width;
             MemoText.Height = Height;
@@ -324,6 +320,7 @@ namespace TallaVel
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
 
             LoadDataFromPxWebQuery();
         }

@@ -96,14 +96,9 @@ namespace TallaVel {
             }
     
 
-			if (VisibleButton)
-			{  
-				fButton = new Button(); 
-				fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-				RaisePostBackEvent(string.Empty);
-
-				fButton.Text = ButtonText;
-			} 
+			fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+			fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+			fButton.Text = ButtonText;
 		 } 
 
         protected override void Render(HtmlTextWriter writer)
@@ -287,6 +282,12 @@ namespace TallaVel {
             {
                 this.Events.RemoveHandler(EventCommand, value);
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
         }
 
         protected virtual void RaisePostBackEvent(string eventArgument)
@@ -507,7 +508,7 @@ namespace TallaVel {
                     { if (Checked) sRetVal = CheckedValue; else sRetVal = UnCheckedValue; }
 
 
-                    if (Text.Equals(""))
+                    if (sRetVal.Equals(""))
                         xqu.Fields[FieldName] = DBNull.Value;
                     else
                         xqu.Fields[FieldName] = sRetVal;

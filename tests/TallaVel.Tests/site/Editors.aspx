@@ -1,6 +1,7 @@
 <%@ Page Language="C#" %>
 <script runat="server">
     // PxDbNavigator and the bound editors on table person; the controls bind to the query on every request.
+    // The buttons of chActive and img move the query to the next record.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -17,6 +18,7 @@
                 qu.DataSource().DefaultView.RowFilter = Request.QueryString["filter"];
             }
         }
+        if (Request.QueryString["late"] != null) { chActive.VisibleButton = false; rb.VisibleButton = false; img.VisibleButton = false; }
         bool enc = Request.QueryString["enc"] != null || IsPostBack && edSecret.Visible;
         edSecret.Visible = enc;
         meNote.Visible = !enc;
@@ -25,9 +27,16 @@
         nav.Click += delegate(object s, EventArgs a) { Log("nav:" + ((CommandEventArgs)a).CommandArgument); };
         edName.Click += delegate { Log("edit:" + edName.ButtonText); };
         meNote.Click += delegate { Log("memo"); };
-        chActive.Click += delegate { Log("check"); };
+        chActive.Click += delegate { Log("check"); qu.Next(); };
         rb.Click += delegate { Log("radio"); };
-        img.Click += delegate { Log("image"); };
+        img.Click += delegate { Log("image"); qu.Next(); };
+    }
+
+    // ?late=1: the buttons turned on after the editors built their children
+    protected void Page_PreRenderComplete(object sender, EventArgs e)
+    {
+        if (Request.QueryString["late"] == null) return;
+        edBorn.ButtonText = "Late"; mePhoto.ButtonText = "Late"; chActive.ButtonText = "Late"; rb.ButtonText = "Late"; img.ButtonText = "Late";
     }
 
     void Log(string s) { events.Text += s + ";"; }

@@ -21,6 +21,7 @@
             qu.PK_Name = "item_id";
             qu.AddParamWebQuery("color_id", "color_id", "color_name", "quColor");
             qu.AddParamFlyComboBox("place", "country_code;region_code", "country_code;region_code", "country_name;region_name", "country_name;region_name", "quRegion", "mvValue");
+            if (Request.QueryString["db"] != null) cmbPaint.ColorPalette = PxColorComboBox.PxColorComboBoxPalette.ColorsFromDB; // with no code list of paint: no colours
             qu.Open();
             quContact.SQLSelect = "select * from contact where name = 'First'";
             quContact.PK_Name = "contact_id";

@@ -43,6 +43,7 @@
     {
         string a = ((Button)sender).Text;
         if (a == "Edit") qu.Edit();
+        if (a == "Insert") qu.Insert();
         if (a == "Post") qu.Post();
         if (a == "Next") qu.Next();
         if (a == "Cancel") qu.Cancel();
@@ -59,6 +60,7 @@
             + "|" + qu.GetKeyFromParamCheck("active", false) + "|" + qu.GetValueFromParamCheck("active", Convert.ToString(r["active"]))
             + "|" + qu.GetValueFromParamLinkForGrid("doclink", Convert.ToString(r["doclink"])) + "|" + qu.GetValueFromParamDynamicFieldForGrid("label", Convert.ToString(r["item_id"])));
         colors.Text = cmbPaint.SelectedColorName + "|" + cmbPaint.SelectedColorHexValue;
+        if (Request.QueryString["late"] != null) cmbPaint.ButtonText = chkTags.ButtonText = rblActive.ButtonText = "Late"; // buttons turned on after the lists built their children
     }
 </script>
 <html><head runat="server"><title>Lookups</title></head>
@@ -73,7 +75,7 @@
 <TallaVel:PxRadioButtonList ID="rblSize" runat="server" FieldName="size_code" ThreeState="true" />
 <TallaVel:PxRadioButtonList ID="rblActive" runat="server" FieldName="active"><asp:ListItem Text="Yes" Value="Y" /><asp:ListItem Text="No" Value="N" /></TallaVel:PxRadioButtonList>
 <TallaVel:PxFlyComboBox ID="fly" runat="server" FieldName="place" ChooseValueText="(choose)" />
-<asp:Button ID="btnEdit" runat="server" Text="Edit" OnClick="Act" />
+<asp:Button ID="btnEdit" runat="server" Text="Edit" OnClick="Act" /><asp:Button ID="btnInsert" runat="server" Text="Insert" OnClick="Act" />
 <asp:Button ID="btnPost" runat="server" Text="Post" OnClick="Act" /><asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClick="Act" />
 <asp:Button ID="btnRefresh" runat="server" Text="Refresh" OnClick="Act" /><asp:Button ID="btnNext" runat="server" Text="Next" OnClick="Act" /><asp:Button ID="btnShow" runat="server" Text="Show" />
 <p>row=<asp:Literal ID="row" runat="server" />=row</p>
