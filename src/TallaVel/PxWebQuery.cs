@@ -110,14 +110,14 @@ namespace TallaVel
 
         protected override void OnInit(EventArgs e)
         {
-            string style;
+            string sServerName;
 
             base.OnInit(e);
 
             if (DesignMode == false)
             {
                 RunEvent = false;
-                style = ServerName;
+                sServerName = ServerName;
 
                 if (Cached == false)
                 {
@@ -351,26 +351,26 @@ namespace TallaVel
         {
             if (DesignMode == false)
             {
-                string style = this.UniqueID;
+                string sAttrValue = this.UniqueID;
 
                 if (Page != null)
                 {
                     Page.VerifyRenderingInServerForm(this);
-                    Page.ClientScript.RegisterForEventValidation(style);
+                    Page.ClientScript.RegisterForEventValidation(sAttrValue);
                 }
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "hidden");
-                if (style != null)
+                if (sAttrValue != null)
                 {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Name, style);
+                    writer.AddAttribute(HtmlTextWriterAttribute.Name, sAttrValue);
                 }
                 if (ID != null)
                 {
                     writer.AddAttribute(HtmlTextWriterAttribute.Id, this.ClientID);
                 }
-                style = this.Value;
-                if (style.Length > 0)
+                sAttrValue = this.Value;
+                if (sAttrValue.Length > 0)
                 {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Value, style);
+                    writer.AddAttribute(HtmlTextWriterAttribute.Value, sAttrValue);
                 }
                 writer.RenderBeginTag(HtmlTextWriterTag.Input);
                 writer.RenderEndTag();
@@ -378,8 +378,8 @@ namespace TallaVel
             else
             {
                 base.Render(writer);
-                LiteralControl style = new System.Web.UI.LiteralControl("<b>PxWebQuery:</b><br />");
-                style.RenderControl(writer);
+                LiteralControl aLiteralControl = new System.Web.UI.LiteralControl("<b>PxWebQuery:</b><br />");
+                aLiteralControl.RenderControl(writer);
             }
         }
 
@@ -828,10 +828,10 @@ namespace TallaVel
 
                         if (aListStructTblFromDataReader != null)
                         {
-                            LoadParamGreatWebQuery((PxWebQuery)(this));
-                            LoadParamLink((PxWebQuery)(this));
-                            LoadParamFlyComboBox((PxWebQuery)(this));
-                            LoadParamDynamicField((PxWebQuery)(this));
+                            LoadParamGreatWebQuery(this);
+                            LoadParamLink(this);
+                            LoadParamFlyComboBox(this);
+                            LoadParamDynamicField(this);
                             OnAfterCreateField(EventArgs.Empty);
                         }
                     }
@@ -992,22 +992,22 @@ namespace TallaVel
                 PK_Name = "IdRecNum";
             }
 
-            LoadParamGreatWebQuery((PxWebQuery)(this));
-            LoadParamLink((PxWebQuery)(this));
-            LoadParamFlyComboBox((PxWebQuery)(this));
-            LoadParamDynamicField((PxWebQuery)(this));
+            LoadParamGreatWebQuery(this);
+            LoadParamLink(this);
+            LoadParamFlyComboBox(this);
+            LoadParamDynamicField(this);
 
             OnAfterCreateField(EventArgs.Empty);
         }
 
         private void AddParamInternal(Component.SQLCoreQuery quSelTable)
         {
-            string sParameterName, aDbType, sFiFi;
+            string sParameterName, aDbType, sFieldSubType;
             int iSize;
 
             if (aListParam.Item.Count > 0)
             {
-                sFiFi = string.Empty;
+                sFieldSubType = string.Empty;
                 sParameterName = string.Empty;
                 aDbType = string.Empty;
                 iSize = 0;
@@ -1018,12 +1018,12 @@ namespace TallaVel
                     aDbType = aListParam.Item[i].aDbType.ToString();
                     iSize = aListParam.Item[i].aSize;
 
-                    sFiFi = string.Empty;
+                    sFieldSubType = string.Empty;
                     if (aDbType.ToLower() == "blob")
-                        sFiFi = GetFieldSubType(sParameterName);
+                        sFieldSubType = GetFieldSubType(sParameterName);
 
                     quSelTable.AddParameter(sParameterName, aDbType, iSize,
-                        aListParam.Item[i].aSourceColumn, aListParam.Item[i].aValue, sFiFi);
+                        aListParam.Item[i].aSourceColumn, aListParam.Item[i].aValue, sFieldSubType);
                 }
             }
         }
@@ -3524,10 +3524,10 @@ namespace TallaVel
             string sValueField = string.Empty;
 
             System.Data.DataRow trInternalDTRow = DataSource().Rows.Find(ValueKey);
-            string sCount = Fields[PK_Name].ToString();
+            string sPKValue = Fields[PK_Name].ToString();
             bool bIsInternalRow = false;
 
-            if (trInternalDTRow[PK_Name].ToString() == sCount)
+            if (trInternalDTRow[PK_Name].ToString() == sPKValue)
                 bIsInternalRow = true;
 
             if (aListParamDynamicField != null)
@@ -3552,10 +3552,10 @@ namespace TallaVel
             string sValueField = string.Empty;
 
             System.Data.DataRow trInternalDTRow = DataSource().Rows.Find(ValueKey);
-            string sCount = Fields[PK_Name].ToString();
+            string sPKValue = Fields[PK_Name].ToString();
             bool bIsInternalRow = false;
 
-            if (trInternalDTRow[PK_Name].ToString() == sCount)
+            if (trInternalDTRow[PK_Name].ToString() == sPKValue)
                 bIsInternalRow = true;
 
             ValueKey = "TEXT";
@@ -4719,7 +4719,7 @@ namespace TallaVel
 
         public void LoadObjectSender(ref object ref_obj)
         {
-            ref_obj = (object)this;
+            ref_obj = this;
         }
 
         public void RegisterLoadObjectSender(PxSuperGrid Sender)
