@@ -132,12 +132,12 @@ namespace TallaVel {
                         if (Flag.IndexOf("O") != -1) {
                             PxSuperGrid pxsg = (PxSuperGrid)oSender;
                             if (pxsg.EditItemIndex == -1) {
-                                ImageButton imgdelete = new ImageButton();
-                                imgdelete.ID = "info_button";
-                                imgdelete.ImageUrl = "~/images/info.png";
-                                imgdelete.CommandName = "Info";
-                                imgdelete.ToolTip = "Information";
-                                container.Controls.Add(imgdelete);
+                                ImageButton imginfo = new ImageButton();
+                                imginfo.ID = "info_button";
+                                imginfo.ImageUrl = "~/images/info.png";
+                                imginfo.CommandName = "Info";
+                                imginfo.ToolTip = "Information";
+                                container.Controls.Add(imginfo);
                             }
                         }
                         break;

@@ -346,63 +346,60 @@ namespace TallaVel
                 {
                     if (TableBegin)
                     {
-                        LiteralControl child0 = new LiteralControl("<table>");
-                        this.Controls.Add(child0);
+                        LiteralControl lcTableBegin = new LiteralControl("<table>");
+                        this.Controls.Add(lcTableBegin);
                     }
                 }
                 for (int i = 0; i < aListParamFilter.Item.Count; i++)
                 {
-                    LiteralControl child1 = new LiteralControl("<tr><td>");
-                    this.Controls.Add(child1);
-                    Label label2 = new Label();
-                    label2.Text = aListParamFilter.Item[i].Caption;
-                    label2.ToolTip = "Label";
-                    label2.EnableViewState = false;
-                    Label label1 = label2;
-                    this.Controls.Add(label1);
-                    LiteralControl child2 = new LiteralControl("<td>");
-                    this.Controls.Add(child2);
+                    LiteralControl lcRowBegin = new LiteralControl("<tr><td>");
+                    this.Controls.Add(lcRowBegin);
+                    Label lblCaption = new Label();
+                    lblCaption.Text = aListParamFilter.Item[i].Caption;
+                    lblCaption.ToolTip = "Label";
+                    lblCaption.EnableViewState = false;
+                    this.Controls.Add(lblCaption);
+                    LiteralControl lcCellBegin = new LiteralControl("<td>");
+                    this.Controls.Add(lcCellBegin);
                     if (pxq != null)
                     {
                         if (aListParamFilter.Item[i].TypeKompo == "E")
                         {
-                            TextBox textBox3 = new TextBox();
-                            textBox3.AutoPostBack = true;
-                            textBox3.ToolTip = "Edit";
-                            textBox3.EnableViewState = false;
-                            textBox3.ID = "edtFilter_" + aListParamFilter.Item[i].FieldName.Replace(";", "_") + "_" + aListParamFilter.Item[i].ParentFieldName;
-                            textBox3.Text = aListParamFilter.Item[i].NewValue;
-                            TextBox textBox4 = textBox3;
-                            textBox4.Font.Name = "verdana";
-                            textBox4.Font.Size = FontUnit.XSmall;
-                            textBox4.Style["Border"] = "solid 1px #7f9db9";
-                            this.Controls.Add(textBox4);
+                            TextBox edtFilter = new TextBox();
+                            edtFilter.AutoPostBack = true;
+                            edtFilter.ToolTip = "Edit";
+                            edtFilter.EnableViewState = false;
+                            edtFilter.ID = "edtFilter_" + aListParamFilter.Item[i].FieldName.Replace(";", "_") + "_" + aListParamFilter.Item[i].ParentFieldName;
+                            edtFilter.Text = aListParamFilter.Item[i].NewValue;
+                            edtFilter.Font.Name = "verdana";
+                            edtFilter.Font.Size = FontUnit.XSmall;
+                            edtFilter.Style["Border"] = "solid 1px #7f9db9";
+                            this.Controls.Add(edtFilter);
                         }
                         if (aListParamFilter.Item[i].TypeKompo == "C")
                         {
-                            DropDownList dropDownList3 = new DropDownList();
-                            dropDownList3.AutoPostBack = true;
-                            dropDownList3.ToolTip = "Edit";
-                            dropDownList3.EnableViewState = false;
-                            dropDownList3.ID = "edtFilter_" + aListParamFilter.Item[i].FieldName.Replace(";", "_") + "_" + aListParamFilter.Item[i].ParentFieldName;
-                            DropDownList dropDownList2 = dropDownList3;
-                            dropDownList2.Font.Name = "verdana";
-                            dropDownList2.Font.Size = FontUnit.XSmall;
-                            dropDownList2.Style["Border"] = "solid 1px #7f9db9";
-                            LoadList(aListParamFilter.Item[i].FieldName, dropDownList2, aListParamFilter.Item[i].ChooseValueText, aListParamFilter.Item[i].ParentFieldName, ref aListParamFilter.Item[i].NewValue, pxq, aListParamFilter.Item[i].MiddleFieldName,aListParamFilter.Item[i].WebQueryNameDetail);
-                            this.Controls.Add(dropDownList2);
+                            DropDownList cmbFilter = new DropDownList();
+                            cmbFilter.AutoPostBack = true;
+                            cmbFilter.ToolTip = "Edit";
+                            cmbFilter.EnableViewState = false;
+                            cmbFilter.ID = "edtFilter_" + aListParamFilter.Item[i].FieldName.Replace(";", "_") + "_" + aListParamFilter.Item[i].ParentFieldName;
+                            cmbFilter.Font.Name = "verdana";
+                            cmbFilter.Font.Size = FontUnit.XSmall;
+                            cmbFilter.Style["Border"] = "solid 1px #7f9db9";
+                            LoadList(aListParamFilter.Item[i].FieldName, cmbFilter, aListParamFilter.Item[i].ChooseValueText, aListParamFilter.Item[i].ParentFieldName, ref aListParamFilter.Item[i].NewValue, pxq, aListParamFilter.Item[i].MiddleFieldName,aListParamFilter.Item[i].WebQueryNameDetail);
+                            this.Controls.Add(cmbFilter);
                         }
                     }
 
-                    LiteralControl child4 = new LiteralControl("<br />");
-                    this.Controls.Add(child4);
+                    LiteralControl lcBreak = new LiteralControl("<br />");
+                    this.Controls.Add(lcBreak);
                 }
                 if (aListParamFilter.Item.Count > 0)
                 {
                     if (TableEnd)
                     {
-                        LiteralControl child3 = new LiteralControl("</table>");
-                        this.Controls.Add(child3);
+                        LiteralControl lcTableEnd = new LiteralControl("</table>");
+                        this.Controls.Add(lcTableEnd);
                     }
                 }
             }

@@ -1075,7 +1075,7 @@ namespace TallaVel
         public int GetWidthFromVisibleFields(string aFieldName)
         {
             ArrayList arr = GetListFromVisibleFields();
-            int iPos = -1;
+            int iColWidth = -1;
             if (arr != null)
             {
 
@@ -1084,15 +1084,15 @@ namespace TallaVel
                 for (int j = 0; j < arr.Count; j++)
                 {
                     aValue = arr[j].ToString();
-                    iPos = -1;
+                    iColWidth = -1;
                     i = aValue.IndexOf(":");
                     if (i != -1)
                     {
-                        iPos = Convert.ToInt32(aValue.Substring(i + 1, aValue.Length - (i + 1)));
+                        iColWidth = Convert.ToInt32(aValue.Substring(i + 1, aValue.Length - (i + 1)));
                         aValue = aValue.Substring(0, i);
 
                         if (aValue.ToLower() == aFieldName.ToLower())
-                            return iPos;
+                            return iColWidth;
                     }
                 }
             }

@@ -17,10 +17,10 @@ namespace TallaVel
     {
         public void InstantiateIn(Control container)
         {
-            LinkButton lnkPrev = new LinkButton();
-            lnkPrev.Text = "Unselect";
-            lnkPrev.ID = "lnkUnselect";
-            container.Controls.Add(lnkPrev);
+            LinkButton lnkUnselect = new LinkButton();
+            lnkUnselect.Text = "Unselect";
+            lnkUnselect.ID = "lnkUnselect";
+            container.Controls.Add(lnkUnselect);
         }
     }
 }
