@@ -387,21 +387,21 @@ namespace TallaVel
                     {
                         for (short n2 = 0; n2 < ArrFieldNames.Count; n2++)
                         {
-                            string NmVlVb = string.Empty;
+                            string sNameValue = string.Empty;
                             NameField = ArrFieldNames[n2].ToString() + n1.ToString();
                             if (Dso.IsFieldParamWebQuery(NameField))
                             {
-                                NmVlVb = Dso.GetValueFromParamWebQuery(NameField, Dso.Fields[NameField].ToString());
+                                sNameValue = Dso.GetValueFromParamWebQuery(NameField, Dso.Fields[NameField].ToString());
                             }
                             else if (Dso.IsFieldParamFlyComboBox(NameField))
                             {
-                                NmVlVb = Dso.GetValueFromParamFlyComboBox(NameField, Dso.Fields[NameField].ToString());
+                                sNameValue = Dso.GetValueFromParamFlyComboBox(NameField, Dso.Fields[NameField].ToString());
                             }
                             else
                             {
-                                NmVlVb = Dso.Fields[NameField].ToString();
+                                sNameValue = Dso.Fields[NameField].ToString();
                             }
-                            if ((NmVlVb != "") && (NmVlVb != string.Empty))
+                            if ((sNameValue != "") && (sNameValue != string.Empty))
                             {
                                 if (TableView == null) TableView = new ArrayList();
                                 if (TableView.IndexOf(n1.ToString()) == -1)
@@ -606,9 +606,9 @@ namespace TallaVel
                             {
                                 if (Dso.IsFieldParamFlyComboBox(NameField))
                                 {
-                                    Literal ltr213 = new Literal();
-                                    ltr213.Text = "<TR><TD valign='Top' colspan=2>";
-                                    pnl.Controls.Add(ltr213);
+                                    Literal ltrRowBegin = new Literal();
+                                    ltrRowBegin.Text = "<TR><TD valign='Top' colspan=2>";
+                                    pnl.Controls.Add(ltrRowBegin);
                                     pnl.Controls.Add(fcb);
                                 }
                                 else
@@ -663,7 +663,7 @@ namespace TallaVel
                                 }
                                 if (String.IsNullOrEmpty(lb1.Text))
                                 {
-                                    double dW = (double)this.Width.Value / (double)3;
+                                    double dW = this.Width.Value / (double)3;
                                     lb1.Width = (int)dW;
                                 }
                             }
@@ -1119,16 +1119,16 @@ namespace TallaVel
                 }
             }
 
-            PxFlyComboBox fcb22 = null;
+            PxFlyComboBox fcbFound = null;
             for (int i = 0; i < this.Page.Form.Controls.Count; i++)
             {
                 if (this.Page.Form.Controls[i] is ContentPlaceHolder)
                 {
                     ContentPlaceHolder oCp = this.Page.Form.Controls[i] as ContentPlaceHolder;
-                    fcb22 = (PxFlyComboBox)oCp.FindControl(PxDataSourceIdName);
-                    if (fcb22 != null)
+                    fcbFound = (PxFlyComboBox)oCp.FindControl(PxDataSourceIdName);
+                    if (fcbFound != null)
                     {
-                        return fcb22;
+                        return fcbFound;
                     }
                 }
                 if (this.Page.Form.Controls[i] is UpdatePanel)
@@ -1173,7 +1173,7 @@ namespace TallaVel
                     }
                 }
             }
-            return fcb22;
+            return fcbFound;
         }
      
 
@@ -1210,8 +1210,8 @@ namespace TallaVel
         {
             get
             {
-                object obNmVl = ViewState["AddTableRow"];
-                return ((obNmVl == null) ? false : (bool)obNmVl);
+                object oValue = ViewState["AddTableRow"];
+                return ((oValue == null) ? false : (bool)oValue);
             }
             set
             {

@@ -589,7 +589,7 @@ namespace TallaVel
 		 {
 			for(int iCyklNext = iCyklActual + 1; iCyklNext < Count; iCyklNext ++)
 			{
-				if (FullExpand || Items[iCyklNext].Level == 0 || aTreeSelectNode.IndexOf((object)Items[iCyklNext].Name) != -1)
+				if (FullExpand || Items[iCyklNext].Level == 0 || aTreeSelectNode.IndexOf(Items[iCyklNext].Name) != -1)
 				{
 					if (Items[iCyklNext].InternalVisible)
 					{
@@ -1061,10 +1061,10 @@ namespace TallaVel
 			{
 				if (ModeView == enumModeView.mvOutlook)
 				{
-				   string text = string.Empty;
+				   string sImgCell = string.Empty;
 				   if (!string.IsNullOrEmpty(Items[iCykl].ImageUrl))
-				     text = "<td width='{9}px' onclick=\"javascript:__doPostBack('{1}','{2}')\">\r\n<img id=\"{8}\" src=\"{3}\" alt=\"Image\" border=0>\r\n"; 
-				     else text = "<td style='cursor: pointer;cursor: hand;'>";
+				     sImgCell = "<td width='{9}px' onclick=\"javascript:__doPostBack('{1}','{2}')\">\r\n<img id=\"{8}\" src=\"{3}\" alt=\"Image\" border=0>\r\n"; 
+				     else sImgCell = "<td style='cursor: pointer;cursor: hand;'>";
 
                    StringBuilder sb = new StringBuilder();
 				   if (this.Enabled)
@@ -1072,23 +1072,23 @@ namespace TallaVel
 					   sb.Append("<table id='{7}' style='border-collapse: collapse;' border=0 {0}><tr>\r\n");
                        if (ImagePosition == enumImagePosition.lbLeft)
 					   {                              
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
 					   }
 					   if (ImagePosition == enumImagePosition.lbRight)
 					   {                                
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 					   }
 					   if (ImagePosition == enumImagePosition.lbBottom)
 					   {
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
 						 sb.Append("<tr>");
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 					   }
 					   if (ImagePosition == enumImagePosition.lbTop)
 					   {
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 						 sb.Append("<tr>");
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");                      
 					   }
@@ -1102,10 +1102,10 @@ namespace TallaVel
 				  if (ModeView == enumModeView.mvDevelop)
 				  {
 					string DevelopBar = GetDevelopBar(iCykl);
-                    string text = string.Empty;
+                    string sImgCell = string.Empty;
 				   if (!string.IsNullOrEmpty(Items[iCykl].ImageUrl))
-				     text = "<td width='{9}px' onclick=\"javascript:__doPostBack('{1}','{2}')\">\r\n<img id=\"{8}\" src=\"{3}\" alt=\"Image\" border=0>\r\n"; 
-				     else text = "<td style='cursor: pointer;cursor: hand;'>";
+				     sImgCell = "<td width='{9}px' onclick=\"javascript:__doPostBack('{1}','{2}')\">\r\n<img id=\"{8}\" src=\"{3}\" alt=\"Image\" border=0>\r\n"; 
+				     else sImgCell = "<td style='cursor: pointer;cursor: hand;'>";
 
                    StringBuilder sb = new StringBuilder();
 				   if (this.Enabled)
@@ -1113,14 +1113,14 @@ namespace TallaVel
 					   sb.Append("<table id='{7}' style='border-collapse: collapse;' border=0 {0}><tr>\r\n");
                        if (ImagePosition == enumImagePosition.lbLeft)
 					   {                              
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
 						 sb.Append("<td align='right'>" + DevelopBar);
 					   }
 					   if (ImagePosition == enumImagePosition.lbRight)
 					   {                                
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 						 sb.Append("<td align='right'>" + DevelopBar);
 					   }
 					   if (ImagePosition == enumImagePosition.lbBottom)
@@ -1128,11 +1128,11 @@ namespace TallaVel
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");
 						 sb.Append("<td rowspan=2 align='right'>" + DevelopBar);
 						 sb.Append("<tr>");
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 					   }
 					   if (ImagePosition == enumImagePosition.lbTop)
 					   {
-						 sb.Append(text);
+						 sb.Append(sImgCell);
 						 sb.Append("<td rowspan=2 align='right'>" + DevelopBar);
 						 sb.Append("<tr>");
 						 sb.Append("<td width='{10}px' onclick=\"javascript:__doPostBack('{4}','{5}')\">{6}\r\n");                      
@@ -1254,7 +1254,7 @@ namespace TallaVel
 
 				   for(int iCyklItem = 0; iCyklItem < Items.Count; iCyklItem ++)
 				   {									
-					   if (FullExpand || Items[iCyklItem].Level == 0 || aTreeSelectNode.IndexOf((object)Items[iCyklItem].Name) != -1)
+					   if (FullExpand || Items[iCyklItem].Level == 0 || aTreeSelectNode.IndexOf(Items[iCyklItem].Name) != -1)
 					   {
 						   if (Items[iCyklItem].InternalVisible)
 						   {

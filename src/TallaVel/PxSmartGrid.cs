@@ -653,7 +653,7 @@ namespace TallaVel {
 			GetIntervalForPage(this.PageIndex+1, this.PageCount, out LowInterval, out HighInterval);
 			if(LowInterval != 0)
 			{
-				strbBuilder.Append(this.CreateLinkForPager("...".ToString(), LowInterval));
+				strbBuilder.Append(this.CreateLinkForPager("...", LowInterval));
 				strbBuilder.Append("&nbsp;");
 			}
 			for(int i = LowInterval+1; i < HighInterval+1; i++)
@@ -669,7 +669,7 @@ namespace TallaVel {
 				}
 				if(i !=this.PageCount) strbBuilder.Append("&nbsp;");
 			}
-			if(HighInterval != this.PageCount)strbBuilder.Append(this.CreateLinkForPager("...".ToString(), HighInterval+1));
+			if(HighInterval != this.PageCount)strbBuilder.Append(this.CreateLinkForPager("...", HighInterval+1));
 			mycell.Text = strbBuilder.ToString();
 			
 			if (MultiColumns == 1)
@@ -1127,15 +1127,15 @@ namespace TallaVel {
 		#region Вспомогательные функции
 		private PxWebQuery GetPxWebQueryFromName(string PxDataSourceIdName)
 		{
-			PxWebQuery myPxWebQuery = (PxWebQuery)this.Page.Form.FindControl(PxDataSourceIdName) as PxWebQuery;
+			PxWebQuery myPxWebQuery = (PxWebQuery)this.Page.Form.FindControl(PxDataSourceIdName);
 			if(myPxWebQuery == null)
 			{
 				for(int i =0; i < Page.Form.Controls.Count; i ++)
 				{
                     if (this.Page.Form.Controls[i] is ContentPlaceHolder)
                     {
-                        ContentPlaceHolder myCH = (ContentPlaceHolder)this.Page.Form.Controls[i] as ContentPlaceHolder;
-                        myPxWebQuery = (PxWebQuery)myCH.FindControl(PxDataSourceIdName) as PxWebQuery;
+                        ContentPlaceHolder myCH = (ContentPlaceHolder)this.Page.Form.Controls[i];
+                        myPxWebQuery = (PxWebQuery)myCH.FindControl(PxDataSourceIdName);
                         
                         if (myPxWebQuery != null)
                         {
@@ -1144,7 +1144,7 @@ namespace TallaVel {
                     }
                     if (this.Page.Form.Controls[i] is UpdatePanel)
                     {
-                        UpdatePanel before_myUP = (UpdatePanel)this.Page.Form.Controls[i] as UpdatePanel;
+                        UpdatePanel before_myUP = (UpdatePanel)this.Page.Form.Controls[i];
                         for (int y = 0; y < before_myUP.Controls.Count; y++)
                         {
                             Control myUP = before_myUP.Controls[y];
@@ -1153,8 +1153,8 @@ namespace TallaVel {
                             {
                                 if(myUP.Controls[t] is ContentPlaceHolder)
                                 {
-                                    ContentPlaceHolder myCH = (ContentPlaceHolder)myUP.Controls[t] as ContentPlaceHolder;
-                                    myPxWebQuery = (PxWebQuery)myCH.FindControl(PxDataSourceIdName) as PxWebQuery;
+                                    ContentPlaceHolder myCH = (ContentPlaceHolder)myUP.Controls[t];
+                                    myPxWebQuery = (PxWebQuery)myCH.FindControl(PxDataSourceIdName);
 
                                     if (myPxWebQuery != null)
                                     {
