@@ -208,22 +208,22 @@ namespace TallaVel
                 if (string.IsNullOrEmpty(widthStyle) && TableBegin)
                     widthStyle = string.Format("style='width:{0}px; vertical-align:middle'", 180);
 
-                LiteralControl aaa;
+                LiteralControl lcRowBegin;
                 if (TableBegin)
-                    aaa = new LiteralControl("<table><tr><td align=right " + widthStyle + ">");
+                    lcRowBegin = new LiteralControl("<table><tr><td align=right " + widthStyle + ">");
                 else
-                    aaa = new LiteralControl("<tr><td align=right " + widthStyle + ">");
+                    lcRowBegin = new LiteralControl("<tr><td align=right " + widthStyle + ">");
 
                 if (!AddOnlyTdToLabel)
-                    aaa.RenderControl(writer);
+                    lcRowBegin.RenderControl(writer);
 
                 if (VisibleLabel)
                 {
                     fLabel.RenderControl(writer);
                 }
 
-                LiteralControl aa = new LiteralControl("</td><td style='vertical-align:middle'>");
-                aa.RenderControl(writer);
+                LiteralControl lcTdFirst = new LiteralControl("</td><td style='vertical-align:middle'>");
+                lcTdFirst.RenderControl(writer);
 
                 if (!string.IsNullOrEmpty(ValidError))
                 {
@@ -235,16 +235,16 @@ namespace TallaVel
 
                 if (bEditStateQuery || OnlyCheckBoxList)
                 {
-                    LiteralControl bbc = new LiteralControl("<div id=\"div_overflow" + ID + "\" style=\"overflow:auto;height:" + Height.ToString() + "px; width: " + Width.ToString() + "px;\">\r\n");
-                    bbc.RenderControl(writer);
+                    LiteralControl lcDivBegin = new LiteralControl("<div id=\"div_overflow" + ID + "\" style=\"overflow:auto;height:" + Height.ToString() + "px; width: " + Width.ToString() + "px;\">\r\n");
+                    lcDivBegin.RenderControl(writer);
 
                     base.Width = new Unit(Width - 18);
                     base.Height = new Unit(Height - 2);
                     
                     base.Render(writer);
 
-                    LiteralControl dd = new LiteralControl("</div>");
-                    dd.RenderControl(writer);
+                    LiteralControl lcDivEnd = new LiteralControl("</div>");
+                    lcDivEnd.RenderControl(writer);
                 }
                    else
                 {
@@ -254,8 +254,8 @@ namespace TallaVel
 
                 if (!AddTdToLabel && !AddOnlyTdToLabel)
                 {
-                    LiteralControl a = new LiteralControl("</td><td>");
-                    a.RenderControl(writer);
+                    LiteralControl lcTdButton = new LiteralControl("</td><td>");
+                    lcTdButton.RenderControl(writer);
 
                     if (VisibleButton)
                     {
@@ -264,8 +264,8 @@ namespace TallaVel
 
                     if (!string.IsNullOrEmpty(ValidError))
                     {
-                        LiteralControl a11 = new LiteralControl("<td>");
-                        a11.RenderControl(writer);
+                        LiteralControl lcTdValid = new LiteralControl("<td>");
+                        lcTdValid.RenderControl(writer);
 
                         fRLabel.Text = ValidError;
                         fRLabel.ForeColor = Color.Red;
@@ -275,15 +275,15 @@ namespace TallaVel
                         aTable.RenderControl(writer);
                     }
 
-                    LiteralControl b = new LiteralControl("</td><td>");
-                    b.RenderControl(writer);
+                    LiteralControl lcTdNext = new LiteralControl("</td><td>");
+                    lcTdNext.RenderControl(writer);
                     
-                    LiteralControl c;
+                    LiteralControl lcRowEnd;
                     if (TableEnd)
-                        c = new LiteralControl("</td></tr></table>");
+                        lcRowEnd = new LiteralControl("</td></tr></table>");
                     else
-                        c = new LiteralControl("</td></tr>");
-                    c.RenderControl(writer);
+                        lcRowEnd = new LiteralControl("</td></tr>");
+                    lcRowEnd.RenderControl(writer);
                 }
             }
             else
@@ -734,8 +734,7 @@ namespace TallaVel
                 {
                     return enumAlignLabel.taRightJustify;
                 }
-                enumAlignLabel taLabel = (enumAlignLabel)ViewState["AlignLabel"];
-                return taLabel;
+                return (enumAlignLabel)ViewState["AlignLabel"];
             }
         }
 
@@ -1140,14 +1139,12 @@ namespace TallaVel
 
         public string GetValueParamLink(string sValueKey, PxWebQuery oSender)
         {
-            PxWebQuery xqu;
             DataRow aFila;
             StringBuilder oStr;
 
             if (sValueKey != string.Empty)
             {
-                xqu = oSender;
-                aFila = xqu.DataSource().Rows.Find(sValueKey);
+                aFila = oSender.DataSource().Rows.Find(sValueKey);
                 if (aFila != null)
                 {
                     if (!string.IsNullOrEmpty(aFila[aFieldNameFile].ToString()) && (aFila[aFieldNameFile].ToString().ToLower() != "none"))

@@ -124,9 +124,9 @@ namespace TallaVel
                 }
             if ((ColorPalette != PxColorComboBoxPalette.ColorsFromDB) && (Items.Count > 0))
             {
-                string z = Attributes["onChange"];
-                string c = "this.style.backgroundColor = this.options[this.selectedIndex].style.backgroundColor; this.style.color = this.options[this.selectedIndex].style.color";
-                Attributes["onChange"] = c + ";" + z;
+                string sOnChange = Attributes["onChange"];
+                string sColorScript = "this.style.backgroundColor = this.options[this.selectedIndex].style.backgroundColor; this.style.color = this.options[this.selectedIndex].style.color";
+                Attributes["onChange"] = sColorScript + ";" + sOnChange;
 
                 if (SelectedIndex != -1)
                 {
@@ -172,12 +172,12 @@ namespace TallaVel
                 {
                     fLabel.RenderControl(writer);
                 }
-                LiteralControl td1 = new LiteralControl("<td style='vertical-align:middle'>");
-                td1.RenderControl(writer);
+                LiteralControl tdFirst = new LiteralControl("<td style='vertical-align:middle'>");
+                tdFirst.RenderControl(writer);
                 if (!string.IsNullOrEmpty(ValidError))
                 {
-                    LiteralControl td0= new LiteralControl("<table border=0 margin=0 pading=0><tr><td>");
-                    td0.RenderControl(writer);
+                    LiteralControl tdValidTable= new LiteralControl("<table border=0 margin=0 pading=0><tr><td>");
+                    tdValidTable.RenderControl(writer);
                 }
                 base.Render(writer);
                 if (VisibleButton)
@@ -186,13 +186,13 @@ namespace TallaVel
                 }
                 if (!string.IsNullOrEmpty(ValidError))
                 {
-                    LiteralControl td3 = new LiteralControl("<td>");
-                    td3.RenderControl(writer);
+                    LiteralControl tdValid = new LiteralControl("<td>");
+                    tdValid.RenderControl(writer);
                     fRLabel.Text = ValidError;
                     fRLabel.ForeColor = Color.Red;
                     fRLabel.RenderControl(writer);
-                    LiteralControl td4 = new LiteralControl("</table>");
-                    td4.RenderControl(writer);
+                    LiteralControl tdValidTableEnd = new LiteralControl("</table>");
+                    tdValidTableEnd.RenderControl(writer);
                 }
                 else
                 {
@@ -205,16 +205,16 @@ namespace TallaVel
                 }
                 if (!(AddTdToLabel || AddOnlyTdToLabel))
                 {
-                    LiteralControl td2 = new LiteralControl("<td>");
-                    td2.RenderControl(writer);
-                    LiteralControl td3 = new LiteralControl("<td>");
-                    td3.RenderControl(writer);
-                    LiteralControl E;
+                    LiteralControl tdNext = new LiteralControl("<td>");
+                    tdNext.RenderControl(writer);
+                    LiteralControl tdLast = new LiteralControl("<td>");
+                    tdLast.RenderControl(writer);
+                    LiteralControl tdTableEnd;
                     if (TableEnd)
-                        E = new LiteralControl("</table>");
+                        tdTableEnd = new LiteralControl("</table>");
                     else
-                        E = new LiteralControl("");
-                    E.RenderControl(writer);
+                        tdTableEnd = new LiteralControl("");
+                    tdTableEnd.RenderControl(writer);
                 }
             }
             else
@@ -231,8 +231,8 @@ namespace TallaVel
 
         private void AddColorItem(PxColorComboBox obj, string c)
         {
-            System.Drawing.Color z = System.Drawing.ColorTranslator.FromHtml(c);
-            AddColorItem(obj, z, "");
+            System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml(c);
+            AddColorItem(obj, color, "");
         }
         private void AddColorItem(PxColorComboBox obj, System.Drawing.Color c, string NonColorName="")
         {
@@ -468,8 +468,7 @@ namespace TallaVel
                 {
                     return enumAlignLabel.taRightJustify;
                 }
-                enumAlignLabel i = (enumAlignLabel)ViewState["AlignLabel"];
-                return i;
+                return (enumAlignLabel)ViewState["AlignLabel"];
             }
             set
             {
@@ -582,8 +581,7 @@ namespace TallaVel
                 }
                 else
                 {
-                   string s1 = "Caption: ";
-                    return s1;
+                    return "Caption: ";
                 }
             }
             set
@@ -975,11 +973,11 @@ namespace TallaVel
                         myColors.Add(color);
                     }
             string[] colorValues = new string[myColors.Count];
-            int num2 = 0;
+            int nIndex = 0;
             foreach (string s in myColors)
             {
-                colorValues[num2] = s.ToString();
-                num2++;
+                colorValues[nIndex] = s.ToString();
+                nIndex++;
             }
             return colorValues;
         }

@@ -192,14 +192,14 @@ namespace TallaVel
                 if (String.IsNullOrEmpty(s) && this.TableBegin)
                     s = String.Format("style='width:{0}px;vertical-align:middle'", 180);
 
-                LiteralControl lc7;
+                LiteralControl lcRowBegin;
                 if (this.TableBegin)
-                    lc7 = new LiteralControl(String.Format("<table><tr><td align={0} " + s + ">", PxEdit.AlignString[(int)AlignLabel])); //AlignLabel
+                    lcRowBegin = new LiteralControl(String.Format("<table><tr><td align={0} " + s + ">", PxEdit.AlignString[(int)AlignLabel])); //AlignLabel
                 else
-                    lc7 = new LiteralControl(String.Format("<tr><td align={0} " + s + ">", PxEdit.AlignString[(int)AlignLabel])); //AlignLabel
+                    lcRowBegin = new LiteralControl(String.Format("<tr><td align={0} " + s + ">", PxEdit.AlignString[(int)AlignLabel])); //AlignLabel
 
                 if (!this.AddOnlyTdToLabel)
-                    lc7.RenderControl(writer);
+                    lcRowBegin.RenderControl(writer);
 
                 if (this.VisibleLabel)
                 {
@@ -225,15 +225,15 @@ namespace TallaVel
 
                 if (!String.IsNullOrEmpty(ValidError))
                 {
-                    LiteralControl lc5 = new LiteralControl("<td>");
-                    lc5.RenderControl(writer);
+                    LiteralControl lcTdValid = new LiteralControl("<td>");
+                    lcTdValid.RenderControl(writer);
 
                     fRLabel.Text = ValidError;
                     fRLabel.ForeColor = Color.Red;
                     fRLabel.RenderControl(writer);
 
-                    LiteralControl lc6 = new LiteralControl("</table>");
-                    lc6.RenderControl(writer);
+                    LiteralControl lcValidTableEnd = new LiteralControl("</table>");
+                    lcValidTableEnd.RenderControl(writer);
                 }
                 else
                 {
@@ -249,20 +249,20 @@ namespace TallaVel
 
                 if (!AddTdToLabel && !AddOnlyTdToLabel)
                 {
-                    LiteralControl lc8 = new LiteralControl("<td>");
-                    lc8.RenderControl(writer);
+                    LiteralControl lcTd = new LiteralControl("<td>");
+                    lcTd.RenderControl(writer);
 
-                    LiteralControl lc9 = new LiteralControl("<td>");
-                    lc9.RenderControl(writer);
+                    LiteralControl lcTdNext = new LiteralControl("<td>");
+                    lcTdNext.RenderControl(writer);
 
 
-                    LiteralControl lc10;
+                    LiteralControl lcTableEnd;
                     if (this.TableEnd)
-                        lc10 = new LiteralControl("</table>");
+                        lcTableEnd = new LiteralControl("</table>");
                     else
-                        lc10 = new LiteralControl("");
+                        lcTableEnd = new LiteralControl("");
 
-                    lc10.RenderControl(writer);
+                    lcTableEnd.RenderControl(writer);
                 }
 
             }
@@ -407,8 +407,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    enumAlignLabel enumAlignLabel = (enumAlignLabel)this.ViewState["AlignLabel"];
-                    return enumAlignLabel;
+                    return (enumAlignLabel)this.ViewState["AlignLabel"];
                 }
             }
             set
@@ -544,8 +543,7 @@ namespace TallaVel
                 {
                     return text;
                 }
-                string dboRadky = "Caption: ";
-                return dboRadky;
+                return "Caption: ";
             }
             set
             {

@@ -113,8 +113,8 @@ namespace TallaVel
                 var captionWidth = string.Empty;
                 if (CaptionWidth != 0) captionWidth = string.Format("style='width:{0}px'", CaptionWidth);
                 if (string.IsNullOrEmpty(captionWidth) && TableBegin) captionWidth = string.Format("style='width:{0}px'", 180);
-                var sLit = TableBegin ? new LiteralControl(string.Format("<table><tr><td align={0} " + captionWidth + ">", PxEdit.AlignString[(int)AlignLabel])) : new LiteralControl(string.Format("<tr><td align={0} " + captionWidth + ">", PxEdit.AlignString[(int)AlignLabel]));
-                if (!AddOnlyTdToLabel) sLit.RenderControl(writer);
+                var litRow = TableBegin ? new LiteralControl(string.Format("<table><tr><td align={0} " + captionWidth + ">", PxEdit.AlignString[(int)AlignLabel])) : new LiteralControl(string.Format("<tr><td align={0} " + captionWidth + ">", PxEdit.AlignString[(int)AlignLabel]));
+                if (!AddOnlyTdToLabel) litRow.RenderControl(writer);
                 if (VisibleLabel)
                 {
                     fLabel.RenderControl(writer);
@@ -252,8 +252,7 @@ namespace TallaVel
                 if (ViewState["AlignLabel"] == null) return enumAlignLabel.taRightJustify;
                 else
                 {
-                    enumAlignLabel aModeLabel = (enumAlignLabel) ViewState["AlignLabel"];
-                    return aModeLabel;
+                    return (enumAlignLabel) ViewState["AlignLabel"];
                 }
             }
             set
@@ -386,8 +385,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    string ss = "Caption: ";
-                    return ss;
+                    return "Caption: ";
                 }
             }
 

@@ -177,8 +177,8 @@ namespace TallaVel
                     fLabel.RenderControl(writer);
                 }
 
-                LiteralControl lt1 = new LiteralControl("<td style='vertical-align:middle'>");
-                lt1.RenderControl(writer);
+                LiteralControl ltTdFirst = new LiteralControl("<td style='vertical-align:middle'>");
+                ltTdFirst.RenderControl(writer);
 
                 base.Render(writer);
 
@@ -193,24 +193,24 @@ namespace TallaVel
                     btnNullState.RenderControl(writer);
                 }
 
-                LiteralControl lt2 = new LiteralControl("<td>");
-                lt2.RenderControl(writer);
+                LiteralControl ltTdButton = new LiteralControl("<td>");
+                ltTdButton.RenderControl(writer);
 
                 if (VisibleButton)
                 {
                     fButton.RenderControl(writer);
                 }
 
-                LiteralControl lt3 = new LiteralControl("<td>");
-                lt3.RenderControl(writer);
+                LiteralControl ltTdNext = new LiteralControl("<td>");
+                ltTdNext.RenderControl(writer);
                 
-                LiteralControl lt4;
+                LiteralControl ltTableEnd;
                 if (TableEnd)
-                    lt4 = new LiteralControl("</table>");
+                    ltTableEnd = new LiteralControl("</table>");
                 else
-                    lt4 = new LiteralControl("");
+                    ltTableEnd = new LiteralControl("");
 
-                lt4.RenderControl(writer);
+                ltTableEnd.RenderControl(writer);
             }
             else
             {
@@ -426,8 +426,7 @@ namespace TallaVel
                 if (s != null) return s;
                 else
                 {
-                    String szCaption = "Caption: ";
-                    return szCaption;
+                    return "Caption: ";
                 }
             }
         }
