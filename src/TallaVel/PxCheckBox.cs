@@ -377,8 +377,7 @@ namespace TallaVel {
                 } 
                 else 
                 { 
-                    string strTextDefaultValue = "Caption: ";
-                    return strTextDefaultValue; 
+                    return "Caption: ";
                 }
             } 
             set 

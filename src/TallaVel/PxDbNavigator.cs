@@ -125,8 +125,7 @@ namespace TallaVel
             {
                 if (this.ViewState["RefreshType"] != null)
                 {
-                    dbRefreshType rfType = (dbRefreshType)this.ViewState["RefreshType"];
-                    return rfType;
+                    return (dbRefreshType)this.ViewState["RefreshType"];
                 }
                 else { return dbRefreshType.rfSoft; }
             }

@@ -574,9 +574,7 @@ namespace TallaVel
 				}
 				else
 				{
-					string szDefault = cCaptionText;
-
-					return szDefault;
+					return cCaptionText;
 				}
 			}
 			set
@@ -760,7 +758,7 @@ namespace TallaVel
 					else
 						if (xqu.IsFieldParamWebQuery(FieldName))
 							xqu.Fields[FieldName] = xqu.GetKeyFromParamWebQuery(FieldName, Text);
-						else if (((System.Type)xqu.DataSource().Columns[FieldName].DataType == (System.Type)typeof(System.Byte[])))
+						else if ((xqu.DataSource().Columns[FieldName].DataType == typeof(System.Byte[])))
 						{
 							xqu.Fields[FieldName] =  PxUtil.StrToByteArray(Text);
 						}
@@ -821,8 +819,7 @@ namespace TallaVel
 				}
 				else
 				{
-					enumAlignLabel result = (enumAlignLabel)this.ViewState["AlignLabel"];
-					return result;
+					return (enumAlignLabel)this.ViewState["AlignLabel"];
 				}
 
 			}

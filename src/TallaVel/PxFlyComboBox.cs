@@ -258,21 +258,21 @@ namespace TallaVel
         {
             if (bFromForm)
             {
-                string[] __fValuesComboBox = null;
+                string[] aPrevValuesComboBox = null;
                 if ((string[])this.Page.Session[this.ID + "fValuesComboBox"] != null)
                 {
-                    __fValuesComboBox = (string[])this.Page.Session[this.ID + "fValuesComboBox"];
+                    aPrevValuesComboBox = (string[])this.Page.Session[this.ID + "fValuesComboBox"];
                 }
 
                 for (int i = 0; i < aValueFields.Count; i++)
                     fValuesComboBox[i] = GetValueFromContext(sPref + aValueFields[i].ToString());
 
                 int iIndex = -1;
-                if (__fValuesComboBox != null)
+                if (aPrevValuesComboBox != null)
                 {
                     for (int i = 0; i < aValueFields.Count; i++)
                     {
-                        if (__fValuesComboBox[i] != fValuesComboBox[i])
+                        if (aPrevValuesComboBox[i] != fValuesComboBox[i])
                         {
                             iIndex = i;
                             break;
@@ -434,7 +434,7 @@ namespace TallaVel
             }
             set
             {
-                ViewState["PxDataSourceIdName"] = (string)value;
+                ViewState["PxDataSourceIdName"] = value;
             }
         }
 
@@ -617,7 +617,7 @@ namespace TallaVel
             }
             set
             {
-                ViewState["RCaption"] = (string)value;
+                ViewState["RCaption"] = value;
                 if (fRLabel != null)
                 {
                     if (AddTableRow)
@@ -672,7 +672,7 @@ namespace TallaVel
                         UpdatePanel up = (UpdatePanel)this.Page.Form.Controls[i];
                         for (int m = 0; m < up.Controls.Count; m++)
                         {
-                            Control ctrl = (Control)up.Controls[m];
+                            Control ctrl = up.Controls[m];
                             for (int j = 0; j < ctrl.Controls.Count; j++)
                             {
                                 if (ctrl.Controls[j] is ContentPlaceHolder)
@@ -724,7 +724,7 @@ namespace TallaVel
         #region OnUnload
         protected override void OnUnload(EventArgs e)
         {
-            this.Page.Session[this.ID + "fValuesComboBox"] = (string[])fValuesComboBox;
+            this.Page.Session[this.ID + "fValuesComboBox"] = fValuesComboBox;
             base.OnUnload(e);
         }
         #endregion
@@ -754,7 +754,7 @@ namespace TallaVel
             }
             set
             {
-                ViewState["ChooseValueText"] = (string)value;
+                ViewState["ChooseValueText"] = value;
             }
         }
 

@@ -239,17 +239,17 @@ namespace TallaVel
 
         protected virtual void RaisePostBackEvent(string eventArgument)
         {
-            NameValueCollection str = null;
+            NameValueCollection nvc = null;
             string postbackArgumentSelected = string.Empty;
             if (this.Page.IsPostBack)
             {
-                str = base.Context.Request.Form;
+                nvc = base.Context.Request.Form;
             }
-            if (str != null)
+            if (nvc != null)
             {
-                if (str["pxbtn" + this.UniqueID + "_EEE"] != null)
+                if (nvc["pxbtn" + this.UniqueID + "_EEE"] != null)
                 {
-                    postbackArgumentSelected = str["pxbtn" + this.UniqueID + "_EEE"];
+                    postbackArgumentSelected = nvc["pxbtn" + this.UniqueID + "_EEE"];
                     if (!ButtonText.Equals(postbackArgumentSelected)) ButtonText = postbackArgumentSelected;
                     this.OnClick(EventArgs.Empty);
                     this.OnCommand(new CommandEventArgs(this.CommandName, this.CommandArgument));
@@ -331,8 +331,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    string text = "Caption: ";
-                    return (text);
+                    return "Caption: ";
                 }
 
 
@@ -405,8 +404,7 @@ namespace TallaVel
 
                 else
                 {
-                    enumAlignLabel a = (enumAlignLabel)ViewState["AlignLabel"];
-                    return a;
+                    return (enumAlignLabel)ViewState["AlignLabel"];
                 }
             }
 

@@ -250,13 +250,13 @@ namespace TallaVel
                     fLabel.RenderControl(writer);
                 }
  
-                LiteralControl v0 = new LiteralControl("<td style='vertical-align:middle'>");
-                v0.RenderControl(writer);
+                LiteralControl vTdEdit = new LiteralControl("<td style='vertical-align:middle'>");
+                vTdEdit.RenderControl(writer);
 
                 if (!string.IsNullOrEmpty(ValidError))
                 {
-                    LiteralControl v1 = new LiteralControl("<table border=0 margin=0 pading=0><tr><td>");
-                    v1.RenderControl(writer);
+                    LiteralControl vValidTable = new LiteralControl("<table border=0 margin=0 pading=0><tr><td>");
+                    vValidTable.RenderControl(writer);
                 }
 
                 if (ReadOnly)
@@ -270,15 +270,15 @@ namespace TallaVel
 
                 if (!string.IsNullOrEmpty(ValidError))
                 {
-                    LiteralControl v1 = new LiteralControl("<td>");
-                    v1.RenderControl(writer);
+                    LiteralControl vValidTd = new LiteralControl("<td>");
+                    vValidTd.RenderControl(writer);
 
                     fRLabel.Text = ValidError;
                     fRLabel.ForeColor = System.Drawing.Color.Red;
                     fRLabel.RenderControl(writer);
 
-                    LiteralControl v11 = new LiteralControl("</table>");
-                    v11.RenderControl(writer);
+                    LiteralControl vValidTableEnd = new LiteralControl("</table>");
+                    vValidTableEnd.RenderControl(writer);
                 }
                 else if (!string.IsNullOrEmpty(RCaption))
                 {
@@ -289,18 +289,18 @@ namespace TallaVel
 
                 if ((!AddTdToLabel) && (!AddOnlyTdToLabel))
                 {
-                    LiteralControl v2 = new LiteralControl("<td>");
-                    v2.RenderControl(writer);
-                    LiteralControl v3 = new LiteralControl("<td>");
-                    v3.RenderControl(writer);
+                    LiteralControl vTd = new LiteralControl("<td>");
+                    vTd.RenderControl(writer);
+                    LiteralControl vTdNext = new LiteralControl("<td>");
+                    vTdNext.RenderControl(writer);
 
-                    LiteralControl v4 = new LiteralControl();
+                    LiteralControl vLast = new LiteralControl();
 
                     if (TableEnd)
-                        v4 = new LiteralControl("</table>");
+                        vLast = new LiteralControl("</table>");
                     else
-                        v4 = new LiteralControl("");
-                    v4.RenderControl(writer);
+                        vLast = new LiteralControl("");
+                    vLast.RenderControl(writer);
                 }
 
             }
@@ -454,10 +454,10 @@ namespace TallaVel
 
         protected virtual void OnCommand(CommandEventArgs e)
         {
-            CommandEventHandler handler1 = (CommandEventHandler) Events[EventCommand];
-            if (handler1 != null)
+            CommandEventHandler handler = (CommandEventHandler) Events[EventCommand];
+            if (handler != null)
             {
-                handler1(this, e);
+                handler(this, e);
             }
             RaiseBubbleEvent(this, e);
         }
@@ -495,9 +495,7 @@ namespace TallaVel
                 if (s != null)
                     return s;
 
-                string ss = "Caption: ";
-
-                return ss;
+                return "Caption: ";
             }
             set 
             {
@@ -553,8 +551,8 @@ namespace TallaVel
         {
             get
             {
-                object isFieldMask = ViewState["VisibleButton"];
-                return ((isFieldMask != null) && ((bool)isFieldMask));
+                object obj = ViewState["VisibleButton"];
+                return ((obj != null) && ((bool)obj));
             }
             set 
             {
@@ -568,8 +566,8 @@ namespace TallaVel
         {
             get
             {
-                object isFieldMask = ViewState["VisibleLabel"];
-                return ((isFieldMask != null) && ((bool)isFieldMask));
+                object obj = ViewState["VisibleLabel"];
+                return ((obj != null) && ((bool)obj));
             }
             set
             {
@@ -596,8 +594,8 @@ namespace TallaVel
         {
             get
             {
-                object isFieldMask = ViewState["AddTableRow"];
-                return ((isFieldMask != null) && ((bool)isFieldMask));
+                object obj = ViewState["AddTableRow"];
+                return ((obj != null) && ((bool)obj));
             }
             set
             {

@@ -49,8 +49,7 @@ namespace TallaVel
                 if (ViewState["Caption"] == null) { return string.Empty; }
                 else
                 {
-                    string returnValue = (string)ViewState["Caption"];
-                    return returnValue;
+                    return (string)ViewState["Caption"];
                 }
             }
             set
@@ -64,8 +63,7 @@ namespace TallaVel
                 if (ViewState["ClsDown"] == null) { return string.Empty; }
                 else
                 {
-                    string returnValue = (string)ViewState["ClsDown"];
-                    return returnValue;
+                    return (string)ViewState["ClsDown"];
                 }
             }
             set
@@ -80,8 +78,7 @@ namespace TallaVel
                 if (ViewState["Layout"] == null) return sbSpeedButtonLayout.lbLeft;
                 else
                 {
-                    sbSpeedButtonLayout returnValue = (sbSpeedButtonLayout)ViewState["Layout"];
-                    return returnValue;
+                    return (sbSpeedButtonLayout)ViewState["Layout"];
                 }
             }
             set
@@ -96,8 +93,7 @@ namespace TallaVel
                 if (ViewState["AllowUp"] == null) return true;
                 else
                 {
-                    bool returnValue = (bool)ViewState["AllowUp"];
-                    return returnValue;
+                    return (bool)ViewState["AllowUp"];
                 }
             }
             set
@@ -112,8 +108,7 @@ namespace TallaVel
                 if (ViewState["Down"] == null) return false;
                 else
                 {
-                    bool returnValue = (bool)ViewState["Down"];
-                    return returnValue;
+                    return (bool)ViewState["Down"];
                 }
             }
             set
@@ -128,8 +123,7 @@ namespace TallaVel
                 if (ViewState["ImageUrl"] == null) { return string.Empty; }
                 else
                 {
-                    string returnValue = (string)ViewState["ImageUrl"];
-                    return returnValue;
+                    return (string)ViewState["ImageUrl"];
                 }
             }
             set
@@ -144,8 +138,7 @@ namespace TallaVel
                 if (ViewState["ToolTip"] == null) { return string.Empty; }
                 else
                 {
-                    string returnValue = (string)ViewState["ToolTip"];
-                    return returnValue;
+                    return (string)ViewState["ToolTip"];
                 }
             }
             set
