@@ -143,10 +143,10 @@ namespace TallaVel {
 
     internal void RegisterClientScriptBlock(string key, string script, bool addScriptTags) {
       if (!IsItemRegistered(key)) {
-        ListDictionary test = ScriptBag;
+        ListDictionary scriptBag = ScriptBag;
         string valueToAdd = addScriptTags ? string.Format(BrowserCaps.IsASPNETAJAXPartialRender ? ScriptTemplateSimple : ScriptTemplate, script) : script;
-        test.Add(key, valueToAdd);
-        ScriptBag = test;
+        scriptBag.Add(key, valueToAdd);
+        ScriptBag = scriptBag;
         if (registeredClientScriptBlocks == null) {
           registeredClientScriptBlocks = new ListDictionary();
         }
@@ -160,10 +160,10 @@ namespace TallaVel {
 
     internal void RegisterClientScriptInclude(string key, string url) {
       if (!IsItemRegistered(key)) {
-        ListDictionary test = ScriptBag;
+        ListDictionary scriptBag = ScriptBag;
         string valueToAdd = string.Format(IncludeScriptTemplate, owner.ResolveUrl(url));
-        test.Add(key, valueToAdd);
-        ScriptBag = test;
+        scriptBag.Add(key, valueToAdd);
+        ScriptBag = scriptBag;
         if (registeredClientScriptIncludes == null) {
           registeredClientScriptIncludes = new ListDictionary();
         }
@@ -181,10 +181,10 @@ namespace TallaVel {
 
     internal void RegisterClientStyleBlock(string key, string styles, bool addScriptTags) {
       if (!IsItemRegistered(key)) {
-        ListDictionary test = ScriptBag;
+        ListDictionary scriptBag = ScriptBag;
         string valueToAdd = addScriptTags ? string.Format(StyleTemplate, styles) : styles;
-        test.Add(key, valueToAdd);
-        ScriptBag = test;
+        scriptBag.Add(key, valueToAdd);
+        ScriptBag = scriptBag;
         if (registeredClientStyleBlocks == null) {
           registeredClientStyleBlocks = new ListDictionary();
         }
@@ -198,10 +198,10 @@ namespace TallaVel {
 
     internal void RegisterClientStyleInclude(string key, string url) {
       if (!IsItemRegistered(key)) {
-        ListDictionary test = ScriptBag;
+        ListDictionary scriptBag = ScriptBag;
         string valueToAdd = string.Format(IncludeStyleTemplate, owner.ResolveUrl(url));
-        test.Add(key, valueToAdd);
-        ScriptBag = test;
+        scriptBag.Add(key, valueToAdd);
+        ScriptBag = scriptBag;
         if (registeredClientStyleIncludes == null) {
           registeredClientStyleIncludes = new ListDictionary();
         }
@@ -219,10 +219,10 @@ namespace TallaVel {
 
     internal void RegisterStartupScript(string key, string script, bool addScriptTags) {
       if (!IsItemRegistered(key)) {
-        ListDictionary test = ScriptBag;
+        ListDictionary scriptBag = ScriptBag;
         string valueToAdd = addScriptTags ? string.Format(BrowserCaps.IsASPNETAJAXPartialRender ? ScriptTemplateSimple : ScriptTemplate, script) : script;
-        test.Add(key, valueToAdd);
-        ScriptBag = test;
+        scriptBag.Add(key, valueToAdd);
+        ScriptBag = scriptBag;
         if (registeredStartupScripts == null) {
           registeredStartupScripts = new ListDictionary();
         }

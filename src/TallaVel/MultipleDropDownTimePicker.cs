@@ -192,32 +192,32 @@ namespace TallaVel
 			{
 				if (!BaseControl.IsNull)
 				{
-					var addedNullText = new DateTime(BaseControl.SelectedTime.Ticks).AddDays(1);
+					var selectedTime = new DateTime(BaseControl.SelectedTime.Ticks).AddDays(1);
 
 					if (HasHourInput)
 					{
 
 						Helpers.SetDropDownListsSelectedValue(HourInput,
-							addedNullText.ToString(HourToken.Length == 1 ? "%" + HourToken : HourToken));
+							selectedTime.ToString(HourToken.Length == 1 ? "%" + HourToken : HourToken));
 					}
 					if (HasMinuteInput)
 					{
 
 						Helpers.SetDropDownListsSelectedValue(MinuteInput,
-							addedNullText.ToString(MinuteToken.Length == 1 ? "%" + MinuteToken : MinuteToken));
+							selectedTime.ToString(MinuteToken.Length == 1 ? "%" + MinuteToken : MinuteToken));
 					}
 
 					if (HasSecondInput)
 					{
 						Helpers.SetDropDownListsSelectedValue(SecondInput,
-							addedNullText.ToString(SecondToken.Length == 1 ? "%" + SecondToken : SecondToken));
+							selectedTime.ToString(SecondToken.Length == 1 ? "%" + SecondToken : SecondToken));
 					}
 
 					if (HasDesignatorInput)
 					{
 
 						Helpers.SetDropDownListsSelectedValue(DesignatorInput,
-							addedNullText.ToString(DesignatorToken.Length == 1 ? "%" + DesignatorToken : DesignatorToken));
+							selectedTime.ToString(DesignatorToken.Length == 1 ? "%" + DesignatorToken : DesignatorToken));
 					}
 				}
 				else

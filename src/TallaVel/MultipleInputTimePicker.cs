@@ -67,8 +67,8 @@ namespace TallaVel
 			for (int i = 0; i < tokens.Length; i++)
 			{
 				String token = tokens[i];
-				char test = token.ToLower()[0];
-				switch (test)
+				char tokenChar = token.ToLower()[0];
+				switch (tokenChar)
 				{
 					case 'h':
 						AddHourInput(token);

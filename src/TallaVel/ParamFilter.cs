@@ -67,12 +67,9 @@ namespace TallaVel
         private string KompileTag(string Tag, string Value, string Expresion)
         {
             int TagPos = Expresion.IndexOf(Tag.ToLower());
-            string str;
             if (TagPos != -1)
             {
-                str = Expresion.Substring(0, TagPos) + Value + Expresion.Substring(TagPos + Tag.Length);
-
-                return str;
+                return Expresion.Substring(0, TagPos) + Value + Expresion.Substring(TagPos + Tag.Length);
             }
             else return Expresion;
         }

@@ -98,7 +98,7 @@ namespace TallaVel
         /// <returns>Значение строковое</returns>
         public string GetValueFromKeyValue(string sValueKey, PxWebQuery oSender, string TagText)
         {
-            string sReturn = string.Empty;
+            string sFieldName = string.Empty;
             ArrayList aFieldToViewFieldList = new ArrayList();
             string s = EditAllFieldNames.ToLower();
             #region Заполнить список полей
@@ -126,12 +126,12 @@ namespace TallaVel
                         IsEditedField = false;
                         for (int i1 = 0; i1 < aFieldToViewFieldList.Count; i1++)
                         {
-                            sReturn = aFieldToViewFieldList[i1].ToString() + i.ToString();
-                            sTmpViewValueString = oDataRow[sReturn].ToString();
-                            IsFlyComboBoxField = myPxQueryMain.IsFieldParamFlyComboBox(sReturn);
+                            sFieldName = aFieldToViewFieldList[i1].ToString() + i.ToString();
+                            sTmpViewValueString = oDataRow[sFieldName].ToString();
+                            IsFlyComboBoxField = myPxQueryMain.IsFieldParamFlyComboBox(sFieldName);
                             if (IsFlyComboBoxField)
                             {
-                                sTmpViewValueString = myPxQueryMain.GetValueFromParamFlyComboBox(sReturn, sTmpViewValueString);
+                                sTmpViewValueString = myPxQueryMain.GetValueFromParamFlyComboBox(sFieldName, sTmpViewValueString);
                                 if (sTmpViewValueString != string.Empty) IsEditedField = true;
                             }
                             else
@@ -144,20 +144,20 @@ namespace TallaVel
                         {
                             for (int i1 = 0; i1 < aFieldToViewFieldList.Count; i1++)
                             {
-                                sReturn = aFieldToViewFieldList[i1].ToString() + i.ToString();
-                                sTmpViewValueString = oDataRow[sReturn].ToString();
-                                IsWebQuerytoBoxField = myPxQueryMain.IsFieldParamWebQuery(sReturn);
+                                sFieldName = aFieldToViewFieldList[i1].ToString() + i.ToString();
+                                sTmpViewValueString = oDataRow[sFieldName].ToString();
+                                IsWebQuerytoBoxField = myPxQueryMain.IsFieldParamWebQuery(sFieldName);
                                 if (IsWebQuerytoBoxField)
                                 {
-                                    sTmpViewValueString = myPxQueryMain.GetValueFromParamWebQuery(sReturn, sTmpViewValueString);
+                                    sTmpViewValueString = myPxQueryMain.GetValueFromParamWebQuery(sFieldName, sTmpViewValueString);
                                     if (string.IsNullOrEmpty(TagText)) sTmpViewValueString = HttpUtility.HtmlEncode(sTmpViewValueString);
                                 }
                                 else
                                 {
-                                    IsFlyComboBoxField = myPxQueryMain.IsFieldParamFlyComboBox(sReturn);
+                                    IsFlyComboBoxField = myPxQueryMain.IsFieldParamFlyComboBox(sFieldName);
                                     if (IsFlyComboBoxField)
                                     {
-                                        sTmpViewValueString = myPxQueryMain.GetValueFromParamFlyComboBox(sReturn, sTmpViewValueString);
+                                        sTmpViewValueString = myPxQueryMain.GetValueFromParamFlyComboBox(sFieldName, sTmpViewValueString);
                                     }
                                     else if (string.IsNullOrEmpty(TagText))
                                     {

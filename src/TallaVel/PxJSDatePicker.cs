@@ -142,7 +142,7 @@ namespace TallaVel
     {
       get
       {
-        object oVisibleLabel = (object)ViewState["VisibleLabel"];
+        object oVisibleLabel = ViewState["VisibleLabel"];
         return ((oVisibleLabel != null) && ((bool)oVisibleLabel));
       }
       set
@@ -155,7 +155,7 @@ namespace TallaVel
     {
       get
       {
-        object oCaptionWidth = (object)ViewState["CaptionWidth"];
+        object oCaptionWidth = ViewState["CaptionWidth"];
         if (oCaptionWidth != null) return (int)oCaptionWidth;
         else return 0;
       }
@@ -169,12 +169,12 @@ namespace TallaVel
     {
       get
       {
-        object o = (object)ViewState["AddTableRow"];
+        object o = ViewState["AddTableRow"];
         return ((o != null) && ((bool)o));
       }
       set 
       { 
-        ViewState["AddTableRow"] = (object)value;
+        ViewState["AddTableRow"] = value;
         Caption = Caption;
       }
     }
@@ -200,12 +200,12 @@ namespace TallaVel
     {
       get
       {
-        object o = (object)ViewState["ReadOnly"];
+        object o = ViewState["ReadOnly"];
         return ((o != null) && ((bool)o));
       }
       set
       {
-        ViewState["ReadOnly"] = (object)value;
+        ViewState["ReadOnly"] = value;
       }
     }
 
@@ -213,8 +213,8 @@ namespace TallaVel
     {
       get
       {
-        string taDefault = (string)ViewState["DateFormat"];
-        if (taDefault == null) return PxCulture.DateFormat; else return taDefault;
+        string sDateFormat = (string)ViewState["DateFormat"];
+        if (sDateFormat == null) return PxCulture.DateFormat; else return sDateFormat;
       }
       set
       {
@@ -297,7 +297,7 @@ namespace TallaVel
         }
         else return s;
       }
-      set { ViewState["PxDataSourceIdName"] = (string)value; }
+      set { ViewState["PxDataSourceIdName"] = value; }
     }
 
     public string FieldName
@@ -311,7 +311,7 @@ namespace TallaVel
         }
         else return s;
       }
-      set { ViewState["FieldName"] = (string)value; }
+      set { ViewState["FieldName"] = value; }
     }
 
     public override string CssClass
@@ -325,7 +325,7 @@ namespace TallaVel
         }
         else return s;
       }
-      set { ViewState["CssClass"] = (string)value; }
+      set { ViewState["CssClass"] = value; }
     }
 
     private void LoadDataFromPxWebQuery()
@@ -333,7 +333,7 @@ namespace TallaVel
       if (PxDataSourceIdName != string.Empty)
       {
         PxWebQuery xqu = GetPxWebQueryFromName(PxDataSourceIdName);
-        if (!((this.Page.IsPostBack) && bFromForm && ((this.Enabled)) && ((xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) || (xqu.StateQuery == PxWebQuery.eStateQuery.sqEdit))) || ((xqu.StateQueryPrevious == default(PxWebQuery.eStateQuery)) && (xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert)))
+        if (!((this.Page.IsPostBack) && bFromForm && ((this.Enabled)) && ((xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert) || (xqu.StateQuery == PxWebQuery.eStateQuery.sqEdit))) || ((xqu.StateQueryPrevious == PxWebQuery.eStateQuery.sqBrowse) && (xqu.StateQuery == PxWebQuery.eStateQuery.sqInsert)))
         {
           xqu.StateQueryPrevious = PxWebQuery.eStateQuery.sqInsert;
 
@@ -686,7 +686,7 @@ namespace TallaVel
     {
       get
       {
-        object oSelectedDate = (object)ViewState["SelectedDate"];
+        object oSelectedDate = ViewState["SelectedDate"];
         DateTime dtSelectedDate = (oSelectedDate == null) ? DateTime.MinValue : Convert.ToDateTime(oSelectedDate);
         if (dtSelectedDate.Date == DateTime.MinValue)
         {
@@ -696,7 +696,7 @@ namespace TallaVel
       }
       set
       {
-        ViewState["SelectedDate"] = (object)value;
+        ViewState["SelectedDate"] = value;
       }
     }
 
