@@ -538,7 +538,7 @@ namespace TallaVel
                 {
                     return s;
                 }
-                return s = "Text";
+                return "Text";
             }
             set
             {
@@ -557,7 +557,7 @@ namespace TallaVel
                 }
                 else
                     if (VisibleButton)
-                        return s = "ButtonText";
+                        return "ButtonText";
                     else
                         return string.Empty;
             }

@@ -518,7 +518,7 @@ namespace TallaVel
                 else
                 {
                     if (VisibleButton)
-                        return s = "ButtonText";
+                        return "ButtonText";
                     else
                         return String.Empty;
                 }

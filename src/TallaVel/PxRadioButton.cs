@@ -339,7 +339,7 @@ namespace TallaVel
                 if (s != null) return s;
                 else
                 {
-                    return s = "Text";
+                    return "Text";
                 }
             }
             set
@@ -360,7 +360,7 @@ namespace TallaVel
                 }
                 else
                 {
-                    if (VisibleButton) return s = "ButtonText";
+                    if (VisibleButton) return "ButtonText";
                     else return string.Empty;
                 }
             }

@@ -371,7 +371,7 @@ namespace TallaVel
             {
                 String s = (String)this.ViewState["Text"];
                 if (s != null) return s;
-                else return s = "Text";
+                else return "Text";
             }
         }
 
@@ -393,7 +393,7 @@ namespace TallaVel
                 else
                 {
                     if (VisibleButton)
-                        return s = "ButtonText";
+                        return "ButtonText";
                     else
                         return string.Empty;
                 }
