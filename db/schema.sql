@@ -30,7 +30,7 @@ INSERT INTO flt_town VALUES (1, 'Alpha', NULL, 1), (2, 'Beta', NULL, 2), (3, 'Ga
 CREATE TABLE flt_shop (shop_id INT NOT NULL PRIMARY KEY, name VARCHAR(40) NOT NULL, town_id INT);
 INSERT INTO flt_shop VALUES (1, 'Bakery', 1), (2, 'Butcher', 2), (3, 'Florist', 3);
 
--- Lookups (issue 7): code lists (lk_color, lk_region) and lk_item, whose rows the tests write (one row a test)
+-- Lookups: code lists (lk_color, lk_region) and lk_item, whose rows the tests write (one row a test)
 CREATE TABLE lk_color (
   color_id INT NOT NULL PRIMARY KEY,
   color_name VARCHAR(20) NOT NULL
@@ -76,7 +76,7 @@ INSERT INTO contact VALUES
   (2, 'Filip', '200', NULL, NULL, 2, NULL, NULL, '2019-03-04', NULL, NULL, 1, NULL, NULL),
   (3, 'Greta', '301', '302', NULL, NULL, NULL, NULL, NULL, '2018-01-01', NULL, 1, 2, NULL);
 
--- PxSuperGrid and PxSmartGrid (issue 8); id and id_city: one column name begins another's
+-- PxSuperGrid and PxSmartGrid; id and id_city: one column name begins another's
 CREATE SEQUENCE seq_idgadget START WITH 100;
 CREATE TABLE gadget (
   id INT NOT NULL PRIMARY KEY,
