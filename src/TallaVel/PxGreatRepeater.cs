@@ -663,7 +663,7 @@ namespace TallaVel
                                 }
                                 if (String.IsNullOrEmpty(lb1.Text))
                                 {
-                                    double dW = this.Width.Value / (double)3;
+                                    double dW = this.Width.Value / 3;
                                     lb1.Width = (int)dW;
                                 }
                             }
