@@ -149,13 +149,9 @@ namespace TallaVel
             }
 
 
-            if (VisibleButton)
-            {
-                fButton = new Button();
-                fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
-                RaisePostBackEvent(String.Empty);
-                fButton.Text = ButtonText;
-            }
+            fButton = new Button(); // also when ButtonText or VisibleButton turns it on later
+            fButton.ID = "pxbtn" + this.UniqueID + "_EEE";
+            fButton.Text = ButtonText;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -433,6 +429,12 @@ namespace TallaVel
         }
 
 
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            PxUtil.RegisterButtonClick(this, VisibleButton);
+        }
 
         protected virtual void RaisePostBackEvent(string eventArgument)
         {

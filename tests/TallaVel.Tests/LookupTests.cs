@@ -138,7 +138,7 @@ namespace TallaVel.Tests
         {
             Browser b = Open(site, 24, "&late=1");
             Assert.Equal(200, b.Last.Status);
-            foreach (string id in new[] { "cmbPaint", "chkTags", "rblActive" })
+            foreach (string id in new[] { "cmbPaint", "cmbCity", "chkTags", "rblActive" })
                 Assert.Contains("name=\"pxbtn" + id + "_EEE\" value=\"Late\"", b.Html);
         }
 

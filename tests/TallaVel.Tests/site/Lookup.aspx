@@ -61,7 +61,7 @@
             + "|" + qu.GetKeyFromParamCheck("active", false) + "|" + qu.GetValueFromParamCheck("active", Convert.ToString(r["active"]))
             + "|" + qu.GetValueFromParamLinkForGrid("doclink", Convert.ToString(r["doclink"])) + "|" + qu.GetValueFromParamDynamicFieldForGrid("label", Convert.ToString(r["item_id"])));
         colors.Text = cmbPaint.SelectedColorName + "|" + cmbPaint.SelectedColorHexValue;
-        if (Request.QueryString["late"] != null) cmbPaint.ButtonText = chkTags.ButtonText = rblActive.ButtonText = "Late"; // buttons turned on after the lists built their children
+        if (Request.QueryString["late"] != null) cmbPaint.ButtonText = cmbCity.ButtonText = chkTags.ButtonText = rblActive.ButtonText = "Late"; // buttons turned on after the lists built their children
     }
 </script>
 <html><head runat="server"><title>Lookups</title></head>
