@@ -201,12 +201,16 @@ namespace TallaVel {
 			MyField.FieldWidth = aFieldWidth;
 			aFields.Add(MyField);
 		}
+		// the grid's state is kept in Session per page: another page's grid may have the same ID
+		private string SessionKey
+		{
+			get { return Page.AppRelativeVirtualPath + this.ID; }
+		}
 		protected override void OnInit(EventArgs e)
 		{
 			base.OnInit(e);
 			if (!Page.IsPostBack) return;
-			// the grid's state is kept per page: another page's grid may have the same ID
-			string sKey = Page.AppRelativeVirtualPath + this.ID;
+			string sKey = SessionKey;
 
 			if (Page.Session[sKey + "PxSmartGridFields"] != null)
 			{
@@ -282,7 +286,7 @@ namespace TallaVel {
 		{
 			base.OnUnload (e);
 			if(quData!=null) quData.Close();
-			string sKey = Page.AppRelativeVirtualPath + this.ID;
+			string sKey = SessionKey;
 
 			Page.Session[sKey + "PxSmartGridFields"] = aFields;
 			Page.Session[sKey + "PxDataSourceIdName"] = FPxDataSourceIdName;
